@@ -1,0 +1,7 @@
+using System;
+
+
+/// <summary>
+/// Условие
+/// </summary>
+public delegate Boolean Condition();

@@ -1,0 +1,4 @@
+/// <summary>
+/// ивент на таймлайне
+/// </summary>
+public delegate void TimeLineFuction(TimePoint timePoint);

@@ -1,0 +1,9 @@
+using UnityEngine;
+using System.Xml.Serialization;
+
+
+
+
+public class FilmMessage : MonoBehaviour {
+
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class PrintOnDestroy : MonoBehaviour
+{
+	void OnDestroy ()
+	{
+		Debug.LogWarning(this.name+" has bin destroyed!");
+	}
+}

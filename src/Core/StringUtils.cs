@@ -1,0 +1,35 @@
+public static class StringUtils {
+	public static string removeSlashes (this string line)
+	{
+		return line.Replace('\\','/');
+	}
+	
+	public static string removeSlashesSpaces (this string line)
+	{
+		line = removeSlashes(line);
+		return line.Replace(' ', '_');
+	}
+	
+	public static string getFileName (this string line)
+	{
+		line = removeSlashes(line);
+		line = line.Replace('?','_');
+		line = line.Replace(':','|');
+		line = line.Replace('"','|');
+		line = line.Replace('*','+');
+		return line;
+	}
+	
+	public static bool CheckASCIIPath (this string path)
+	{
+		bool result = false;
+        byte[] b = System.Text.Encoding.UTF8.GetBytes(path);
+        string s = System.Text.Encoding.ASCII.GetString(b);
+		result = path == s;
+		if (result)
+        	UnityEngine.MonoBehaviour.print("Path: "+path+" is UTF8->ASCII approved: "+s);
+		else
+        	UnityEngine.MonoBehaviour.print("!!Path: "+path+" is not UTF8->ASCII approved!! "+s);
+		return result;
+	}
+}

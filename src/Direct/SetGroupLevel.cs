@@ -1,0 +1,27 @@
+using UnityEngine;
+
+public class SetGroupLevel : MonoBehaviour {
+	public int newLevel = 0;
+
+	// Use this for initialization
+	void Start () {
+		newLevel = Mathf.Max(newLevel, 0);
+		Unit[] lunits= transform.GetComponentsInChildren<Unit>();
+		foreach (Unit u in lunits) {
+			if (u.level < newLevel) {
+				u.SetLevel(newLevel);
+			}
+			u.life = u.maxLife;
+			if (u is Hero) {
+				int dif = newLevel / 5;
+				int c = 0;
+				while (dif > 0) {
+					(u as Hero).abilities[c].level ++;
+					c ++;
+					c = c % (u as Hero).abilities.Length;
+					dif --;
+				}
+			}
+		}
+	}
+}

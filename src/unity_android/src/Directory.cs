@@ -1,0 +1,63 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+public class Directory {
+    public static Dictionary<string, MemoryStream> files = new Dictionary<string, MemoryStream>();
+
+    public static bool Exists(string path) {
+        return files.ContainsKey(path);
+    }
+
+    public static void CreateDirectory(string path) {
+        files[path] = null;
+    }
+
+    public static void Delete(string path, bool isRecursive) {
+        char lastChar = path[path.Length - 1];
+        if (lastChar != '/' && lastChar != '\\') {
+            path += '/';
+        }
+
+        if ( isRecursive ) {
+            List<string> removeList = new List<string>();
+            foreach ( string file in files.Keys ) {
+                if ( file.Contains( path ) ) {
+                    removeList.Add( file );
+                }
+            }
+            foreach ( string remove in removeList ) {
+                files.Remove( remove );
+            }
+        } else if ( files.ContainsKey( path ) ) {
+            files.Remove( path );
+        }
+    }
+
+    public static string[] GetFiles(string path) {
+        List<string> result = new List<string>();
+        foreach (string file in files.Keys) {
+            if (file.Contains(path)) {
+                result.Add(file);
+            }
+        }
+        return result.ToArray();
+    }
+
+    public static string[] GetDirectories(string path) {
+        List<string> result = new List<string>();
+        char lastChar = path[path.Length - 1];
+        if (lastChar != '/' && lastChar != '\\') {
+            path += '/';
+        }
+        foreach (string file in files.Keys) {
+            if (file.Contains(path)) {
+                file.Replace(path, string.Empty);
+                if (file.Contains("/") || file.Contains("\\")) {
+                    result.Add(file);
+                }
+            }
+        }
+        return result.ToArray();
+    }
+}
