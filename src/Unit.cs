@@ -1378,7 +1378,7 @@ public class Unit : Tile {
 			dif = inputDamage;
 		}
 
-		GUIDamageLabel.ShowDamage(objectRenderer.transform, startTime - Time.time, ((int)dif).ToString() + (isCrit ? "!" : string.Empty), Global.activeObj.gameSkin.GetStyle(inputDamageType == DamageTypes.Physical ? "DamageLabel" : "MagicLabel"));
+		GUIDamageLabel.ShowDamage(objectRenderer.transform, startTime - Time.time, ((int)dif).ToString() + (isCrit ? "!" : string.Empty), Global.activeObj.gameSkin.GetStyle(inputDamageType == DamageTypes.Physic ? "DamageLabel" : "MagicLabel"));
 
 		StartCoroutine(ShowBlinkAfter(startTime - Time.time, Global.activeObj.blinkOnHit));
 		if (life > 0) {

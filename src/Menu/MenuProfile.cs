@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System.IO;
-using GUI3D;
+using static GUI3D;
 
 public class MenuProfile : MonoBehaviour
 {

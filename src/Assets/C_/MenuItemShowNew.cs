@@ -1,5 +1,5 @@
 using UnityEngine;
-using GUI3D;
+using static GUI3D;
 
 public class MenuItemShowNew : MonoBehaviour {
 

@@ -179,7 +179,7 @@ public class MenuGame : MonoBehaviour
 
             pos = new Rect(menuPos.x + 20f, menuPos.y + 80f, 300f, 40f);
             foreach (Achieve att in Achievements.current.Values) {
-                if (att.type != AchievementTypes.info && att.showProgress[0] > 2) {
+                if (att.type != Achieve.AchieveTypes.info && att.showProgress[0] > 2) {
                     GUI.Label(pos, att.name + " " + (att.progress + att.accumulation.Count) + " (" + att.showProgress[0] + ',' + att.showProgress[1] + ',' + att.showProgress[2] + ')');
                     pos.y += 20f;
                 }

@@ -148,7 +148,7 @@ public class Menu : MonoBehaviour
 			if(ach.GetDifficult() > 0)
 			{
 				key = ach.GetInportance();
-				if(ach.type == AchieveType.Steam)
+				if(ach.type == Achieve.AchieveTypes.Steam)
 				{
 					achievements.Add (key, new GUIAchieve(ach));
 				}

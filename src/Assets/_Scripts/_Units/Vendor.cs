@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using System.IO;
-using GUI3D;
+using static GUI3D;
 
 [Serializable]
 public class Good

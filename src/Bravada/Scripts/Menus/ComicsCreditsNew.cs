@@ -138,7 +138,7 @@ public class ComicsCreditsNew : MonoBehaviour {
 
 	protected void OpenSite () {
         print ("Open Site");
-        if (Global.lang == Lang.RU) {
+        if (Global.lang == Languages.rus) {
             Application.OpenURL ("http://studio.example/index.html");
         } else {
             Application.OpenURL ("http://studio.example/index_eng.html");

@@ -55,7 +55,7 @@ public class ComicsPreorder : ComicsCredits {
             if ((showElements & 1) > 0) {
                 if (GUI.Button (pos, string.Empty, styleLogo) || Joystick.IsButton(pos, "preorderLogo")) {
                     SoundMaster.PlayUISound(Defaults.instance.soundButtonPress);
-                    if (Global.lang == Lang.RU) {
+                    if (Global.lang == Languages.rus) {
                         Application.OpenURL ("http://studio.example/game/index.html");
                     } else {
                         Application.OpenURL ("http://studio.example/game/index_eng.html");
@@ -138,7 +138,7 @@ public class ComicsPreorder : ComicsCredits {
             if (Global.isDemoDesura) {
                 Application.OpenURL ("http://desura.example/games/game");
             } else {
-                if (Global.lang == Lang.RU) {
+                if (Global.lang == Languages.rus) {
                     Application.OpenURL ("http://studio.example/game/play.php");
                 } else {
                     Application.OpenURL ("http://studio.example/game/play_eng.php");

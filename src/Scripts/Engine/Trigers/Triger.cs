@@ -5,7 +5,7 @@ using System.IO;
 
 public class Triger : DescrMonoBeh
 {
-    public ActivationTypes activationType = ActivationTypes.OnSelect;
+    public ActivationTypes activationType = ActivationTypes.OnTile;
     public Vector3[] activePoints;
 
     public float delayTime = 0f;
@@ -58,7 +58,7 @@ public class Triger : DescrMonoBeh
         p = new Vector3(x, p.y, z);
         transform.position = p;
 
-        if (activationType == ActivationTypes.OnSelect)
+        if (activationType == ActivationTypes.OnTile)
         {
             Engine.TrigerAdd(this, x, z);
         }
@@ -136,7 +136,7 @@ public class Triger : DescrMonoBeh
         {
             Gizmos.DrawWireCube(transform.position, new Vector3(10, 0.2f, 1));
         }
-        else if (activationType == ActivationTypes.OnSelect)
+        else if (activationType == ActivationTypes.OnTile)
         {
             Gizmos.DrawWireSphere(transform.position, 0.3f);
         }

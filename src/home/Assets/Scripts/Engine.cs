@@ -429,7 +429,7 @@ public class Engine : MonoBehaviour {
 			Hero.activeHero.ButtonInventory();
         if ( Input.GetButtonDown("UndoTurn") ){
             if( Consumes.GetCountOf(ConsumeTypes.TurnBack) > 0  )
-                Consumes.instance.ButtonUseConsume(Consumes.instance.showParams[2] as ConsumeParameters);
+                Consumes.instance.ButtonUseConsume(Consumes.instance.showParams[2] as Consumes.ConsumeParams);
 		} else if( Input.GetButtonDown("Tactic") ){
 			StartTacticState();
 		} else if( Input.GetButtonDown("FireUnit") ){
@@ -572,7 +572,7 @@ public class Engine : MonoBehaviour {
         // Кнопка включения закрывания или открывания инвентоаря.
 		Hero.activeHero.GUIDrawButtonInventory();
 
-        if (Global.difficultLevel < DifficultTypes.HardCasual && Time.time % 1.6f > 0.4f){
+        if (Global.difficultLevel < DifficultTypes.Hard && Time.time % 1.6f > 0.4f){
             if (activeSouls.Count > 0 && activeSouls[0].regenForwardPos < forwardTurnNumber)
                 GUI.DrawTexture(new Rect(Screen.width - 128, 54, 64, 64), Global.activeObj.texUpgradeArrow);
 
@@ -648,7 +648,7 @@ public class Engine : MonoBehaviour {
 			MoveEngine( Vector3.forward );
 
 		// Получение жизни юнитами если играждого уровня.
-		if( Global.difficultLevel == DifficultTypes.Casual )
+		if( Global.difficultLevel == DifficultTypes.Easy )
 			foreach( Unit item in playerUnits ){
 				item.life = Mathf.Min(item.maxLife, item.life + item.maxLife * Global.unitTurnGainLife);
                 item.UpdateLifeColor();

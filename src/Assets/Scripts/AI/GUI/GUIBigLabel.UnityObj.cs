@@ -61,6 +61,10 @@ public class GUIBigLabel : MonoBehaviour {
         Show(waitTime, text, Defaults.instance.gameSkin.GetStyle("BigLabel"), isEngineGUI);
     }
 
+    public static void Show(float waitTime, string text) {
+        Show(waitTime, text, false);
+    }
+
     public static void Show(string text) {
         Show(0, text, Defaults.instance.gameSkin.GetStyle("BigLabel"), true);
     }

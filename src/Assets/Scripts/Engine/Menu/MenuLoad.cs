@@ -22,20 +22,20 @@ public class MenuLoad : MenuGame
 
     private int guiDepth;
 
-    private string lng_load = Client.ClientSQL.GetTranslate("Загрузка");
-    private string lng_continue = Client.ClientSQL.GetTranslate("Продолжить");
-    private string lng_undoTurn = Client.ClientSQL.GetTranslate("Ход назад");
-    private string lng_checkPoint = Client.ClientSQL.GetTranslate("Чекпоинт");
-    private string lng_levelStart = Client.ClientSQL.GetTranslate("Начало уровня");
-    private string lng_chapterStart = Client.ClientSQL.GetTranslate("Начало Главы");
-    private string lng_newGame = Client.ClientSQL.GetTranslate("Новая игра");
-    private string lng_msgLoad = Client.ClientSQL.GetTranslate("Вы действительно хотите загрузить") + " ";
-    private string lng_msgNewGame = Client.ClientSQL.GetTranslate("Новая игра приведет к потере текущего прогресса!");
-    private string lng_msgShowHelp = Client.ClientSQL.GetTranslate("Хотите пройти обучение?");
-    private string lng_ok = Client.ClientSQL.GetTranslate("Ok");
-    private string lng_new = Client.ClientSQL.GetTranslate("Новая");
-    private string lng_cancel = Client.ClientSQL.GetTranslate("Отмена");
-    private string lng_turn = Client.ClientSQL.GetTranslate("ход") + " ";
+    private string lng_load = ClientSQL.GetTranslate("Загрузка");
+    private string lng_continue = ClientSQL.GetTranslate("Продолжить");
+    private string lng_undoTurn = ClientSQL.GetTranslate("Ход назад");
+    private string lng_checkPoint = ClientSQL.GetTranslate("Чекпоинт");
+    private string lng_levelStart = ClientSQL.GetTranslate("Начало уровня");
+    private string lng_chapterStart = ClientSQL.GetTranslate("Начало Главы");
+    private string lng_newGame = ClientSQL.GetTranslate("Новая игра");
+    private string lng_msgLoad = ClientSQL.GetTranslate("Вы действительно хотите загрузить") + " ";
+    private string lng_msgNewGame = ClientSQL.GetTranslate("Новая игра приведет к потере текущего прогресса!");
+    private string lng_msgShowHelp = ClientSQL.GetTranslate("Хотите пройти обучение?");
+    private string lng_ok = ClientSQL.GetTranslate("Ok");
+    private string lng_new = ClientSQL.GetTranslate("Новая");
+    private string lng_cancel = ClientSQL.GetTranslate("Отмена");
+    private string lng_turn = ClientSQL.GetTranslate("ход") + " ";
 
     private bool isGameMenu = true;
     private Dictionary<string, string> saves = new Dictionary<string, string>();
@@ -191,7 +191,7 @@ public class MenuLoad : MenuGame
         print("Load from file " + fileName);
         if (!Engine.LoadFrom(fileName))
         {
-            MenuInfo.Create(Client.ClientSQL.GetTranslate("Can''t load from") + " " + fileName, gameObject, guiDepth - 1, () => { });
+            MenuInfo.Create(ClientSQL.GetTranslate("Can''t load from") + " " + fileName, gameObject, guiDepth - 1, () => { });
         }
         else
             DestroyMenu();
@@ -236,7 +236,7 @@ public class MenuLoad : MenuGame
         Global.difficultLevel = DifficultTypes.Easy;
         Engine.DoNotLoadFromStream();
         GUI3DText.currentShow = 10;
-        GUIBigLabel.Show(0f, Client.ClientSQL.GetTranslate("Загрузка"), false);
+        GUIBigLabel.Show(0f, ClientSQL.GetTranslate("Загрузка"), false);
         FadeOutIn fadeEffect = Instantiate(Defaults.instance.fadeEffect) as FadeOutIn;
         fadeEffect.isPlayOut = false;
         yield return new WaitForSeconds(fadeEffect.playTime);

@@ -1,4 +1,3 @@
-using Client;
 using UnityEngine;
 using System.IO;
 

@@ -18,13 +18,13 @@ public class MenuOptions : MenuGame
         lng_langs = System.Enum.GetNames(typeof(Languages));
         for (int i = 0; i < lng_langs.Length; i++)
         {
-            lng_langs[i] = Client.ClientSQL.GetTranslate(lng_langs[i], (Languages)i);
+            lng_langs[i] = ClientSQL.GetTranslate(lng_langs[i], (Languages)i);
         }
 
         lng_videoQualities = QualitySettings.names;
         for (int i = 0; i < lng_videoQualities.Length; i++)
         {
-            lng_videoQualities[i] = Client.ClientSQL.GetTranslate(lng_videoQualities[i]);
+            lng_videoQualities[i] = ClientSQL.GetTranslate(lng_videoQualities[i]);
         }
 
         options = new Options();
@@ -40,17 +40,17 @@ public class MenuOptions : MenuGame
     }
 
     private bool isShow = true;
-    private string lng_options = Client.ClientSQL.GetTranslate("Настройки", Global.lang);
-    private string lng_back = Client.ClientSQL.GetTranslate("Назад", Global.lang);
-    private string lng_apply = Client.ClientSQL.GetTranslate("Применить", Global.lang);
-    private string lng_music = Client.ClientSQL.GetTranslate("Музыка");
-    private string lng_sfx = Client.ClientSQL.GetTranslate("Звуки");
-    private string lng_ambience = Client.ClientSQL.GetTranslate("Ambience");
-    private string lng_grid = Client.ClientSQL.GetTranslate("Сетка");
-    private string lng_video = Client.ClientSQL.GetTranslate("Графика");
-    private string lng_lang = Client.ClientSQL.GetTranslate("Language");
-    private string lng_healthBars = Client.ClientSQL.GetTranslate("Health Bars");
-    private string lng_screen = Client.ClientSQL.GetTranslate("Экран");
+    private string lng_options = ClientSQL.GetTranslate("Настройки", Global.lang);
+    private string lng_back = ClientSQL.GetTranslate("Назад", Global.lang);
+    private string lng_apply = ClientSQL.GetTranslate("Применить", Global.lang);
+    private string lng_music = ClientSQL.GetTranslate("Музыка");
+    private string lng_sfx = ClientSQL.GetTranslate("Звуки");
+    private string lng_ambience = ClientSQL.GetTranslate("Ambience");
+    private string lng_grid = ClientSQL.GetTranslate("Сетка");
+    private string lng_video = ClientSQL.GetTranslate("Графика");
+    private string lng_lang = ClientSQL.GetTranslate("Language");
+    private string lng_healthBars = ClientSQL.GetTranslate("Health Bars");
+    private string lng_screen = ClientSQL.GetTranslate("Экран");
 
     private string[] lng_langs;
     private string[] lng_videoQualities;
@@ -179,9 +179,9 @@ public class MenuOptions : MenuGame
     {
         bool needRestart = (Global.lang != (Languages)options.lang);
         Global.lang = (Languages)options.lang;
-        Client.ClientSQL.SetConfigParam("musicVolume", options.musicVolume.ToString());
-        Client.ClientSQL.SetConfigParam("sfxVolume", options.sfxVolume.ToString());
-        Client.ClientSQL.SetConfigParam("ambienceVolume", options.ambienceVolume.ToString());
+        ClientSQL.SetConfigParam("musicVolume", options.musicVolume.ToString());
+        ClientSQL.SetConfigParam("sfxVolume", options.sfxVolume.ToString());
+        ClientSQL.SetConfigParam("ambienceVolume", options.ambienceVolume.ToString());
 
         Global.qualityLevel = options.qualityLevel;
         Global.isShowGrid = options.isShowGrid;
@@ -194,11 +194,11 @@ public class MenuOptions : MenuGame
                 unit.UpdateLifeColor();
             }
         }
-        Client.ClientSQL.SaveConfigParams();
+        ClientSQL.SaveConfigParams();
 
         if (needRestart)
         {
-            string msg = Client.ClientSQL.GetTranslate(msg_restartToApplyLang);
+            string msg = ClientSQL.GetTranslate(msg_restartToApplyLang);
             MenuInfo.Create(msg, gameObject, GUI.depth - 1, () => { });
         }
     }
@@ -206,9 +206,9 @@ public class MenuOptions : MenuGame
     public override void CloseMenu()
     {
         // restore old configs
-        SoundMaster.MusicVolume = float.Parse(Client.ClientSQL.GetConfigParam("musicVolume"));
-        SoundMaster.EffectsVolume = float.Parse(Client.ClientSQL.GetConfigParam("sfxVolume"));
-        SoundMaster.AmbienceVolume = float.Parse(Client.ClientSQL.GetConfigParam("ambienceVolume"));
+        SoundMaster.MusicVolume = float.Parse(ClientSQL.GetConfigParam("musicVolume"));
+        SoundMaster.EffectsVolume = float.Parse(ClientSQL.GetConfigParam("sfxVolume"));
+        SoundMaster.AmbienceVolume = float.Parse(ClientSQL.GetConfigParam("ambienceVolume"));
 
         DestroyMenu();
         if (gameObject.GetComponent<Engine>())

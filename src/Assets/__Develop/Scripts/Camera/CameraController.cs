@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using GUI3D;
+using static GUI3D;
 
 public class CameraController : MonoBehaviour {
 

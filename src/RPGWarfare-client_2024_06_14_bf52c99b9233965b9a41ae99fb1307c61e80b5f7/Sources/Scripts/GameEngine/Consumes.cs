@@ -656,7 +656,7 @@ public class Consumes : DescrMonoBeh
         GUIBigLabel.Show(Consumes.lng_selectEnemy);
     }
     static void UseParalizeHandler(Unit fromUnit) {
-        if ((fromUnit.team & TeamTypes.Computer) > 0 || fromUnit is BigUnit && (fromUnit.team & TeamTypes.ComputerBoss) > 0) {
+        if ((fromUnit.team & (TeamTypes.None | TeamTypes.Player | TeamTypes.Friend)) > 0 || fromUnit is BigUnit && (fromUnit.team & TeamTypes.Boss) > 0) {
             Consumes.UseStop();
             MenuInfo.Create(Consumes.lng_wrongTarget, Engine.activeObject.gameObject, 3, delegate() { });
             return;

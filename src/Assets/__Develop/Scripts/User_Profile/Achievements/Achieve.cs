@@ -5,7 +5,7 @@ using System.IO;
 
 public class Achieve : MonoBehaviour {
 
-	public enum AchieveTypes {	Instant, Progress, Accumulation	}
+	public enum AchieveTypes {	Instant, Progress, Accumulation, Steam, info	}
 
 	[HideInInspector]
 	public string lng_descr;

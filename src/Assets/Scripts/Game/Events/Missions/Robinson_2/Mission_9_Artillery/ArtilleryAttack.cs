@@ -104,12 +104,12 @@ public class ArtilleryAttack : TurnEffect
 
             //урон
 			tile = Engine.tiles[(int)obj.position.x, (int)obj.position.z];
-				if (tile is Unit) lastTime = Mathf.Max(lastTime, (tile as Unit).InputDamage(damageCenter, DamageTypes.Physic, (startTime + waitTime)));
+				if (tile is Unit) lastTime = Mathf.Max(lastTime, (tile as Unit).InputDamage(damageCenter, DamageTypes.Physic, (startTime + waitTime), false));
 
 			foreach(Vector2 deltaPos in attackArea)
 			{
 				tile = Engine.tiles[(int)(obj.position.x + deltaPos.x), (int)(obj.position.z + deltaPos.y)];
-					if (tile is Unit) lastTime = Mathf.Max(lastTime, (tile as Unit).InputDamage(damageSplash, DamageTypes.Magic, (startTime + waitTime)));
+					if (tile is Unit) lastTime = Mathf.Max(lastTime, (tile as Unit).InputDamage(damageSplash, DamageTypes.Magic, (startTime + waitTime), false));
 			}
 		}
 		startTime = lastTime;

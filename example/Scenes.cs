@@ -1,0 +1,97 @@
+// The scenes (what Unity's scene files hold): each builder creates the scene's objects, their components and
+// inspector values, from the prefabs of Prefabs.
+using UnityEngine;
+
+public static partial class Scenes
+{
+	/// <summary>Every level that the game loads by name, in build order (a null builder: not built yet).</summary>
+	public static void Register()
+	{
+		PlayerLoop.RegisterScene("MainMenu", MainMenu);
+		PlayerLoop.RegisterScene("Level0", null);
+		PlayerLoop.RegisterScene("Level1_1", null);
+		PlayerLoop.RegisterScene("ComicsIntro", null);
+		PlayerLoop.RegisterScene("NewGamePreloader", null);
+		PlayerLoop.RegisterScene("Credits", null);
+		PlayerLoop.RegisterScene("Preorder", null);
+	}
+
+	/// <summary>The main camera (tagged MainCamera) with what the GUI3D panels need.</summary>
+	public static GameObject MainCamera(Vector3 position, Vector3 euler)
+	{
+		GameObject cam = new GameObject("Main Camera");
+		cam.tag = "MainCamera";
+		cam.AddComponent<Camera>();
+		cam.AddComponent<AudioListener>();
+		cam.transform.position = position;
+		cam.transform.eulerAngles = euler;
+		return cam;
+	}
+
+	/// <summary>The Global object of every scene, with its inspector values.</summary>
+	public static Global Global()
+	{
+		Global g = new GameObject("Global").AddComponent<Global>();
+		Defaults d = Defaults.instance;
+		g.gameSkin = d.gameSkin;
+		g.blinkOnHit = Prefabs.Mat("blinkOnHit");
+		g.blinkOnHeal = Prefabs.Mat("blinkOnHeal");
+		g.blinkOnBuff = Prefabs.Mat("blinkOnBuff");
+		g.blinkOnCrit = Prefabs.Mat("blinkOnCrit");
+		g.dragShadow = Prefabs.Mat("dragShadow");
+		g.normal3DBack = Prefabs.Mat("normal3DBack");
+		g.select3DBack = Prefabs.Mat("select3DBack");
+		g.curArrow = g.curArrowPixel = Prefabs.Tex("curArrow");
+		g.curArrowPressed = g.curArrowPressedPixel = Prefabs.Tex("curArrowPressed");
+		g.curArrawBlocked = g.curArrawBlockedPixel = Prefabs.Tex("curArrawBlocked");
+		g.curSelectUnit = g.curSelectUnitPixel = Prefabs.Tex("curSelectUnit");
+		g.curSelectCeil = g.curSelectCeilPixel = Prefabs.Tex("curSelectCeil");
+		g.texUpgradeArrow = Prefabs.Tex("texUpgradeArrow");
+		g.texHBBack = Prefabs.Tex("texHBBack");
+		g.texHBFront = Prefabs.Tex("texHBFront");
+		g.texHBEnemy = Prefabs.Tex("texHBEnemy");
+		g.texHBNetral = Prefabs.Tex("texHBNetral");
+		g.gridPref = Prefabs.Get("Prefabs/Grid");
+		g.attackAreaCube = Prefabs.Get("Prefabs/AttackAreaCube");
+		g.selectEffect = Prefabs.Get("Prefabs/SelectEffect");
+		g.moveArrow = Prefabs.Get("Prefabs/MoveArrow");
+		g.effectLevelUp = Prefabs.Get("Prefabs/EffectLevelUp");
+		g.effectUpgrade = Prefabs.Get("Prefabs/EffectUpgrade");
+		g.effectCritical = Prefabs.Get("Prefabs/EffectCritical");
+		g.effectCapture = Prefabs.Get("Prefabs/EffectCapture");
+		g.effectParalize = Prefabs.Get("Prefabs/EffectParalize");
+		g.effectSoulMove = Prefabs.Get("Prefabs/EffectSoulMove");
+		g.soundLevelUp = Prefabs.Sound("levelUp");
+		g.soundUpgrade = Prefabs.Sound("upgrade");
+		g.soundCritical = Prefabs.Sound("critical");
+		g.soundAvoid = Prefabs.Sound("avoid");
+		g.soundCapture = Prefabs.Sound("capture");
+		g.aniAvoid = Prefabs.Clip("aniAvoid", 0.5f);
+		g.KnockoutPhrases = new[] { "Ой!", "Я ещё вернусь!" };
+		return g;
+	}
+
+	public static void MainMenu()
+	{
+		MainCamera(new Vector3(0, 1, -10), Vector3.zero).AddComponent<GUI3D>();
+		Global();
+		new GameObject("Joystick").AddComponent<Joystick>();
+		GameObject menuObj = new GameObject("Menu");
+		Menu menu = menuObj.AddComponent<Menu>();
+		menu.menuMusic = Prefabs.Sound("menuMusic");
+		menu.calvilioLogo = Prefabs.Tex("calvilioLogo");
+		menu.calvilioLogoActive = Prefabs.Tex("calvilioLogoActive");
+		menu.heroMesh = Prefabs.Get("Prefabs/HeroMesh");
+		menu.showMeshes = new[] { Prefabs.Get("Units/Dwarf"), Prefabs.Get("Units/Goblin") };
+		menu.showAfter = 2;
+		menuObj.AddComponent<SetScreenResolution>();
+		GameObject background = new GameObject("mmBackground");
+		background.AddComponent<Animation>().clips = new[] { Prefabs.Clip("mmStart", 2), Prefabs.Clip("mmLoop", 4) };
+		background.animation["mmLoop"].wrapMode = WrapMode.Loop;
+		background.AddComponent<mmPlay>();
+		GameObject ambience = new GameObject("AmbienceSound");
+		ambience.AddComponent<AudioSource>().clip = Prefabs.Sound("ambience");
+		ambience.audio.loop = true;
+		ambience.AddComponent<SoundVolumeUpdater>();
+	}
+}
