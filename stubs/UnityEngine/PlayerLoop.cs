@@ -18,6 +18,8 @@ namespace UnityEngine
 		/// <summary>Exceptions that the game's messages threw (Unity logs them and goes on).</summary>
 		public static List<Exception> exceptions = new List<Exception>();
 		public static bool quit;
+		/// <summary>After a scene is built and awake, before its first frame (tests begin behind the expiry check here).</summary>
+		public static event Action<string> sceneLoaded;
 		public static int frameCount;
 
 		/// <summary>Registers a scene under its name; build creates what the scene file holds (null: not built yet).</summary>
@@ -57,6 +59,7 @@ namespace UnityEngine
 			pendingAwake.Clear();
 			foreach (Behaviour b in awake)
 				if (!b.destroyed && b.go.activeInHierarchy) Messages.Awaken(b);
+			if (sceneLoaded != null) sceneLoaded(name);
 			foreach (GameObject go in SceneObjects())
 				foreach (Component c in go.components.ToArray())
 					if (c is MonoBehaviour && ((Behaviour)c).awoken) Messages.Send(c, "OnLevelWasLoaded", index, true);
