@@ -14,6 +14,7 @@ public static partial class Scenes
 		PlayerLoop.RegisterScene("NewGamePreloader", null);
 		PlayerLoop.RegisterScene("Credits", null);
 		PlayerLoop.RegisterScene("Preorder", null);
+		PlayerLoop.RegisterScene("Develop", Develop);
 	}
 
 	/// <summary>The main camera (tagged MainCamera) with what the GUI3D panels need.</summary>
