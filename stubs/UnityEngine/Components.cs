@@ -451,9 +451,10 @@ namespace UnityEngine
 		public static void DrawWireSphere(Vector3 center, float radius) { }
 	}
 
+	/// <summary>Resources paths are case-insensitive, as Unity's are.</summary>
 	public static class Resources
 	{
-		internal static Dictionary<string, Object> assets = new Dictionary<string, Object>();
+		internal static Dictionary<string, Object> assets = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
 		static readonly Type[] art = { typeof(Texture), typeof(Texture2D), typeof(Material), typeof(AudioClip), typeof(AnimationClip), typeof(MovieTexture) };
 
 		/// <summary>Registers an asset under its Resources path (what Unity's asset files hold). A GameObject becomes a prefab: kept outside the scene, no messages.</summary>
@@ -490,7 +491,7 @@ namespace UnityEngine
 			List<Object> found = new List<Object>();
 			string prefix = path.TrimEnd('/') + "/";
 			foreach (KeyValuePair<string, Object> kv in assets)
-				if (kv.Key.StartsWith(prefix) || kv.Key == path)
+				if (kv.Key.StartsWith(prefix, StringComparison.OrdinalIgnoreCase) || assets.Comparer.Equals(kv.Key, path))
 				{
 					Object o = Match(kv.Value, type);
 					if (o != null) found.Add(o);

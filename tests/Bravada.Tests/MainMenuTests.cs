@@ -30,4 +30,53 @@ public class MainMenuTests
 		Assert.Contains("Button \"Apply\" name=optionsApply", options);
 		Assert.Empty(PlayerLoop.exceptions);
 	}
+
+	/// <summary>The controls of the last frame, one a line, as `show` prints them.</summary>
+	static string Show() { return Run("show"); }
+
+	[Fact]
+	public void ButtonsAppearOneByOneOrAtOnceOnAKeyAndTheMusicStarts()
+	{
+		Play.Start("MainMenu", false);
+		Run("frames 5");
+		Assert.Equal("menuMusic", SoundMaster.activeObj.MusicSource.clip.name);
+		Assert.True(SoundMaster.activeObj.MusicSource.isPlaying);
+		Assert.Same(Defaults.instance.soundSilent, SoundMaster.activeObj.AmbienceSource.clip);
+		Assert.NotNull(Object.FindObjectOfType(typeof(FadeOutIn)));
+		Run("frames 100");
+		Assert.Null(Object.FindObjectOfType(typeof(FadeOutIn)));
+		Assert.Contains("name=menuAchieve", Show());
+		Assert.DoesNotContain("name=menuPlay", Show());
+		Run("frames 20");
+		Assert.Contains("name=menuOptions", Show());
+		Assert.DoesNotContain("name=menuProfile", Show());
+		Play.Start("MainMenu", false);
+		Run("frames 5", "key Space");
+		Assert.Contains("name=menuLangeng", Show());
+	}
+
+	[Fact]
+	public void ProfilesAreCreatedRefusedSelectedAndDeleted()
+	{
+		Directory.files.Clear();
+		Play.Start("MainMenu", false);
+		Run("key Space", "click menuProfile", "click New_Profile", "type Alice", "click profileOk");
+		Assert.True(File.Exists("save/Alice/items.dat"));
+		Assert.Equal("Alice", PlayerPrefs.GetString("profile"));
+		Run("click menuProfile", "click profileCreate", "click profileOk");
+		Assert.Contains("Label \"This profile already exists\"", Show());
+		Run("click infoOk", "click 400,400", "type ", "click profileOk");
+		Assert.Contains("Label \"This profile already exists\"", Show());
+		Assert.False(File.Exists("save//items.dat"));
+		Run("click infoOk", "click 400,400", "type Bob", "click profileOk", "click menuProfile", "click Alice", "click profileDelete");
+		Assert.Contains("Label \"Delete the profile Alice?\"", Show());
+		Run("click confirmDelete", "frames 2");
+		string list = Show();
+		Assert.DoesNotContain("\"Alice\"", list);
+		Assert.Contains("Toggle [ ] \"Bob\" name=profile0", list);
+		Assert.False(Directory.Exists("save/Alice"));
+		Run("click Bob", "click profileSelect");
+		Assert.Contains("Hello, Bob!", Show());
+		Assert.Empty(PlayerLoop.exceptions);
+	}
 }

@@ -6,7 +6,7 @@ public class Directory {
     public static Dictionary<string, MemoryStream> files = new Dictionary<string, MemoryStream>();
 
     public static bool Exists(string path) {
-        return files.ContainsKey(path);
+        return files.ContainsKey(path) || files.ContainsKey(path.TrimEnd('/', '\\'));
     }
 
     public static void CreateDirectory(string path) {
@@ -22,7 +22,7 @@ public class Directory {
         if ( isRecursive ) {
             List<string> removeList = new List<string>();
             foreach ( string file in files.Keys ) {
-                if ( file.Contains( path ) ) {
+                if ( file.Contains( path ) || file + '/' == path ) {
                     removeList.Add( file );
                 }
             }
