@@ -93,6 +93,7 @@ public static partial class Prefabs
 		Asset("HeroMesh", o => Quad("body", o.transform));
 		UnitPrefab<Unit>("Dwarf", TeamTypes.Player, null);
 		UnitPrefab<Unit>("Goblin", TeamTypes.Enemy1, null);
+		Story();
 	}
 
 	/// <summary>A registered prefab's transform by its path.</summary>

@@ -10,11 +10,12 @@ public static partial class Scenes
 		PlayerLoop.RegisterScene("MainMenu", MainMenu);
 		PlayerLoop.RegisterScene("Level0", null);
 		PlayerLoop.RegisterScene("Level1_1", null);
-		PlayerLoop.RegisterScene("ComicsIntro", null);
+		PlayerLoop.RegisterScene("ComicsIntro", ComicsIntro);
 		PlayerLoop.RegisterScene("NewGamePreloader", null);
 		PlayerLoop.RegisterScene("Credits", null);
 		PlayerLoop.RegisterScene("Preorder", null);
 		PlayerLoop.RegisterScene("Develop", Develop);
+		PlayerLoop.RegisterScene("ComicsHappyEnd", ComicsHappyEnd);
 	}
 
 	/// <summary>The main camera (tagged MainCamera) with what the GUI3D panels need.</summary>
