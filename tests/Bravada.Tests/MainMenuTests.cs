@@ -5,12 +5,51 @@ using Xunit;
 /// <summary>The main menu as the start runs it (example/: Play.Start, then typed commands).</summary>
 public class MainMenuTests
 {
-	/// <summary>Runs the commands as the start does and returns what they printed.</summary>
+	/// <summary>Battle levels begin behind the expiry check, as the harness does.</summary>
+	static MainMenuTests()
+	{
+		PlayerLoop.sceneLoaded += name => {
+			foreach (HeroHelper h in Object.FindObjectsOfType(typeof(HeroHelper))) Object.DestroyImmediate(h);
+		};
+	}
+
+	/// <summary>Runs the commands as the start does and returns what they and the game printed.</summary>
 	static string Run(params string[] commands)
 	{
 		StringWriter output = new StringWriter();
-		foreach (string c in commands) Play.Run(c, output);
+		TextWriter console = System.Console.Out;
+		System.Console.SetOut(output);
+		try { foreach (string c in commands) Play.Run(c, output); }
+		finally { System.Console.SetOut(console); }
 		return output.ToString();
+	}
+
+	/// <summary>The level was loaded, or asked for while its scene is not built yet.</summary>
+	static bool Loaded(string output, string level)
+	{
+		return Application.loadedLevelName == level || output.Contains("Level '" + level + "' is not built yet");
+	}
+
+	/// <summary>A save file's head as Engine.SaveToLevel writes it: version, level, offset, music, ambience, menu flag, difficulty, turn.</summary>
+	static void Save(string name, string version, string level, int turn)
+	{
+		Stream s = File.Create("save/Alice/" + name + ".dat");
+		Serializer.SerializeString(version, s);
+		Serializer.SerializeString(level, s);
+		Serializer.SerializeVector3(Vector3.zero, s);
+		Serializer.SerializeString("music", s);
+		Serializer.SerializeString("silent", s);
+		Serializer.SerializeBool(false, s);
+		Serializer.SerializeInt(0, s);
+		Serializer.SerializeInt(turn, s);
+	}
+
+	/// <summary>The main menu with the profile Alice made through the profile window.</summary>
+	static void StartWithAlice()
+	{
+		Directory.files.Clear();
+		Play.Start("MainMenu", false);
+		Run("key Space", "click menuProfile", "click New_Profile", "type Alice", "click profileOk");
 	}
 
 	[Fact]
@@ -78,5 +117,58 @@ public class MainMenuTests
 		Run("click Bob", "click profileSelect");
 		Assert.Contains("Hello, Bob!", Show());
 		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void PlayWithoutAProfileMakesOneThenLoadsTheTutorial()
+	{
+		Directory.files.Clear();
+		Play.Start("MainMenu", false);
+		Run("key Space", "click menuPlay");
+		Assert.Contains("Box \"New profile\"", Show());
+		string output = Run("click New_Profile", "type Alice", "click profileOk", "frames 40");
+		Assert.True(Directory.Exists("save/Alice"));
+		Assert.Equal(DifficultTypes.Easy, Global.difficultLevel);
+		Assert.True(Loaded(output, "Level0"));
+	}
+
+	[Fact]
+	public void LoadWindowListsTheSavesByTurnAndLoadsTheChosenOne()
+	{
+		StartWithAlice();
+		Save("save", "1.005", "Level1_1", 7);
+		Save("check", "1.005", "Level1_1", 5);
+		Save("levelStart", "1.005", "Level1_1", 3);
+		Save("chapter", "1.005", "Level1_1", 1);
+		Run("click menuPlay");
+		string list = Show();
+		int cont = list.IndexOf("\"Continue (turn 7)\""), check = list.IndexOf("\"Checkpoint (turn 5)\""),
+			start = list.IndexOf("\"Level start (turn 3)\""), chapter = list.IndexOf("\"Chapter start (turn 1)\"");
+		Assert.True(cont >= 0 && cont < check && check < start && start < chapter, list);
+		Run("click Chapter start (turn 1)");
+		Assert.Contains("Label \"Do you really want to load Chapter start (turn 1)?\"", Show());
+		Assert.True(Loaded(Run("click confirmLoading", "frames 40"), "Level1_1"));
+	}
+
+	[Fact]
+	public void ASaveThatCannotLoadSaysSo()
+	{
+		StartWithAlice();
+		Save("save", "0.5", "Level1_1", 7);
+		Run("click menuPlay", "click loadSave");
+		Assert.Contains("Label \"Can't load from save/Alice/save.dat\"", Show());
+		Assert.Equal("MainMenu", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void NewGameOverAChapterAsksTwiceThenTheTutorialOrTheIntro()
+	{
+		StartWithAlice();
+		Save("chapter", "1.005", "Level1_1", 1);
+		Run("click menuPlay", "click New game");
+		Assert.Contains("Label \"A new game loses the current progress!\"", Show());
+		Run("click confirmNew");
+		Assert.Contains("Label \"Do you want to play the tutorial?\"", Show());
+		Assert.True(Loaded(Run("click confirmCancel", "frames 5"), "ComicsIntro"));
 	}
 }
