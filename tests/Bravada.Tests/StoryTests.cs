@@ -11,7 +11,11 @@ public class StoryTests : IDisposable
 	readonly TextWriter console = Console.Out;
 
 	public StoryTests() { Console.SetOut(output); }
-	public void Dispose() { Console.SetOut(console); }
+	public void Dispose()
+	{
+		Console.SetOut(console);
+		SoundMaster.activeObj.MusicSource.Stop(); // the music of one test does not fade into the next one's
+	}
 
 	static string[] Labels() { return GUI.controls.Where(c => c.kind == "Label").Select(c => c.text).ToArray(); }
 	static void Seconds(float seconds) { Play.Frames(Mathf.CeilToInt(seconds / Time.step)); }
