@@ -68,7 +68,10 @@ public static partial class Prefabs
 		u.soundsKnockout = Sounds(name + "Knockout", 1);
 		u.ceilNormal = Mat("ceilNormal");
 		u.ceilSelected = Mat("ceilSelected");
+		u.dropChance = new DropChance();
 		if (setup != null) setup(u);
+		string range = "Textures/Range_" + u.hitRange + "_" + u.attackType + (u.damageType == DamageTypes.Magic ? "_Magic" : "");
+		Register(range, Tex(range));
 		return Register("Units/" + name, u);
 	}
 
@@ -87,12 +90,11 @@ public static partial class Prefabs
 		Register("heads/_Default", HeadPrefab("_Default"));
 		Asset("Grid", o => Quad("grid", o.transform));
 		Asset("AttackAreaCube", o => o.AddComponent<MeshRenderer>());
-		Asset("MoveArrow", o => o.AddComponent<MeshRenderer>());
+		Asset("MoveArrow", o => Quad("arrow", o.transform));
 		foreach (string effect in new[] { "SelectEffect", "EffectLevelUp", "EffectUpgrade", "EffectCritical", "EffectCapture", "EffectParalize", "EffectSoulMove" })
 			Asset(effect, null);
 		Asset("HeroMesh", o => Quad("body", o.transform));
-		UnitPrefab<Unit>("Dwarf", TeamTypes.Player, null);
-		UnitPrefab<Unit>("Goblin", TeamTypes.Enemy1, null);
+		BattlePrefabs();
 		Story();
 	}
 

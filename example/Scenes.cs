@@ -8,7 +8,7 @@ public static partial class Scenes
 	public static void Register()
 	{
 		PlayerLoop.RegisterScene("MainMenu", MainMenu);
-		PlayerLoop.RegisterScene("Level0", null);
+		PlayerLoop.RegisterScene("Level0", Level0);
 		PlayerLoop.RegisterScene("Level1_1", null);
 		PlayerLoop.RegisterScene("ComicsIntro", ComicsIntro);
 		PlayerLoop.RegisterScene("NewGamePreloader", null);

@@ -1160,7 +1160,7 @@ public class Unit : Tile {
 			}
 			Engine.tiles.SetValue(null, x, z); // Очистка информации о юните в предыдущей ячейке - становиться null
 
-			transform.Translate(direction); // Физически перемещаем юнита в 3D мире, визуально перемещаются similar ceil и render
+			transform.Translate(direction, Space.World); // Физически перемещаем юнита в 3D мире, визуально перемещаются similar ceil и render
 			Engine.tiles.SetValue(this, x, z); // Занятие клетки в массиве
 
 			return ShowMove(direction);
@@ -1172,8 +1172,8 @@ public class Unit : Tile {
 		return ShowMove(direction, timeToMove);
 	}
 	public float ShowMove(Vector3 direction, float timeToMove) {
-		objectRenderer.transform.Translate(-direction);
-		ceilRenderer.transform.Translate(-direction);
+		objectRenderer.transform.Translate(-direction, Space.World);
+		ceilRenderer.transform.Translate(-direction, Space.World);
 		float time = timeToMove;
 
 		renderTrans = new Transference(objectRenderer.transform.localPosition, startObjectLocalPosition, time);
@@ -1224,7 +1224,7 @@ public class Unit : Tile {
 			time = ShowReplace(direction, false);
 			time = Mathf.Max(time, (replaceWith as Unit).ShowReplace(-direction, true));
 		} else if (replaceWith == null) {
-			objectRenderer.transform.Translate(direction);
+			objectRenderer.transform.Translate(direction, Space.World);
 			time = Move(direction);
 			objectRenderer.animation.Play("aniWait");
 		}
@@ -1235,16 +1235,16 @@ public class Unit : Tile {
 		return time;
 	}
 	protected virtual float ShowReplace(Vector3 direction, bool isAniObjRenderer) {
-		transform.Translate(direction);
+		transform.Translate(direction, Space.World);
 		Engine.tiles.SetValue(this, x, z);
 		float time = timeToMove;
 		if (isAniObjRenderer) {
-			objectRenderer.transform.Translate(-direction);
+			objectRenderer.transform.Translate(-direction, Space.World);
 			renderTrans = new Transference(objectRenderer.transform.localPosition, startObjectLocalPosition, time);
 			OnUpdate += ShowTransform;
 			objectRenderer.animation.CrossFade("aniWalk");
 		}
-		ceilRenderer.transform.Translate(-direction);
+		ceilRenderer.transform.Translate(-direction, Space.World);
 		ceilTrans = new Transference(ceilRenderer.transform.localPosition, Vector3.zero, time);
 		OnUpdate += ShowCeilMove;
 

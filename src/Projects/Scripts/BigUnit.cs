@@ -54,7 +54,7 @@ public class BigUnit : Unit
 			}
 		}
 		SetBlock(null);
-		transform.Translate(direction);
+		transform.Translate(direction, Space.World);
 		SetBlock(this);
 		return ShowMove(direction);
 	}
