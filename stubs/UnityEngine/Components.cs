@@ -243,7 +243,10 @@ namespace UnityEngine
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public float volume = 1, pitch = 1;
+		public float pitch = 1;
+		float volumeField = 1;
+		/// <summary>Clamped to 0..1, as Unity does.</summary>
+		public float volume { get { return volumeField; } set { volumeField = Mathf.Clamp01(value); } }
 		public bool loop, mute, playOnAwake = true, ignoreListenerVolume;
 		public float minDistance = 1, maxDistance = 500;
 		public AudioRolloffMode rolloffMode;

@@ -199,8 +199,7 @@ namespace UnityEngine
 			clickMatched = false;
 			Vector2 point = Vector2.zero;
 			GUIControl known = controls.Find(c => Matches(c, target, c.rect));
-			if (known != null) point = known.rect.center;
-			else TryPoint(target, out point);
+			if (!TryPoint(target, out point) && known != null) point = known.rect.center;
 			Input.mousePosition = new Vector3(point.x, Screen.height - point.y, 0);
 			events.Add(new Event { type = EventType.MouseDown, mousePosition = point });
 		}
@@ -361,7 +360,10 @@ namespace UnityEngine
 		public static float Slider(Rect position, float value, float size, float start, float end, GUIStyle slider, GUIStyle thumb, bool horiz, int id)
 		{
 			string name = nextName;
-			Record("Slider", position, value.ToString("0.###", System.Globalization.CultureInfo.InvariantCulture), true);
+			Rect r = GUIUtility.ToScreen(new Rect(position.x + scrollOffset.x, position.y + scrollOffset.y, position.width, position.height));
+			// a click on the track takes the value under the mouse, as dragging the thumb there does
+			if (Record("Slider", position, value.ToString("0.###", System.Globalization.CultureInfo.InvariantCulture), true))
+				value = Mathf.Lerp(start, end, ((horiz ? Event.current.mousePosition.x - r.x : Event.current.mousePosition.y - r.y) / (horiz ? r.width : r.height)));
 			string typed;
 			float v;
 			if (Typed(name, false, out typed) && float.TryParse(typed, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out v)) value = v;

@@ -44,6 +44,16 @@ public class MainMenuTests
 		Serializer.SerializeInt(turn, s);
 	}
 
+	/// <summary>The default config back in the game and in PlayerPrefs, for the tests and runs that come after.</summary>
+	static void ResetConfig()
+	{
+		foreach (System.Collections.DictionaryEntry e in ClientSQL.GetDefaultConfig()) ClientSQL.SetConfigParam((string)e.Key, (string)e.Value);
+		ClientSQL.SaveConfigParams();
+		Global.isHealthBars = true;
+		SoundMaster.MusicVolume = 100;
+		SoundMaster.EffectsVolume = 100;
+	}
+
 	/// <summary>The main menu with the profile Alice made through the profile window.</summary>
 	static void StartWithAlice()
 	{
@@ -78,12 +88,12 @@ public class MainMenuTests
 	{
 		Play.Start("MainMenu", false);
 		Run("frames 5");
-		Assert.Equal("menuMusic", SoundMaster.activeObj.MusicSource.clip.name);
-		Assert.True(SoundMaster.activeObj.MusicSource.isPlaying);
-		Assert.Same(Defaults.instance.soundSilent, SoundMaster.activeObj.AmbienceSource.clip);
 		Assert.NotNull(Object.FindObjectOfType(typeof(FadeOutIn)));
 		Run("frames 100");
 		Assert.Null(Object.FindObjectOfType(typeof(FadeOutIn)));
+		Assert.Equal("menuMusic", SoundMaster.activeObj.MusicSource.clip.name);
+		Assert.True(SoundMaster.activeObj.MusicSource.isPlaying);
+		Assert.Same(Defaults.instance.soundSilent, SoundMaster.activeObj.AmbienceSource.clip);
 		Assert.Contains("name=menuAchieve", Show());
 		Assert.DoesNotContain("name=menuPlay", Show());
 		Run("frames 20");
@@ -170,5 +180,54 @@ public class MainMenuTests
 		Run("click confirmNew");
 		Assert.Contains("Label \"Do you want to play the tutorial?\"", Show());
 		Assert.True(Loaded(Run("click confirmCancel", "frames 5"), "ComicsIntro"));
+	}
+
+	[Fact]
+	public void OptionsPreviewTheVolumesApplyWritesTheConfigAndBackRestores()
+	{
+		Play.Start("MainMenu", false);
+		int quality = Global.qualityLevel;
+		try
+		{
+			Run("key Space", "click menuOptions", "click 447,220", "click 382,348", "frames 30");
+			Assert.Equal(0.2f, SoundMaster.MusicVolume, 3);
+			Assert.Equal(0f, SoundMaster.EffectsVolume);
+			Assert.NotNull(GameObject.Find("One_shot_audio_effect"));
+			Run("click optionsBack");
+			Assert.Equal(float.Parse(ClientSQL.GetConfigParam("musicVolume")), SoundMaster.MusicVolume);
+			Assert.Contains("name=menuPlay", Show());
+			Run("click menuOptions", "click 447,220", "click optionsGrid", "click optionsHealth", "click optionsGraphics1", "click optionsApply");
+			Assert.Equal("0.2", PlayerPrefs.GetString("musicVolume"));
+			Assert.Equal("False", PlayerPrefs.GetString("showGrid"));
+			Assert.Equal("False", PlayerPrefs.GetString("health_bars"));
+			Assert.Equal("1", PlayerPrefs.GetString("graphics"));
+			Assert.False(Global.isShowGrid || Global.isHealthBars);
+			Assert.Equal(1, Global.qualityLevel);
+			Assert.Empty(PlayerLoop.exceptions);
+		}
+		finally { ResetConfig(); Global.qualityLevel = quality; }
+	}
+
+	[Fact]
+	public void AResolutionIsKeptOnOkAndGoesBackOnCancelOrTimeOut()
+	{
+		Play.Start("MainMenu", false);
+		Run("key Space", "click menuOptions", "click optionsScreen");
+		string list = Show();
+		Assert.Contains("Toggle [x] \"1024x768:60\" name=resolutions0", list);
+		Assert.DoesNotContain("800x600", list);
+		Assert.DoesNotContain("1280x720", list);
+		Run("click resWindowed");
+		Assert.True(Screen.fullScreen);
+		Run("click confirmCancel");
+		Assert.False(Screen.fullScreen);
+		Run("click 1280x1024:60");
+		Assert.Contains("Time left 10 sec.", Show());
+		Run("click confirmOk", "frames 600");
+		Assert.Equal(1280, Screen.width);
+		Run("click 1920x1080:60", "frames 400");
+		Assert.Equal(1920, Screen.width);
+		Run("frames 200");
+		Assert.Equal(1280, Screen.width);
 	}
 }

@@ -49,7 +49,7 @@ public class Engine : MonoBehaviour {
 
 	public static List <Unit> selectUnits;	// Массив выделенных юнитов игрока. Команда идёт для группы к ним.
 	public static List <Unit> playerUnits;	// Массив всех юнитов игрока. Сохранено в проекте.
-    public static List <Unit> activeUnits;  // Массив всех активных юнитов. Это юниты игрока и враги.
+    public static List <Unit> activeUnits = new List<Unit>();  // Массив всех активных юнитов. Это юниты игрока и враги.
 
     public static Vector3   forwardDirection   = Vector3.forward;	// Направление вперёд. Она при прокрутки паутины повернуть и задать движение по графику
     public static Rect      activeRect; // Область в который не попадают враги и происходит расчёт движения. Меньше данной зоны юниты не групбятся и хороняться.
