@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -30,10 +31,45 @@ public class BattleTests
 		return output.ToString();
 	}
 
-	/// <summary>Presses the button and runs the turn it starts to its end (the engine free for the next command).</summary>
-	static void Turn(string press)
+	/// <summary>Presses the button and runs the turn it starts to its end (the engine free for the next command);
+	/// returns the damage labels that it showed.</summary>
+	static List<string> Turn(string press)
 	{
+		List<string> labels = new List<string>();
 		Run(press);
+		for (int i = 0; i < 1000 && !Engine.IsControllIsFree(); i++)
+		{
+			Play.Frames(1);
+			foreach (GUIDamageLabel l in Object.FindObjectsOfType(typeof(GUIDamageLabel)))
+				if (!labels.Contains(l.text + "@" + l.GetInstanceID())) { labels.Add(l.text + "@" + l.GetInstanceID()); }
+		}
+		return labels.ConvertAll(l => l.Substring(0, l.IndexOf('@')));
+	}
+
+	/// <summary>The unit that the scene placed on the cell (before its Start puts it on the field).</summary>
+	static Unit Placed(int x, int z)
+	{
+		foreach (Unit u in Object.FindObjectsOfType(typeof(Unit)))
+			if (u.transform.position == new Vector3(x, 0, z)) return u;
+		return null;
+	}
+
+	/// <summary>The mouse over the world point (a unit's body: y 0.5; the ground: y 0).</summary>
+	static void Mouse(float x, float y, float z)
+	{
+		Vector3 p = Camera.main.WorldToScreenPoint(new Vector3(x, y, z));
+		Run(string.Format(System.Globalization.CultureInfo.InvariantCulture, "mouse {0} {1}", p.x, p.y));
+	}
+
+	static void DoubleClick() { Run("mousedown", "mouseup", "frames 3", "mousedown", "mouseup", "frames 20"); }
+
+	/// <summary>Drags what lies under the mouse at (x, y, z) to the ground cell (toX, toZ).</summary>
+	static void Drag(float x, float y, float z, int toX, int toZ)
+	{
+		Mouse(x, y, z);
+		Run("mousedown", "frames 15");
+		Mouse(toX, 0, toZ);
+		Run("frames 5", "mouseup");
 		for (int i = 0; i < 1000 && !Engine.IsControllIsFree(); i++) Play.Frames(1);
 	}
 
@@ -61,6 +97,53 @@ public class BattleTests
 		Turn("press Wait");
 		Assert.Same(hero, At(5, 7));
 		Assert.Equal(4, Engine.turnNumber);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void TheMouseDragsUnitsAndTheSquadDoubleClicksWaitAndSelects()
+	{
+		Start(null);
+		Unit hero = Hero.activeHero, dwarf = At(4, 5), goblin = At(5, 10);
+		Drag(5, 0.5f, 5, 5, 7);
+		Assert.Same(hero, At(5, 7));
+		Assert.Equal(1, Engine.turnNumber);
+		Drag(4, 0.5f, 5, 5, 7);
+		Assert.Same(dwarf, At(5, 7));
+		Assert.Same(hero, At(4, 5));
+		Assert.Equal(2, Engine.turnNumber);
+		Drag(8, 0, 5, 8, 7);
+		Assert.Same(hero, At(4, 6));
+		Assert.Equal(3, Engine.turnNumber);
+		Mouse(8, 0, 5);
+		DoubleClick();
+		for (int i = 0; i < 1000 && !Engine.IsControllIsFree(); i++) Play.Frames(1);
+		Assert.Same(hero, At(4, 6));
+		Assert.Equal(4, Engine.turnNumber);
+		foreach (Unit u in new[] { goblin, hero, dwarf })
+		{
+			Mouse(u.x, 0.5f, u.z);
+			DoubleClick();
+		}
+		Assert.Equal(new[] { hero, dwarf }, Engine.selectUnits);
+		Assert.False(goblin.isUnitSelected);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void ATurnMovesTheEnemiesAndAttacksInInitiativeOrderWithLabelsAndSharedExperience()
+	{
+		Start(() => Placed(5, 10).transform.position = new Vector3(5, 0, 6));
+		Unit goblin = At(5, 6), hero = Hero.activeHero, killer = At(4, 5);
+		Assert.Equal(new[] { "12", "30", "25", "12" }, Turn("press Wait").GetRange(0, 4)); // the goblin, the hero, the dwarf, the healer
+		Assert.Equal(new Vector3(4, 0, 6), goblin.transform.position);
+		Assert.True(goblin.life <= 0);
+		Assert.Null(At(4, 6));
+		Assert.Equal(hero.maxLife, hero.life);
+		float share = Engine.activeObject.expGainForEnemy * LevelUpSettings.GetKoef(1, 1);
+		foreach (Unit u in Engine.playerUnits) Assert.Equal(u == killer ? share * 1.2f : share, u.experience, 3);
+		Run("frames 100");
+		Assert.False(goblin);
 		Assert.Empty(PlayerLoop.exceptions);
 	}
 }
