@@ -17,6 +17,7 @@ public class BattleTests
 			if (board != null) board();
 		};
 		PlayerLoop.sceneLoaded += behind;
+		Engine.DoNotLoadFromStream(); // a new game, as the main menu starts it (not a saved one)
 		try { Play.Start("Level0", false); }
 		finally { PlayerLoop.sceneLoaded -= behind; }
 		Global.difficultLevel = DifficultTypes.Normal;
