@@ -1,5 +1,5 @@
-// The comics scenes: ComicsIntro (Comics: timed slides with typewriter text and voices, leading to NewGamePreloader)
-// and ComicsHappyEnd (ComicsBlender: texts pinned to animated scene objects, leading to Credits).
+// The scene ComicsIntro: the comics of a new game (Comics with its timed slides, their typewriter texts and voices),
+// leading to NewGamePreloader.
 using UnityEngine;
 
 public static partial class Scenes
@@ -33,44 +33,5 @@ public static partial class Scenes
 			name = name, picture = Prefabs.Tex("comics_" + name), text = text, voiceType = voice,
 			startTime = startTime, durationTime = durationTime, subSlides = new ComicsSlide[0], pos = new Rect(0.5f, 0.5f, 0, 0.8f),
 		};
-	}
-
-	public static void ComicsHappyEnd()
-	{
-		MainCamera(new Vector3(0, 1, -10), Vector3.zero);
-		ComicsBlender blender = new GameObject("ComicsBlender").AddComponent<ComicsBlender>();
-		blender.music = Prefabs.Sound("happyEndMusic");
-		blender.durationTime = 10;
-		blender.nextLocation = LevelTypes.Credits;
-		blender.objects = new[] {
-			PinnedText("Hero", new Vector3(-2, 1, 0), 1, 4, "Золото снова дома!", VoiseTypes.Hero),
-			PinnedText("Elder", new Vector3(2, 1, 0), 5, 4, "Слава герою!", VoiseTypes.Hendalf),
-		};
-	}
-
-	/// <summary>An animated scene object and the text pinned above it.</summary>
-	static ComicsText PinnedText(string name, Vector3 position, float startTime, float durationTime, string text, VoiseTypes voice)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.position = position;
-		Animation ani = go.AddComponent<Animation>();
-		ani.clip = Prefabs.Clip("ani" + name);
-		ani.clip.wrapMode = WrapMode.Loop;
-		return new ComicsText { snapObject = go.transform, startTime = startTime, durationTime = durationTime, textKey = text, isDynamic = true, voiseType = voice };
-	}
-}
-
-public static partial class Prefabs
-{
-	/// <summary>The prefabs of the story scenes.</summary>
-	static void Story()
-	{
-		Asset("Slide", o => {
-			o.AddComponent<MeshRenderer>().sharedMaterial = Mat("slide");
-			o.AddComponent<Animation>();
-			Slide slide = o.AddComponent<Slide>();
-			slide.objTrans = o.transform;
-			slide.objRenderer = o.renderer;
-		});
 	}
 }
