@@ -18,6 +18,7 @@ public class BattleTests
 		};
 		PlayerLoop.sceneLoaded += behind;
 		Engine.DoNotLoadFromStream(); // a new game, as the main menu starts it (not a saved one)
+		Engine.isShowMenuDifficult = false; // a comics before it asked for the difficulty menu (a static)
 		try { Play.Start("Level0", false); }
 		finally { PlayerLoop.sceneLoaded -= behind; }
 		Global.difficultLevel = DifficultTypes.Normal;
