@@ -230,4 +230,76 @@ public class MainMenuTests
 		Run("frames 200");
 		Assert.Equal(1280, Screen.width);
 	}
+
+	[Fact]
+	public void AchievementsShowInTheirColumnsAndOpenTheirPopup()
+	{
+		StartWithAlice();
+		Run("click menuAchieve");
+		Assert.Contains("Label \"You have no achievements yet!\"", Show());
+		Run("key Space");
+		Assert.DoesNotContain("infoOk", Show());
+		foreach (string name in new[] { "Explorer", "Knockouts", "Combo", "Undertaker" })
+		{
+			Achieve a = Achieve.LoadAchieve(name);
+			a.progress = 600;
+			Achievements.current[name] = a;
+		}
+		HeroItems.SaveProgress();
+		Run("click menuProfile", "click profileSelect", "click menuAchieve");
+		string shown = Show();
+		Assert.DoesNotContain("infoOk", shown);
+		Assert.Contains("Button \"600\" name=achieveExplorer rect=(104,440,64,64)", shown);
+		Assert.Contains("Button \"600\" name=achieveCombo rect=(20,440,64,64)", shown);
+		Run("click achieveExplorer");
+		Assert.Contains("Box \"Explorer\"", Show());
+		Assert.Contains("Label \"Achievement:\\nProgress total - 600\"", Show());
+		Run("click infoOk");
+		Assert.Contains("name=menuPlay", Show());
+		Assert.DoesNotContain("menuPlay rect=(382,640,260,40) depth=4 disabled", Show());
+		Assert.Empty(PlayerLoop.exceptions);
+		Play.Start("Level0", false);
+		Run("frames 5");
+		Achieve explorer = Achieve.LoadAchieve("Explorer");
+		explorer.progress = 600;
+		MenuAchieve.Create(explorer, Global.NoAction);
+		Assert.NotNull(Engine.activeObject.GetComponent<MenuAchieve>());
+	}
+
+	[Fact]
+	public void ALanguageFlagAsksInItsLanguageThenSavesItAndQuits()
+	{
+		Play.Start("MainMenu", false);
+		try
+		{
+			Run("key Space", "click menuLangrus");
+			string confirm = Show();
+			Assert.Contains("Label \"Нужно перезагрузить приложение для применения настроек языка!\"", confirm);
+			Assert.Contains("Button \"Отмена\" name=confirmОтмена", confirm);
+			Run("click confirmOk");
+			Assert.True(PlayerLoop.quit);
+			Assert.Equal(Languages.rus, Global.lang);
+			Assert.Equal("rus", PlayerPrefs.GetString("language"));
+		}
+		finally { Global.lang = Languages.eng; ResetConfig(); }
+	}
+
+	[Fact]
+	public void ExitAsksByItsToggleOrTheMenuKeyAndTheDialogKeysAnswer()
+	{
+		Play.Start("MainMenu", false);
+		Run("key Space", "click menuExit");
+		Assert.Contains("Label \"Do you really want to quit the game?\"", Show());
+		Run("click confirmCancel");
+		Assert.DoesNotContain("confirmExit", Show());
+		Run("press Menu");
+		Assert.Contains("name=confirmExit", Show());
+		Run("press Menu");
+		Assert.DoesNotContain("confirmExit", Show());
+		Run("press Menu", "press JoystickStart");
+		Assert.True(PlayerLoop.quit);
+		Play.Start("MainMenu", false);
+		Run("key Space", "click menuExit", "click confirmExit");
+		Assert.True(PlayerLoop.quit);
+	}
 }

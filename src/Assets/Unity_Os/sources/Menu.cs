@@ -234,7 +234,7 @@ public class Menu : MonoBehaviour
 			{
 				isShowAchieve = !isShowAchieve;
 
-				if(achievements.Count == 0)
+				if(achievements.Count + achievementsLeft.Count + achievementsRight.Count == 0)
 				{
 					isMessage = true;
 					MenuInfo.Create(lng_noOneAchieve, gameObject, 3, () => 

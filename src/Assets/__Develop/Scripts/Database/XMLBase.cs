@@ -11,6 +11,10 @@ public class XMLBase : IDataBase {
 	}
 
 	string IDataBase.GetTranslate(string key, TranslateTypes type, Languages lang) {
+		if(lang != Global.lang) {
+			Hashtable other = GetXMLData(lang);
+			return other.ContainsKey(key) ? other[key] as string : key;
+		}
 		return GetTranslate(key);
 	}
 
@@ -27,7 +31,7 @@ public class XMLBase : IDataBase {
 	static VoidFunction UpdateDataConnection = UpdateData;
 	static void UpdateData() {
 		try {
-			data = GetXMLData();
+			data = GetXMLData(Global.lang);
 		} catch(Exception e) {
 			MonoBehaviour.print("Error! Can't load from resources: "+e.Message);
 			data = new Hashtable(4);
@@ -39,9 +43,9 @@ public class XMLBase : IDataBase {
 		};
 	}
 
-	static Hashtable GetXMLData() {
+	static Hashtable GetXMLData(Languages lang) {
 		Hashtable result = new Hashtable(256);
-		TextAsset textDataBase = (TextAsset) Resources.Load("Localizations/"+Global.lang, typeof(TextAsset));
+		TextAsset textDataBase = (TextAsset) Resources.Load("Localizations/"+lang, typeof(TextAsset));
 		if(!textDataBase) {
 			MonoBehaviour.print("Error! Can't read localization data from resourses.");
 			return new Hashtable(256);

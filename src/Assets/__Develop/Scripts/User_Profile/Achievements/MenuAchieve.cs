@@ -14,7 +14,7 @@ public class MenuAchieve : MenuInfo {
 		Engine.isShowGUI = false;
 		Global.SetCursor(Global.activeObj.curArrow);
 		
-		MenuAchieve menu = Engine.activeObject.gameObject.AddComponent<MenuAchieve>();
+		MenuAchieve menu = (Engine.activeObject ? Engine.activeObject.gameObject : Menu.instance.gameObject).AddComponent<MenuAchieve>();
 		menu.msgContent = new GUIContent(lng_achieve + achi.lng_progress);
 		if(achi.type != Achieve.AchieveTypes.Instant) {
 			menu.msgContent.text += " - "+achi.GetProgressToShow();
