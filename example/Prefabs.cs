@@ -95,6 +95,7 @@ public static partial class Prefabs
 			Asset(effect, o => o.AddComponent<ParticleSystem>());
 		Asset("HeroMesh", o => Quad("body", o.transform));
 		BattlePrefabs();
+		Camp();
 		Story();
 	}
 

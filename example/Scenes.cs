@@ -9,7 +9,7 @@ public static partial class Scenes
 	{
 		PlayerLoop.RegisterScene("MainMenu", MainMenu);
 		PlayerLoop.RegisterScene("Level0", Level0);
-		PlayerLoop.RegisterScene("Level1_1", null);
+		PlayerLoop.RegisterScene("Level1_1", Level1_1);
 		PlayerLoop.RegisterScene("ComicsIntro", ComicsIntro);
 		PlayerLoop.RegisterScene("NewGamePreloader", null);
 		PlayerLoop.RegisterScene("Credits", null);

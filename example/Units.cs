@@ -40,6 +40,7 @@ public static partial class Prefabs
 		{
 			AddConsume drop = Obj("Consume" + i + consumes[i], null).AddComponent<AddConsume>();
 			drop.consumeType = (ConsumeTypes)i;
+			drop.unitName = drop.unitDesc = consumes[i];
 			drop.gameObject.AddComponent<BoxCollider>();
 			Quad("mesh", drop.transform);
 			Register("Trigers/" + drop.name, drop);

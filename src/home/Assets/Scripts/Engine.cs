@@ -1119,7 +1119,8 @@ public class Engine : MonoBehaviour {
             if (attackUnit.attackNumber > 0) // Если тут ноль или меньше то атака не выполняется. Например атака только по флангу и флута нет, значит результат максимум 0. А юнит должен двигаться.
                 attackUnit.Attack(out deltaIndex, ref turnTime);
 
-			timePoint.i = activeUnits.IndexOf(attackUnit, Math.Max(0, timePoint.i - deltaIndex));
+			int attackIndex = activeUnits.IndexOf(attackUnit, Math.Max(0, timePoint.i - deltaIndex));
+			timePoint.i = attackIndex < 0 ? timePoint.i - deltaIndex : attackIndex; // Сундук убрал себя из списка: на его месте уже следующий.
 			if( attackUnit.attackNumber > 1 ){
 				attackUnit.attackNumber--;
 				timePoint.i--;

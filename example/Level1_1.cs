@@ -1,0 +1,75 @@
+// The scene Level1_1, the camp at the first chapter's start: the squad with three consumables to pick up on its first
+// step, a treasure chest with the money hat, the vendor (five rows ahead), a mortar for the squad and one that a
+// goblin crew fires (ArtilleryAttack), and a few goblins. Its prefabs: the chest, vendor and mortar units, the cookie
+// pot that the Cookies consumable puts down, the hero's items, and the mortar's shells.
+using UnityEngine;
+
+public static partial class Scenes
+{
+	public static void Level1_1()
+	{
+		Battle(4);
+		Place("Hero", 5, 5);
+		Place("Dwarf", 4, 5);
+		Place("Dwarf", 6, 5);
+		Place("DwarfArcher", 5, 4);
+		Place("DwarfHealer", 4, 4);
+		foreach (string pickup in new[] { "Consume10SuperChest", "Consume2TurnBack", "Consume3Heal" })
+			Object.Instantiate(Prefabs.Get("Trigers/" + pickup), new Vector3(pickup == "Consume2TurnBack" ? 4 : pickup == "Consume3Heal" ? 6 : 5, 0, 6), Quaternion.identity).name = pickup;
+		Place("Chest", 8, 6);
+		Place("Mortar", 9, 9);
+		Place("Vendor", 1, 10);
+		Place("Goblin", 5, 10);
+		Place("Goblin", 3, 11);
+		Place("GoblinArcher", 7, 12);
+		Place("Mortar", 2, 13);
+		Place("GoblinBombard", 2, 14);
+
+		ArtilleryAttack artillery = new GameObject("Artillery").AddComponent<ArtilleryAttack>();
+		artillery.damageCenter = 60;
+		artillery.damageSplash = 30;
+		artillery.attackArea = new[] { new Vector2(1, 0), new Vector2(-1, 0), new Vector2(0, 1), new Vector2(0, -1) };
+		artillery.bulletShadow = Prefabs.Get("Prefabs/BulletShadow");
+		artillery.bulletObjs = new[] { Prefabs.Get("Prefabs/Bullet") };
+		artillery.bombEffect = artillery.shotEffect = Prefabs.Get("Prefabs/EffectCritical");
+		artillery.soundBombEffect = Prefabs.Sound("bomb");
+		artillery.soundShotEffect = Prefabs.Sound("shot");
+		artillery.aniShot = Prefabs.Clip("aniShot", 0.5f);
+		artillery.aniPrepared = Prefabs.Clip("aniPrepared", 0.5f);
+		artillery.aniWait = Prefabs.Clip("aniWait", 2);
+	}
+}
+
+public static partial class Prefabs
+{
+	static void Camp()
+	{
+		Asset("BulletShadow", o => o.AddComponent<MeshRenderer>());
+		Asset("Bullet", o => Quad("mesh", o.transform));
+		foreach (string name in new[] { "Сylinder_hat", "IronHelm", "HornedHelm", "Crown" })
+			ItemPrefab(name, Item.ItemTypes.Helm, 100, 15);
+		foreach (string name in new[] { "Axe", "Hammer", "Mace", "Spear", "Pick", "Sabre", "Club", "Flail", "Halberd", "Crossbow", "Staff" })
+			ItemPrefab(name, Item.ItemTypes.Weapon, 130, 0);
+		UnitPrefab<Unit>("ZCookie", TeamTypes.Player, u => Stats(u, 60, 0, 0, AttackTypes.None, 1, AITypes.None));
+		UnitPrefab<Treasure>("Chest", TeamTypes.None, u => {
+			Stats(u, 100, 0, 0, AttackTypes.Point, 1, AITypes.DoNotMove).ExpCoefForUnit = 0;
+			u.dropChance.dropItems = new[] { new DropChance.DropEntry { chance = 1, item = Get("Items/Сylinder_hat") } };
+		});
+		UnitPrefab<Vendor>("Vendor", TeamTypes.None, u => {
+			Stats(u, 500, 0, 0, AttackTypes.None, 1, AITypes.DoNotMove).ExpCoefForUnit = 0;
+			u.goods = new[] { Good("Trigers/Consume3Heal", 10, 3), Good("Trigers/Consume2TurnBack", 20, 2), Good("Trigers/Consume1Soul", 15, 1),
+				Good("Items/IronHelm", 50, 1) };
+		});
+		UnitPrefab<Mortire>("Mortar", TeamTypes.None, u => {
+			Stats(u, 500, 0, 0, AttackTypes.None, 1, AITypes.DoNotMove).ExpCoefForUnit = 0;
+			u.mortirePrepared = Clip("aniPrepared", 0.5f);
+			u.mortireParams = new Consumes.ConsumeParams { type = ConsumeTypes.Mortire, name = "Мортира", content = new GUIContent(),
+				object3D = Get("Prefabs/Consume11") };
+		});
+	}
+
+	static Good Good(string path, int cost, int count)
+	{
+		return new Good { goodObject = Get(path), cost = cost, count = count };
+	}
+}
