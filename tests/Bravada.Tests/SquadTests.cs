@@ -18,6 +18,8 @@ public class SquadTests
 		if (!keepProfile) Directory.files.Clear();
 		Engine.moneySetFromData(0);
 		PlayerLoop.sceneLoaded += behind;
+		Engine.DoNotLoadFromStream(); // a new game (static state of earlier tests: a load, a comics' difficulty menu)
+		Engine.isShowMenuDifficult = false;
 		try { Play.Start(scene, false); }
 		finally { PlayerLoop.sceneLoaded -= behind; }
 		foreach (ConsumeTypes t in Enum.GetValues(typeof(ConsumeTypes))) Consumes.SetCountOf(t, 0);
