@@ -16,8 +16,8 @@ public static partial class Scenes
 		Place("DwarfHealer", 4, 4);
 		foreach (string pickup in new[] { "Consume10SuperChest", "Consume2TurnBack", "Consume3Heal" })
 			Object.Instantiate(Prefabs.Get("Trigers/" + pickup), new Vector3(pickup == "Consume2TurnBack" ? 4 : pickup == "Consume3Heal" ? 6 : 5, 0, 6), Quaternion.identity).name = pickup;
-		Place("Chest", 8, 6);
-		Place("Mortar", 9, 9);
+		Place("Chest", 2, 6);
+		Place("Mortar", 8, 8);
 		Place("Vendor", 1, 10);
 		Place("Goblin", 5, 10);
 		Place("Goblin", 3, 11);

@@ -25,7 +25,7 @@ public class SquadTests
 		foreach (ConsumeTypes t in Enum.GetValues(typeof(ConsumeTypes))) Consumes.SetCountOf(t, 0);
 		Global.difficultLevel = DifficultTypes.Normal;
 		UnityEngine.Random.seed = 7;
-		Run("frames 5");
+		Run("frames 30"); // the screen fades in
 	}
 
 	static string Run(params string[] commands)
@@ -46,6 +46,15 @@ public class SquadTests
 		return output;
 	}
 
+	/// <summary>The mouse over the ground cell x, z.</summary>
+	static void Mouse(int x, int z)
+	{
+		Vector3 p = Camera.main.WorldToScreenPoint(new Vector3(x, 0, z));
+		Run(string.Format(System.Globalization.CultureInfo.InvariantCulture, "mouse {0} {1}", p.x, p.y));
+	}
+
+	static int Count(string name) { return PlayerLoop.SceneObjects().FindAll(o => o.name == name).Count; }
+
 	static Unit At(int x, int z) { return Engine.tiles[x, z] as Unit; }
 
 	[Fact]
@@ -54,9 +63,9 @@ public class SquadTests
 		Start("Level1_1", null);
 		Turn("press Forward");
 		Engine.activeObject.RemoveAllEnemies();
-		Unit hero = Hero.activeHero, chest = At(8, 6);
+		Unit hero = Hero.activeHero, chest = At(2, 6);
 		hero.life = 50;
-		Turn("press Right");
+		Turn("press Right -1");
 		Assert.False(chest);
 		Assert.Equal(65, hero.life, 3); // healed once: the units before the chest in initiative order do not attack again
 		Assert.Contains("Button \"Взять\"", Run("show"));
@@ -65,8 +74,55 @@ public class SquadTests
 
 		Start("Level1_1", null, true); // the same chest again: the engine's drop instead
 		Turn("press Forward");
-		Turn("press Right");
-		Assert.Contains(Object.FindObjectsOfType(typeof(AddConsume)), o => ((AddConsume)o).x == 8 && ((AddConsume)o).z == 6);
+		Turn("press Right -1");
+		Assert.Contains(Object.FindObjectsOfType(typeof(AddConsume)), o => ((AddConsume)o).x == 2 && ((AddConsume)o).z == 6);
 		Assert.DoesNotContain("Взять", Run("show"));
+	}
+
+	[Fact]
+	public void TheVendorSellsAConsumableAtOnceAndAnItemAfterTheConfirm()
+	{
+		Start("Level1_1", null);
+		Assert.DoesNotContain("vendor(", Run("show")); // six rows ahead
+		Turn("press Forward");
+		Run("click vendor(1.0, 0.0, 10.0)");
+		Assert.NotNull(Vendor.activeVendor);
+		Assert.Contains("Недостаточно денег", Run("click vendorGoodIronHelm", "show"));
+		Run("click infoOk");
+		Engine.moneySetFromData(70);
+		Run("click vendorGoodHeal");
+		Assert.Equal(2, Consumes.GetCountOf(ConsumeTypes.Heal));
+		Assert.Equal(60, Engine.money);
+		Run("click vendorClose");
+		Assert.Null(Vendor.activeVendor);
+		Run("click vendor(1.0, 0.0, 10.0)", "click vendorGoodIronHelm");
+		Assert.False(HeroItems.current.ContainsKey("IronHelm"));
+		Run("click Да");
+		Assert.Equal(2, HeroItems.current["IronHelm"].quality);
+		Assert.Equal(10, Engine.money);
+		Assert.Null(Vendor.activeVendor);
+		Assert.Contains("Button \"Взять\"", Run("frames 5", "show"));
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void ASquadCrewFiresTheMortarAtTheClickedCellAndAGoblinCrewFiresOnItsOwn()
+	{
+		Start("Level1_1", null);
+		Unit bombard = At(2, 14);
+		Turn("press Forward");
+		Assert.DoesNotContain("mortire(", Run("show"));
+		Turn("press ForwardRight"); // a dwarf beside the mortar; the goblins' mortar fires at the squad
+		Assert.Equal(1, Count("BulletShadow(Clone)"));
+		Run("click mortire(8.0, 0.0, 8.0)");
+		Assert.True(Consumes.isUseState);
+		Mouse(2, 14);
+		Turn("mousedown", "mouseup");
+		Assert.False(Consumes.isUseState);
+		Assert.Equal(2, Count("BulletShadow(Clone)"));
+		Assert.True(bombard);
+		Turn("press Wait"); // the shells fall
+		Assert.False(bombard);
+		Assert.Empty(PlayerLoop.exceptions);
 	}
 }
