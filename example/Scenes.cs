@@ -11,11 +11,12 @@ public static partial class Scenes
 		PlayerLoop.RegisterScene("Level0", Level0);
 		PlayerLoop.RegisterScene("Level1_1", Level1_1);
 		PlayerLoop.RegisterScene("ComicsIntro", ComicsIntro);
-		PlayerLoop.RegisterScene("NewGamePreloader", null);
+		PlayerLoop.RegisterScene("NewGamePreloader", NewGamePreloader);
 		PlayerLoop.RegisterScene("Credits", null);
 		PlayerLoop.RegisterScene("Preorder", null);
 		PlayerLoop.RegisterScene("Develop", Develop);
 		PlayerLoop.RegisterScene("ComicsHappyEnd", ComicsHappyEnd);
+		PlayerLoop.RegisterScene("MenuSelectWeapon", MenuSelectWeapon);
 	}
 
 	/// <summary>The main camera (tagged MainCamera) with what the GUI3D panels need.</summary>

@@ -1,5 +1,25 @@
-// The prefabs of the story scenes: the comics slide.
+// The prefabs of the story scenes: the comics slide, the second hero of MenuSelectWeapon, the triggers of chapter one (Trigers/<name>), the movie it swaps to
+// (Movies/<name>) and the scene effects (Effects/<name>).
 using UnityEngine;
+
+public static partial class Scenes
+{
+	/// <summary>The story's triggers at the start of chapter one: the goblin's taunt and the hero's answer on film as the squad reaches
+	/// row 6, the hero's shout in a speech bubble on row 7, the clouds turning to rain on row 8.</summary>
+	static void StoryTrigers()
+	{
+		PlaceTriger("HintHeroAnswer", 5, 6);
+		PlaceTriger("HintGoblinTaunt", 5, 6); // a cell's triggers fire from the last placed
+		PlaceTriger("HintHeroShout", 5, 7);
+		PlaceTriger("VideoRain", 5, 8);
+	}
+
+	/// <summary>A trigger of Trigers/name on the cell x, z, named as its prefab (a save restores it by that name).</summary>
+	static void PlaceTriger(string name, int x, int z)
+	{
+		Object.Instantiate(Prefabs.Get("Trigers/" + name), new Vector3(x, 0, z), Quaternion.identity).name = name;
+	}
+}
 
 public static partial class Prefabs
 {
@@ -13,5 +33,31 @@ public static partial class Prefabs
 			slide.objTrans = o.transform;
 			slide.objRenderer = o.renderer;
 		});
+		UnitPrefab<Hero>("HeroAxe", TeamTypes.Player, h => HeroParts(Stats(h, 140, 25, 5, AttackTypes.Slash3, 1, AITypes.None)));
+		Hint("HintGoblinTaunt", "Гномы? Ха! Наше золото вы не получите!", true, true, new Vector3(0, 0, 4));
+		Hint("HintHeroAnswer", "Это мы ещё посмотрим!", false, false, Vector3.zero);
+		Hint("HintHeroShout", "Вперёд, за золотом!", false, false, Vector3.zero).isShowFilm = false;
+		ParticleSystem rain = Register("Movies/Rain", Obj("Rain", null).AddComponent<ParticleSystem>());
+		VideoCanger video = Obj("VideoRain", null).AddComponent<VideoCanger>();
+		video.activationType = ActivationTypes.OnGorizontalLine;
+		video.movie_ = rain;
+		Register("Trigers/VideoRain", video);
+		EffectController fog = Obj("Fog", null).AddComponent<EffectController>();
+		fog.gameObject.AddComponent<ParticleSystem>().emissionRate = 10;
+		Register("Effects/Fog", fog);
+	}
+
+	/// <summary>A film message of chapter one (ShowHintOn on its whole row): its text, who speaks and where from (the unit
+	/// relativeTarget away from the trigger).</summary>
+	static ShowHintOn Hint(string name, string text, bool isEnemySpeech, bool isFromRight, Vector3 relativeTarget)
+	{
+		ShowHintOn hint = Obj(name, null).AddComponent<ShowHintOn>();
+		hint.activationType = ActivationTypes.OnGorizontalLine;
+		hint.HintKey = text;
+		hint.isShowFilm = true;
+		hint.isEnemySpeech = isEnemySpeech;
+		hint.isFromRight = isFromRight;
+		hint.relativeTarget_ = relativeTarget;
+		return Register("Trigers/" + name, hint);
 	}
 }

@@ -10,12 +10,34 @@ public class StoryTests : IDisposable
 	readonly StringWriter output = new StringWriter();
 	readonly TextWriter console = Console.Out;
 
-	public StoryTests() { Console.SetOut(output); }
+	/// <summary>Every scene begins behind the expiry check (HeroHelper removed before its Start), as a new game.</summary>
+	readonly Action<string> behind = name => {
+		foreach (HeroHelper h in UnityEngine.Object.FindObjectsOfType(typeof(HeroHelper))) UnityEngine.Object.DestroyImmediate(h);
+	};
+
+	public StoryTests()
+	{
+		Console.SetOut(output);
+		PlayerLoop.sceneLoaded += behind;
+		Engine.DoNotLoadFromStream();
+		Engine.isShowMenuDifficult = false;
+	}
 	public void Dispose()
 	{
 		Console.SetOut(console);
+		PlayerLoop.sceneLoaded -= behind;
 		SoundMaster.activeObj.MusicSource.Stop(); // the music of one test does not fade into the next one's
 	}
+
+	string Run(params string[] commands)
+	{
+		StringWriter o = new StringWriter();
+		foreach (string c in commands) Play.Run(c, o);
+		output.Write(o);
+		return o.ToString();
+	}
+	static string Save(string name) { return MenuLoad.savePath + Global.profile + "/" + name + ".dat"; }
+	static int Children(Transform t, string name) { return t.Cast<Transform>().Count(c => c.name == name); }
 
 	static string[] Labels() { return GUI.controls.Where(c => c.kind == "Label").Select(c => c.text).ToArray(); }
 	static void Seconds(float seconds) { Play.Frames(Mathf.CeilToInt(seconds / Time.step)); }
@@ -44,7 +66,7 @@ public class StoryTests : IDisposable
 		Assert.Equal(ClientSQL.GetTranslate("Загрузка"), Assert.Single(Labels()));
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(FadeOutIn)));
 		Seconds(0.6f);
-		Assert.True(Loaded("NewGamePreloader"));
+		Assert.Equal("Level1_1", Application.loadedLevelName); // through NewGamePreloader
 	}
 
 	[Fact]
@@ -61,7 +83,7 @@ public class StoryTests : IDisposable
 		Assert.Equal(1, Time.timeScale);
 		Play.Run("click comicsSkip", output);
 		Seconds(0.6f);
-		Assert.True(Loaded("NewGamePreloader"));
+		Assert.Equal("Level1_1", Application.loadedLevelName);
 	}
 
 	[Fact]
@@ -77,5 +99,34 @@ public class StoryTests : IDisposable
 		Assert.InRange(hero.x, label.rect.x, label.rect.xMax);
 		Play.Run("key Space", output);
 		Assert.True(Loaded("Credits"));
+	}
+
+	[Fact]
+	public void NewGamePreloaderGrantsTheSwordAndStartsTheChapterWithTheDifficultyMenu()
+	{
+		global::Directory.files.Remove(Save("chapter"));
+		global::Directory.files.Remove(Save("levelStart"));
+		Play.Start("NewGamePreloader", false);
+		Play.Frames(2);
+		Assert.Equal("Level1_1", Application.loadedLevelName);
+		Assert.True(HeroItems.current.ContainsKey("WoodenSword"));
+		Assert.True(global::File.Exists(Save("chapter")) && global::File.Exists(Save("levelStart")));
+		Play.Frames(60);
+		Assert.NotNull(Engine.activeObject.GetComponent<MenuDifficult>());
+		Assert.Equal(new[] { "Dwarf", "Dwarf", "DwarfArcher", "DwarfHealer", "Hero" }, Engine.playerUnits.Select(u => u.name).OrderBy(n => n).ToArray());
+		Assert.NotEqual(Prefabs.Get("Units/Hero").GetComponent<Unit>().damage, Hero.activeHero.damage); // the sword
+	}
+
+	[Fact]
+	public void SelectWeaponKeepsTheChosenHeroIntoLevel1_1()
+	{
+		Play.Start("MenuSelectWeapon", false);
+		Play.Frames(5);
+		Assert.DoesNotContain("Взять", Run("show"));
+		Run("click weaponAxe", "click Взять", "frames 60");
+		Assert.Equal("Level1_1", Application.loadedLevelName);
+		Assert.Equal("HeroAxe", Hero.activeHero.name);
+		Assert.DoesNotContain(Engine.playerUnits, u => u.name == "Hero");
+		Assert.Equal(4, Engine.playerUnits.Count); // the squad of MenuSelectWeapon
 	}
 }
