@@ -28,7 +28,7 @@ public class UVAnimator : MonoBehaviour {
 		this.material.mainTextureScale = this.scaleVector;
 		
 		this.lastFrameTime = Time.time;
-		this.frameTime = 1/this.frameRate;
+		this.frameTime = 1f/this.frameRate;
 	}
 
 	/// <summary>
@@ -41,7 +41,7 @@ public class UVAnimator : MonoBehaviour {
 			this.tempVector.y = 1.0f-this.scaleVector.y*(1.0f + Mathf.Floor(this.tempVector.x));
 			this.tempVector.x = this.tempVector.x % 1;
 			material.mainTextureOffset = this.tempVector;
-			this.lastFrameTime = Time.time - Mathf.Ceil(dTime)*this.frameTime;
+			this.lastFrameTime = Time.time - (dTime - Mathf.Floor(dTime))*this.frameTime;
 			this.current += Mathf.FloorToInt(dTime);
 			if(this.current >= this.framesTotal){
 				--this.playTimes;
