@@ -91,6 +91,8 @@ public static class Play
 			if (!go.activeInHierarchy || go.transform.parent != null && unit == null) continue;
 			string line = go.name + " " + go.transform.position;
 			if (unit != null) line += string.Format(CultureInfo.InvariantCulture, " team={0} level={1} life={2:0.#}", unit.team, unit.level, unit.life);
+			foreach (AudioSource a in go.GetComponents<AudioSource>())
+				if (a.isPlaying) line += string.Format(CultureInfo.InvariantCulture, " sound={0}@{1:0.##}", a.clip != null ? a.clip.name : "", a.volume);
 			output.WriteLine(line);
 		}
 	}

@@ -137,7 +137,7 @@ namespace UnityEngine
 			Call("LateUpdate", true);
 			GUI.RunFrame(Live<MonoBehaviour>().FindAll(b => b.started && b.enabledField && Messages.Find(b.GetType(), "OnGUI", 0) != null));
 			foreach (Animation a in Live<Animation>()) a.Advance(Time.deltaTime);
-			foreach (AudioSource a in Live<AudioSource>()) a.Advance(Time.deltaTime);
+			foreach (AudioSource a in Live<AudioSource>()) a.Advance(Time.step); // sound plays in real time, whatever the timeScale
 			foreach (Coroutine co in endOfFrame.ToArray())
 			{
 				endOfFrame.Remove(co);
