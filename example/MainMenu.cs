@@ -21,6 +21,7 @@ public static partial class Scenes
 		background.AddComponent<Animation>().clips = new[] { Prefabs.Clip("mmStart", 2), Prefabs.Clip("mmLoop", 4) };
 		background.animation["mmLoop"].wrapMode = WrapMode.Loop;
 		background.AddComponent<mmPlay>();
+		Prefabs.MenuBackground(background.transform);
 		GameObject ambience = new GameObject("AmbienceSound");
 		ambience.AddComponent<AudioSource>().clip = Prefabs.Sound("ambience");
 		ambience.audio.loop = true;

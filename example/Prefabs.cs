@@ -92,7 +92,7 @@ public static partial class Prefabs
 		Asset("AttackAreaCube", o => o.AddComponent<MeshRenderer>());
 		Asset("MoveArrow", o => Quad("arrow", o.transform));
 		foreach (string effect in new[] { "SelectEffect", "EffectLevelUp", "EffectUpgrade", "EffectCritical", "EffectCapture", "EffectParalize", "EffectSoulMove" })
-			Asset(effect, o => o.AddComponent<ParticleSystem>());
+			Asset(effect, o => { o.AddComponent<ParticleSystem>(); Effect(o); });
 		Asset("HeroMesh", o => Quad("body", o.transform));
 		BattlePrefabs();
 		Camp();
