@@ -1,5 +1,5 @@
-// The scene Level1_1, the camp at the first chapter's start: the squad with three consumables to pick up on its first
-// step, a treasure chest with the money hat, the vendor (five rows ahead), a mortar for the squad and one that a
+// The scene Level1_1, the camp at the first chapter's start: the squad with consumables to pick up (three on its first
+// step), a treasure chest with the money hat, the vendor (five rows ahead), a mortar for the squad and one that a
 // goblin crew fires (ArtilleryAttack), and a few goblins. Its prefabs: the chest, vendor and mortar units, the cookie
 // pot that the Cookies consumable puts down, the hero's items, and the mortar's shells.
 using UnityEngine;
@@ -14,8 +14,10 @@ public static partial class Scenes
 		Place("Dwarf", 6, 5);
 		Place("DwarfArcher", 5, 4);
 		Place("DwarfHealer", 4, 4);
-		foreach (string pickup in new[] { "Consume10SuperChest", "Consume2TurnBack", "Consume3Heal" })
-			Object.Instantiate(Prefabs.Get("Trigers/" + pickup), new Vector3(pickup == "Consume2TurnBack" ? 4 : pickup == "Consume3Heal" ? 6 : 5, 0, 6), Quaternion.identity).name = pickup;
+		Pickup("Consume2TurnBack", 4, 6);
+		Pickup("Consume10SuperChest", 5, 6);
+		Pickup("Consume3Heal", 6, 6);
+		Pickup("Consume5LevelUp", 8, 6);
 		Place("Chest", 2, 6);
 		Place("Mortar", 8, 8);
 		Place("Vendor", 1, 10);
@@ -37,6 +39,12 @@ public static partial class Scenes
 		artillery.aniShot = Prefabs.Clip("aniShot", 0.5f);
 		artillery.aniPrepared = Prefabs.Clip("aniPrepared", 0.5f);
 		artillery.aniWait = Prefabs.Clip("aniWait", 2);
+	}
+
+	/// <summary>A trigger of the catalogue (Trigers/name) on the cell x, z.</summary>
+	static void Pickup(string name, int x, int z)
+	{
+		Object.Instantiate(Prefabs.Get("Trigers/" + name), new Vector3(x, 0, z), Quaternion.identity).name = name;
 	}
 }
 

@@ -8,20 +8,28 @@ using Object = UnityEngine.Object;
 /// as the start runs it, behind the expiry check, with a seeded Random and no consumables, items or money carried in.</summary>
 public class SquadTests
 {
-	static void Start(string scene, Action board, bool keepProfile = false)
+	/// <summary>Every level built, the first and those that a load or an undo builds again, begins behind the expiry check.</summary>
+	static SquadTests()
 	{
-		Action<string> behind = name => {
+		PlayerLoop.sceneLoaded += name => {
 			foreach (HeroHelper h in Object.FindObjectsOfType(typeof(HeroHelper))) Object.DestroyImmediate(h);
+		};
+	}
+
+	/// <summary>Starts the scene as a new game; board (if any) changes it before its first frame.</summary>
+	static void Start(string scene, Action board = null, bool keepProfile = false, bool debug = false)
+	{
+		Action<string> setup = name => {
 			HeroItems.ReLoadProgress();
 			if (board != null) board();
 		};
 		if (!keepProfile) Directory.files.Clear();
 		Engine.moneySetFromData(0);
-		PlayerLoop.sceneLoaded += behind;
+		PlayerLoop.sceneLoaded += setup;
 		Engine.DoNotLoadFromStream(); // a new game (static state of earlier tests: a load, a comics' difficulty menu)
 		Engine.isShowMenuDifficult = false;
-		try { Play.Start(scene, false); }
-		finally { PlayerLoop.sceneLoaded -= behind; }
+		try { Play.Start(scene, debug); }
+		finally { PlayerLoop.sceneLoaded -= setup; }
 		foreach (ConsumeTypes t in Enum.GetValues(typeof(ConsumeTypes))) Consumes.SetCountOf(t, 0);
 		Global.difficultLevel = DifficultTypes.Normal;
 		UnityEngine.Random.seed = 7;
@@ -60,7 +68,7 @@ public class SquadTests
 	[Fact]
 	public void TheChestOpensOnceForTheSquadAndDropsItsItem()
 	{
-		Start("Level1_1", null);
+		Start("Level1_1");
 		Turn("press Forward");
 		Engine.activeObject.RemoveAllEnemies();
 		Unit hero = Hero.activeHero, chest = At(2, 6);
@@ -82,7 +90,7 @@ public class SquadTests
 	[Fact]
 	public void TheVendorSellsAConsumableAtOnceAndAnItemAfterTheConfirm()
 	{
-		Start("Level1_1", null);
+		Start("Level1_1");
 		Assert.DoesNotContain("vendor(", Run("show")); // six rows ahead
 		Turn("press Forward");
 		Run("click vendor(1.0, 0.0, 10.0)");
@@ -108,7 +116,7 @@ public class SquadTests
 	[Fact]
 	public void ASquadCrewFiresTheMortarAtTheClickedCellAndAGoblinCrewFiresOnItsOwn()
 	{
-		Start("Level1_1", null);
+		Start("Level1_1");
 		Unit bombard = At(2, 14);
 		Turn("press Forward");
 		Assert.DoesNotContain("mortire(", Run("show"));
@@ -123,6 +131,53 @@ public class SquadTests
 		Assert.True(bombard);
 		Turn("press Wait"); // the shells fall
 		Assert.False(bombard);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void UndoTurnBringsBackTheTurnBeforeWithItsUnitsTriggersEffectsAndConsumables()
+	{
+		Start("Level1_1");
+		Assert.DoesNotContain("confirmOk", Run("press UndoTurn", "show")); // no TurnBack yet
+		Turn("press Forward");
+		Turn("press Right");
+		Vector3 hero = Hero.activeHero.transform.position, goblin = At(5, 8).transform.position;
+		Assert.Equal(1, Count("BulletShadow(Clone)"));
+		Turn("press Right", "frames 50"); // the shell falls, the dwarf picks up the level-up
+		Assert.Equal(0, Count("BulletShadow(Clone)"));
+		Assert.Equal(1, Consumes.GetCountOf(ConsumeTypes.LevelUp));
+		Assert.Contains("Применить предмет отмена хода?", Run("press UndoTurn", "show"));
+		Turn("click confirmOk", "frames 100");
+		Assert.Equal("Level1_1", Application.loadedLevelName);
+		Assert.Equal(hero, Hero.activeHero.transform.position);
+		Assert.Equal(goblin, At(5, 8).transform.position);
+		Assert.Equal(1, Count("BulletShadow(Clone)"));
+		Assert.Equal(1, Count("Consume5LevelUp"));
+		Assert.Equal(new[] { 0, 1, 0 }, new[] { Consumes.GetCountOf(ConsumeTypes.TurnBack), Consumes.GetCountOf(ConsumeTypes.Heal), Consumes.GetCountOf(ConsumeTypes.LevelUp) });
+		Assert.Equal(1, Engine.forwardTurnNumber);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void ADevelopmentBuildQuickSavesLoadsTheLastSaveAndRemovesTheEnemies()
+	{
+		Start("Level0", null, false, true);
+		Turn("press Forward");
+		Vector3 hero = Hero.activeHero.transform.position;
+		Turn("press QuickSave");
+		Assert.True(File.Exists("save/" + Global.profile + "/save.dat"));
+		Turn("press Forward");
+		Turn("press LoadLast", "frames 100");
+		Assert.Equal(hero, Hero.activeHero.transform.position);
+		Assert.Equal(1, Engine.forwardTurnNumber);
+
+		Stream save = File.Create("save/" + Global.profile + "/save.dat"); // a save of a later version
+		Serializer.SerializeString("2.0", save);
+		Assert.Contains("The save game version is incorrect", Turn("press LoadLast", "frames 100"));
+		Assert.Equal(hero, Hero.activeHero.transform.position);
+
+		Turn("key K", "frames 10");
+		Assert.DoesNotContain(Engine.activeUnits, u => u.team == TeamTypes.Enemy1);
 		Assert.Empty(PlayerLoop.exceptions);
 	}
 }
