@@ -38,6 +38,23 @@ public class StoryTests : IDisposable
 	}
 	static string Save(string name) { return MenuLoad.savePath + Global.profile + "/" + name + ".dat"; }
 	static int Children(Transform t, string name) { return t.Cast<Transform>().Count(c => c.name == name); }
+	/// <summary>The command, then frames until the turn it starts has ended.</summary>
+	void Turn(string command)
+	{
+		Run(command);
+		for (int i = 0; i < 1000 && !Engine.IsControllIsFree(); i++) Play.Frames(1);
+	}
+	static string Film() { return GUI.controls.First(c => c.kind == "Button").text; }
+	static Unit Squad(string name) { return Engine.playerUnits.First(u => u.name == name); }
+
+	/// <summary>A new game as the player starts it after the comics: NewGamePreloader, then Level1_1 from the chapter
+	/// start, Normal taken in the difficulty menu.</summary>
+	void NewGame()
+	{
+		Play.Start("NewGamePreloader", false);
+		Run("frames 60", "click diffPlay", "frames 60");
+		UnityEngine.Random.seed = 7;
+	}
 
 	static string[] Labels() { return GUI.controls.Where(c => c.kind == "Label").Select(c => c.text).ToArray(); }
 	static void Seconds(float seconds) { Play.Frames(Mathf.CeilToInt(seconds / Time.step)); }
@@ -128,5 +145,111 @@ public class StoryTests : IDisposable
 		Assert.Equal("HeroAxe", Hero.activeHero.name);
 		Assert.DoesNotContain(Engine.playerUnits, u => u.name == "Hero");
 		Assert.Equal(4, Engine.playerUnits.Count); // the squad of MenuSelectWeapon
+	}
+
+	[Fact]
+	public void TheBatBringsFilmMessagesInTurnAndFliesInWithItsOwn()
+	{
+		NewGame();
+		Transform cam = Camera.main.transform;
+		int panels = Children(cam, "GUI3DPanel(Clone)"); // the fade's, which stays
+		Run("press Forward", "frames 20"); // the squad reaches row 6: the goblin's taunt, then the hero's answer
+		Helper bat = Helper.activeHelper;
+		Assert.True(bat.isHelperShowing);
+		Assert.False(Engine.isShowGUI);
+		Assert.Equal(panels + 3, Children(cam, "GUI3DPanel(Clone)")); // the film's strips and the back of the speaker's picture
+		Assert.Equal(1, Children(cam, "tempFromHelperCS")); // the speaker's 3D picture, turned to the film
+		string taunt = "Гномы? Ха! Наше золото вы не получите!";
+		Assert.True(Film().Length < taunt.Length && taunt.StartsWith(Film()), Film());
+		Assert.Contains(UnityEngine.Object.FindObjectsOfType(typeof(AudioSource)), a => ((AudioSource)a).clip != null && ((AudioSource)a).clip.name.StartsWith("enemy1_"));
+		Run("key Return");
+		Assert.Equal(taunt, Film());
+		Run("key Return", "frames 5"); // the next message in the queue
+		string answer = "Это мы ещё посмотрим!";
+		Assert.True(Film().Length > 0 && Film().Length < answer.Length && answer.StartsWith(Film()), Film());
+		Run("press Wait");
+		Assert.Equal(answer, Film());
+		Run("click " + ClientSQL.GetTranslate("Продолжить"));
+		Assert.False(bat.isHelperShowing); // the queue is empty
+		Assert.Equal(panels, Children(cam, "GUI3DPanel(Clone)"));
+		Seconds(0.4f);
+		Assert.True(Engine.IsControllIsFree() && Engine.isShowGUI);
+
+		// a squad unit falls with the hourglass (picked up on row 6) in stock: the bat flies in with its own advice
+		foreach (Unit u in Engine.playerUnits) if (u.name != "Hero") u.life = 1;
+		for (int i = 0; i < 5 && !bat.isHelperShowing; i++)
+		{
+			Run("press Wait");
+			for (int f = 0; f < 100 && !bat.isHelperShowing; f++) Play.Frames(1);
+		}
+		Assert.True(bat.isHelperShowing);
+		Assert.True(bat.animation.IsPlaying("AniBatArrive") || bat.animation.IsPlaying("AniBatWaiting"));
+		Assert.Equal(1, Children(cam, "Consume2(Clone)"));
+		Run("key Return", "key Return");
+		Assert.False(bat.isHelperShowing);
+		Assert.True(bat.animation.IsPlaying("AniBatDepart"));
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void AHintSpeaksInABubbleAboveTheHeroForItsTime()
+	{
+		NewGame();
+		Run("press Forward", "frames 20");
+		for (int i = 0; i < 6 && Helper.activeHelper.isHelperShowing; i++) Run("key Return"); // the films of row 6
+		Run("frames 20", "press Forward", "frames 40");
+		GUIControl bubble = GUI.controls.Single(c => c.text == "Вперёд, за золотом!");
+		Toking toking = UnityEngine.Object.FindObjectsOfType(typeof(Toking)).Cast<Toking>().Single(t => t.text == bubble.text);
+		Assert.Same(Hero.activeHero.transform, toking.transform.root);
+		Vector3 hero = Camera.main.WorldToScreenPoint(Hero.activeHero.transform.position);
+		Assert.InRange(hero.x, bubble.rect.x, bubble.rect.xMax);
+		Assert.True(bubble.rect.yMax < Screen.height - hero.y); // above the hero
+		Seconds(3); // the hint's ShowHintTime
+		Assert.True(toking == null);
+	}
+
+	[Fact]
+	public void TheRainMovieTheFogAndTheCameraLastAcrossTurnsSavesAndLevels()
+	{
+		NewGame();
+		Transform cam = Camera.main.transform;
+		Assert.Equal(1, Children(cam, "HelperMesh(Clone)")); // CameraController's helper picture
+		Run("mouse 0 0", "frames 50");
+		Quaternion look = cam.localRotation;
+		Run("mouse 1000 700", "frames 50");
+		Assert.True(Quaternion.Angle(look, cam.localRotation) > 0.1f); // the camera follows the mouse
+
+		Run("press Forward", "frames 20");
+		for (int i = 0; i < 6 && Helper.activeHelper.isHelperShowing; i++) Run("key Return");
+		Turn("frames 20");
+		Turn("press Forward");
+		Turn("press Forward"); // row 8: the clouds turn to rain
+		Assert.Equal(1, Children(MovieControll.instance.transform, "Rain(Clone)"));
+		Assert.Equal(0, Children(MovieControll.instance.transform, "Clouds(Clone)"));
+
+		// the fog, as a level's script starts it (nothing in the code sends EffectMassage), then the turns' saves
+		EffectManager.instance.EffectMassage("Fog", "Create", 0, 0);
+		EffectManager.instance.EffectMassage("Fog", "Emmision", 40, 0);
+		Vector3 rest = cam.localPosition;
+		float shake = 0;
+		for (int turn = 0; turn < 6 && shake == 0; turn++)
+		{
+			Run("press Wait");
+			for (int f = 0; f < 150; f++) { Play.Frames(1); shake = Mathf.Max(shake, (cam.localPosition - rest).magnitude); }
+		}
+		Assert.True(shake > 0.05f); // the mortar's bombs shake the camera, then it comes back
+		Assert.True((cam.localPosition - rest).magnitude < 0.05f);
+
+		Engine.SaveCurrent(); // what the game menu's exit does, then the load window's Continue
+		Assert.True(Engine.LoadLast());
+		Play.Frames(2);
+		Assert.False(((FadeOutIn)UnityEngine.Object.FindObjectOfType(typeof(FadeOutIn))).isPlayOut); // the screen goes dark
+		Seconds(0.6f);
+		Assert.True(((FadeOutIn)UnityEngine.Object.FindObjectOfType(typeof(FadeOutIn))).isPlayOut); // and lights up in the loaded level
+		Seconds(0.6f);
+		Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(FadeOutIn)));
+		Assert.Equal(40, EffectManager.instance.effects["Fog"].particleSystem.emissionRate);
+		Assert.Equal(1, Children(MovieControll.instance.transform, "Rain(Clone)")); // the movie stays
+		Assert.Empty(PlayerLoop.exceptions);
 	}
 }
