@@ -21,7 +21,7 @@ public static partial class Scenes
 		Place("Wolf", 8, 14);
 		Place("Bat", 3, 15);
 		Place("GoblinBomber", 6, 16);
-		Place("Orc", 5, 17);
+		Place("Orc", 5, 17).KnokoutTrigger = Prefabs.Get("Trigers/Bounty").GetComponent<Triger>();
 		Place("GoblinThief", 9, 17);
 		Place("SpiderEgg", 2, 18);
 		Place("GoblinBombard", 7, 19);

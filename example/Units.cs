@@ -45,6 +45,8 @@ public static partial class Prefabs
 			Quad("mesh", drop.transform);
 			Register("Trigers/" + drop.name, drop);
 		}
+		AddExp bounty = Obj("Bounty", null).AddComponent<AddExp>();
+		Register("Trigers/Bounty", bounty).experience_ = 100;
 
 		// The player's squad and the classes its units upgrade to at every fifth level.
 		Unit warrior = UnitPrefab<Unit>("DwarfWarrior", TeamTypes.Player, u => { Stats(u, 160, 45, 5, AttackTypes.Slash2, 1, AITypes.None).level = 5; u.defence = 10; });
@@ -59,7 +61,8 @@ public static partial class Prefabs
 		// The enemies: one a kind of AI and attack area.
 		UnitPrefab<Unit>("Goblin", TeamTypes.Enemy1, u => Stats(u, 40, 12, 6, AttackTypes.Point, 1, AITypes.Attack));
 		UnitPrefab<Unit>("GoblinScout", TeamTypes.Enemy1, u => Stats(u, 30, 10, 9, AttackTypes.Point, 1, AITypes.MoveForward));
-		UnitPrefab<Unit>("GoblinThief", TeamTypes.Enemy1, u => { Stats(u, 25, 8, 10, AttackTypes.Point, 1, AITypes.MoveBack).dexterity = 30; u.dropChance.chance = 100; });
+		UnitPrefab<Unit>("GoblinThief", TeamTypes.Enemy1, u => { Stats(u, 25, 8, 10, AttackTypes.Point, 1, AITypes.MoveBack).dexterity = 30;
+			u.dropChance = new DropChance { chance = 100, dropItems = new[] { new DropChance.DropEntry { chance = 1, item = Get("Trigers/Consume5LevelUp") } } }; });
 		UnitPrefab<Unit>("GoblinArcher", TeamTypes.Enemy1, u => Stats(u, 30, 10, 7, AttackTypes.Line, 3, AITypes.RangeAttack));
 		UnitPrefab<Unit>("GoblinShaman", TeamTypes.Enemy1, u => { Stats(u, 35, 10, 4, AttackTypes.Cross5, 2, AITypes.HoldPosition).damageType = DamageTypes.Magic; u.magicDefence = 30; });
 		UnitPrefab<Unit>("GoblinBombard", TeamTypes.Enemy1, u => Stats(u, 35, 8, 3, AttackTypes.Explosion9, 2, AITypes.DoNotMove));

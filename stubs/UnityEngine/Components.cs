@@ -159,15 +159,17 @@ namespace UnityEngine
 		public int pixelWidth { get { return Screen.width; } }
 		public int pixelHeight { get { return Screen.height; } }
 
-		/// <summary>The enabled camera tagged MainCamera.</summary>
+		static Camera found;
+		bool IsMain { get { return !destroyed && enabledField && go.tag == "MainCamera" && go.activeInHierarchy; } }
+		/// <summary>The enabled camera tagged MainCamera (the last one found, while it still is).</summary>
 		public static Camera main
 		{
 			get
 			{
+				if (found != null && found.IsMain) return found;
 				foreach (GameObject go in PlayerLoop.SceneObjects())
-					if (go.tag == "MainCamera" && go.activeInHierarchy)
-						foreach (Component c in go.components)
-							if (c is Camera && !c.destroyed && ((Camera)c).enabledField) return (Camera)c;
+					foreach (Component c in go.components)
+						if (c is Camera && ((Camera)c).IsMain) return found = (Camera)c;
 				return null;
 			}
 		}

@@ -148,4 +148,62 @@ public class BattleTests
 		Assert.False(goblin);
 		Assert.Empty(PlayerLoop.exceptions);
 	}
+
+	[Fact]
+	public void TheDeadDropTheirItemsAFallenDwarfLeavesASoulAndAKnockoutTriggerFires()
+	{
+		Start(() => {
+			Placed(5, 10).transform.position = new Vector3(1, 0, 6); // the goblin, beside a lone dwarf
+			Placed(4, 5).transform.position = new Vector3(1, 0, 5);
+			Placed(5, 17).transform.position = new Vector3(6, 0, 6); // the orc with its bounty, the engine's drop table
+			Placed(9, 17).transform.position = new Vector3(5, 0, 6); // the thief, who drops his own level up
+			foreach (Unit u in new[] { Placed(1, 6), Placed(6, 6), Placed(5, 6) }) u.unitAI = AITypes.DoNotMove;
+			Placed(1, 5).life = Placed(6, 6).life = Placed(5, 6).life = 1;
+			Placed(6, 6).dropChance.chance = 100;
+		});
+		Unit dwarf = At(1, 5), hero = Hero.activeHero, healer = At(4, 4);
+		Turn("press Wait");
+		Run("frames 100");
+		Assert.False(dwarf);
+		Assert.DoesNotContain(dwarf, Engine.playerUnits);
+		Assert.Single(Engine.activeSouls);
+		Assert.Equal(1, Consumes.GetCountOf(ConsumeTypes.Soul));
+		Assert.Equal("Consume5LevelUp", Engine.GetTriger(5, 6).name);
+		Assert.Contains(Engine.activeObject.dropChance.dropItems, d => d.item.name == Engine.GetTriger(6, 6).name);
+		Assert.True(hero.experience >= healer.experience + 100 * LevelUpSettings.GetKoef(1, 1)); // the orc's bounty
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void LevelsComeEveryThousandAndTheFifthForcesTheClassUpgrade()
+	{
+		Start(() => {
+			Placed(5, 10).transform.position = new Vector3(5, 0, 6);
+			Placed(5, 6).unitAI = AITypes.DoNotMove;
+			Placed(5, 6).life = 1;
+			Placed(4, 5).level = 4;
+			Placed(4, 5).experience = 990;
+			Placed(6, 5).experience = 950;
+		});
+		Unit veteran = At(4, 5), dwarf = At(6, 5);
+		Turn("press Wait");
+		Assert.Equal(2, dwarf.level);
+		Assert.Equal(950 + 50 * LevelUpSettings.GetKoef(1, 1) - 1000, dwarf.experience, 3);
+		Assert.Equal(dwarf.maxLife, dwarf.life);
+		Assert.Equal(4, veteran.level);
+		string menu = Run("show");
+		Assert.Contains("name=upgrade1", menu);
+		Assert.Contains("Button \"Ok\" name=upgradeOk rect=(612,584,120,40) depth=4 disabled", menu);
+		Assert.False(Engine.IsControllIsFree());
+		Run("click upgrade0", "click upgradeOk", "frames 200");
+		Unit warrior = At(4, 5);
+		Assert.Equal("DwarfWarrior", warrior.name);
+		Assert.Equal(TeamTypes.Player, warrior.team);
+		Assert.Equal(5, warrior.level);
+		Assert.Equal(veteran.experience, warrior.experience);
+		Assert.Contains(warrior, Engine.playerUnits);
+		Assert.False(veteran);
+		Assert.True(Engine.IsControllIsFree());
+		Assert.Empty(PlayerLoop.exceptions);
+	}
 }
