@@ -194,11 +194,12 @@ namespace UnityEngine
 		public static float realtimeSinceStartup { get; private set; }
 		public static float fixedDeltaTime = 0.02f;
 		public static int frameCount { get { return PlayerLoop.frameCount; } }
+		static double sum, realSum; // summed exactly: the same frames give the same times however long the player ran before
 		internal static void Advance()
 		{
 			deltaTime = step * timeScale;
-			time += deltaTime;
-			realtimeSinceStartup += step;
+			time = (float)(sum += deltaTime);
+			realtimeSinceStartup = (float)(realSum += step);
 		}
 	}
 
