@@ -96,6 +96,7 @@ public static partial class Prefabs
 		Asset("HeroMesh", o => Quad("body", o.transform));
 		BattlePrefabs();
 		Camp();
+		Trigers();
 		Story();
 	}
 

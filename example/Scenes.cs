@@ -10,6 +10,7 @@ public static partial class Scenes
 		PlayerLoop.RegisterScene("MainMenu", MainMenu);
 		PlayerLoop.RegisterScene("Level0", Level0);
 		PlayerLoop.RegisterScene("Level1_1", Level1_1);
+		PlayerLoop.RegisterScene("Level1_2", Level1_2);
 		PlayerLoop.RegisterScene("ComicsIntro", ComicsIntro);
 		PlayerLoop.RegisterScene("NewGamePreloader", NewGamePreloader);
 		PlayerLoop.RegisterScene("Credits", null);

@@ -18,12 +18,18 @@ public class DealDamage : DynamicTriger
 		if ((fromUnit.team & TeamTypes.AllEnemies & ~TeamTypes.Friend & ~TeamTypes.None) > 0)
         {
 			RemoveFromArrays();
-			float endTime = fromUnit.InputDamage(damage_, DamageTypes.Physic, Time.time + waitTime + delayTime, false);
-			Destroy(gameObject, waitTime + delayTime + playTime + 0.1F);
-			return Mathf.Max(base.OnTriger(fromUnit, waitTime), endTime - Time.time - waitTime);
+			// Урон в конце шага: юнит может погибнуть, а ход движка ещё перебирает список юнитов.
+			TimeLine.AddPoint(Time.time + waitTime + delayTime, DamageAfter, fromUnit);
+			return base.OnTriger(fromUnit, waitTime);
 		}
 		else
 			return 0;
+	}
+	//---------------------------------------------------------------
+	private void DamageAfter(TimePoint timePoint)
+	{
+		(timePoint.obj as Unit).InputDamage(damage_, DamageTypes.Physic, timePoint.time, false);
+		Destroy(gameObject, playTime + 0.1F);
 	}
     //---------------------------------------------------------------
     public override int Serialize(int i, int j, Stream stream)
