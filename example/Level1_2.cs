@@ -13,7 +13,7 @@ public static partial class Scenes
 
 		PlaceTriger("ExpBonus", 5, 6);
 		PlaceTriger("Campfire", 4, 6);
-		PlaceTriger("ExplorerStone", 6, 6);
+		PlaceTriger("SecretStone", 6, 6);
 		PlaceTriger("Consume8Mine", 5, 7);
 		PlaceTriger("SplashMap", 4, 7);
 		PlaceTriger("BossState", 6, 7);

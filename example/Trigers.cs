@@ -28,7 +28,7 @@ public static partial class Prefabs
 		ParticleSystem lava = Register("Movies/Lava", Obj("Lava", null).AddComponent<ParticleSystem>());
 		TrigerPrefab<VideoCanger>("MovieLava", ActivationTypes.OnTile, t => t.movie_ = lava);
 		TrigerPrefab<AddExp>("ExpBonus", ActivationTypes.OnTile, t => t.experience_ = 1000);
-		TrigerPrefab<AddAchievement>("ExplorerStone", ActivationTypes.OnTile, t => { t.achievePref_ = (Achieve)Resources.Load("Achievements/Explorer", typeof(Achieve)); t.setProgress_ = 100; });
+		TrigerPrefab<AddAchievement>("SecretStone", ActivationTypes.OnTile, t => t.achievePref_ = AchievePrefab("Secret"));
 		TrigerPrefab<DealDamage>("MineConsume", ActivationTypes.OnTile, t => { Quad("mesh", t.transform); t.showEffect = fire; t.playTime = 0.5f; });
 
 		Unit orc = UnitPrefab<Unit>("OrcChief", TeamTypes.Boss, u => { Stats(u, 300, 30, 4, AttackTypes.Slash3, 1, AITypes.MoveToHero); Obj("skin", u.transform.GetChild(0)).AddComponent<SkinnedMeshRenderer>(); });

@@ -18,14 +18,14 @@ public class TrigerTests
 		};
 	}
 
-	/// <summary>Starts Level1_2 anew (no save to load) with no consumables and the achievement Explorer not reached.</summary>
+	/// <summary>Starts Level1_2 anew (no save to load) with no consumables and the achievement Secret not begun.</summary>
 	static void Start()
 	{
 		Engine.DoNotLoadFromStream();
 		Play.Start("Level1_2", false);
 		Global.difficultLevel = DifficultTypes.Normal;
 		UnityEngine.Random.seed = 7;
-		Achievements.current.Remove("Explorer");
+		Achievements.current.Remove("Secret");
 		foreach (ConsumeTypes t in new[] { ConsumeTypes.TurnBack, ConsumeTypes.Heal, ConsumeTypes.Mine })
 			Consumes.SetCountOf(t, 0);
 		Play.Frames(5);
@@ -36,17 +36,13 @@ public class TrigerTests
 		foreach (string c in commands) Play.Run(c, TextWriter.Null);
 	}
 
-	static readonly string[] closers = { "infoOk", "itemTake", "InventoryClose", "Continue", "confirmOk" };
-
-	/// <summary>Runs frames until the engine is free, closing the windows that hold it (achievement, prize, inventory,
-	/// the bat's message, a confirmation).</summary>
+	/// <summary>Runs frames until the engine is free, closing the bat's messages that hold it.</summary>
 	static void Settle()
 	{
 		for (int i = 0; i < 3000 && !Engine.IsControllIsFree(); i++)
 		{
 			Play.Frames(1);
-			GUIControl c = GUI.controls.FirstOrDefault(g => closers.Contains(g.controlName) || closers.Contains(g.text));
-			if (c != null) Run("click " + (string.IsNullOrEmpty(c.controlName) ? c.text : c.controlName));
+			if (GUI.controls.Any(g => g.text == "Continue")) Run("click Continue");
 		}
 		Play.Frames(30);
 	}
@@ -77,14 +73,12 @@ public class TrigerTests
 	}
 
 	[Fact]
-	public void TheFirstRowGivesExperienceAnEffectAndAnAchievementAndTheCampfireStays()
+	public void TheFirstRowGivesExperienceAnEffectAndAchievementProgressAndTheCampfireStays()
 	{
 		Start();
 		Triger campfire = Engine.GetTriger(4, 6);
-		Run("press Forward");
-		Assert.NotNull(Drawn(c => c.text == "Explorer", 300)); // the achievement's window (AddAchievement)
-		Assert.True(Achievements.current["Explorer"].progress >= 100);
-		Settle();
+		Walk(1);
+		Assert.Equal((int)DifficultTypes.Normal + 1, Achievements.current["Secret"].progress); // AddAchievement
 		Assert.Equal(2, Hero.activeHero.level); // AddExp
 		Assert.Null(Engine.GetTriger(5, 6));
 		Assert.NotNull(Find<Transform>("EffectFire(Clone)")); // the base Triger's effect, on its cell
@@ -156,6 +150,7 @@ public class TrigerTests
 		Start();
 		Walk(4);
 		Unit scout = Engine.tiles[9, 10] as Unit;
+		scout.dexterity = 0; // no dodge
 		Vector3 p = Camera.main.WorldToScreenPoint(new Vector3(9, 0, 9));
 		Run("click consume8", "mouse " + p.x + " " + p.y, "mousedown", "mouseup");
 		DealDamage mine = Engine.GetTriger(9, 9) as DealDamage;
