@@ -13,12 +13,6 @@ public static partial class Scenes
 		PlaceTriger("HintHeroShout", 5, 7);
 		PlaceTriger("VideoRain", 5, 8);
 	}
-
-	/// <summary>A trigger of Trigers/name on the cell x, z, named as its prefab (a save restores it by that name).</summary>
-	static void PlaceTriger(string name, int x, int z)
-	{
-		Object.Instantiate(Prefabs.Get("Trigers/" + name), new Vector3(x, 0, z), Quaternion.identity).name = name;
-	}
 }
 
 public static partial class Prefabs
