@@ -107,7 +107,7 @@ public static partial class Prefabs
 		Hero.Ability a = new Hero.Ability { name = name, levelParams = new Hero.AbilityParams[4] };
 		for (int i = 0; i < a.levelParams.Length; i++)
 			a.levelParams[i] = new Hero.AbilityParams { addHealth = health * i, addDamage = damage * i, addDefence = defence * i, ico = Tex(name + i),
-				mesh = Asset(name + i, o => Quad("mesh", o.transform)).transform };
+				mesh = Asset(name + i, o => Quad("mesh", o.transform).renderer.sharedMaterial = Mat(o.name)).transform };
 		return a;
 	}
 

@@ -198,7 +198,7 @@ public class Unit : Tile {
 	public int level;				// Текущий уровень юнита
 	public float experience;		// Опыт юнита
 	public float ExpCoefForUnit = 1f;	// Коэффициент опыта за убийство юнита
-	float experienceToLevelUp = 1000f;
+	protected float experienceToLevelUp = 1000f;
 	public float maxLife = 5;		// максимальное здоровье юнита
 	public float life = 5;			// теущее здоровье юнита
 	public DamageTypes damageType;	// тип атакующего урона размер

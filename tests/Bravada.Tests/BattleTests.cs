@@ -206,4 +206,29 @@ public class BattleTests
 		Assert.True(Engine.IsControllIsFree());
 		Assert.Empty(PlayerLoop.exceptions);
 	}
+
+	[Fact]
+	public void TheHeroPicksAnAbilityAtItsFifthLevelAndLevelsOnAfterIt()
+	{
+		Start(() => {
+			Placed(5, 10).transform.position = new Vector3(5, 0, 6);
+			Placed(5, 6).unitAI = AITypes.DoNotMove;
+			Placed(5, 6).life = 1;
+			Placed(5, 5).SetLevel(4);
+			Placed(5, 5).experience = 990;
+		});
+		Hero hero = Hero.activeHero;
+		Turn("press Wait");
+		string menu = Run("show");
+		Assert.Contains("name=upgrade2", menu);
+		Assert.Contains("name=upgradeOk rect=(612,584,120,40) depth=4 disabled", menu);
+		Run("click upgrade0", "click upgradeOk", "frames 200");
+		Assert.Equal(5, hero.level);
+		Assert.Equal((30 + 8) * Mathf.Pow(1 + Global.unitGrainByLevel, 4), hero.damage, 3); // the first level of Strength
+		Assert.Equal("Strength1", hero.objectRender.transform.Find("Strength").renderer.sharedMaterial.name);
+		Assert.True(Engine.IsControllIsFree());
+		hero.AddExp(1000, hero.level, 0);
+		Assert.Equal(6, hero.level);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
 }

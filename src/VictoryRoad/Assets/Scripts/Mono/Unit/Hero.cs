@@ -960,5 +960,6 @@ public class Hero : Unit
         StartCoroutine(FreeAfterFrame());
         Invoke("ItemsUpdateMeshesForHero", 1.5f);
         selectedAbilityNumber = -1;
+        experienceToLevelUp = 1000f; // AddExp stopped the levels while the menu was up
     }
 }
