@@ -95,7 +95,7 @@ public class StoryTests : IDisposable
 		Assert.Contains("nothing to click: comicsSkip", output.ToString());
 		Play.Run("hold Wait 100", output);
 		Assert.Equal(5, Time.timeScale);
-		Assert.Contains(Labels(), l => l.StartsWith("Но однажды"));
+		Assert.Contains(Labels(), l => l.StartsWith("Но однаж")); // a letter more or less: the letters wait on the running game time
 		Play.Frames(1);
 		Assert.Equal(1, Time.timeScale);
 		Play.Run("click comicsSkip", output);
