@@ -26,7 +26,7 @@ public static partial class Scenes
 		string[] names = { "", "Душа", "Отмена хода", "Лечение", "Бомба", "Уровень", "Щит", "Печенье", "Мина", "Паралич", "Сундук", "Мортира" };
 		consumes.showParams = new Consumes.ConsumeParams[names.Length];
 		for (int i = 0; i < names.Length; i++)
-			consumes.showParams[i] = new Consumes.ConsumeParams { type = (ConsumeTypes)i, name = names[i], content = new GUIContent(),
+			consumes.showParams[i] = new Consumes.ConsumeParams { type = (ConsumeTypes)i, name = names[i], content = new GUIContent(), callDown = i > 2 ? 1 : 0,
 				icoNormal = Prefabs.Tex("consume" + i), icoBlocked = Prefabs.Tex("consumeBlocked" + i), icoHiden = Prefabs.Tex("consumeHiden" + i),
 				object3D = Prefabs.Get("Prefabs/Consume" + i) };
 		engineObj.AddComponent<EffectManager>();

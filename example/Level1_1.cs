@@ -14,10 +14,10 @@ public static partial class Scenes
 		Place("Dwarf", 6, 5);
 		Place("DwarfArcher", 5, 4);
 		Place("DwarfHealer", 4, 4);
-		Pickup("Consume2TurnBack", 4, 6);
-		Pickup("Consume10SuperChest", 5, 6);
-		Pickup("Consume3Heal", 6, 6);
-		Pickup("Consume5LevelUp", 8, 6);
+		PlaceTriger("Consume2TurnBack", 4, 6);
+		PlaceTriger("Consume10SuperChest", 5, 6);
+		PlaceTriger("Consume3Heal", 6, 6);
+		PlaceTriger("Consume5LevelUp", 8, 6);
 		Place("Chest", 2, 6);
 		Place("Mortar", 8, 8);
 		Place("Vendor", 1, 10);
@@ -39,12 +39,6 @@ public static partial class Scenes
 		artillery.aniShot = Prefabs.Clip("aniShot", 0.5f);
 		artillery.aniPrepared = Prefabs.Clip("aniPrepared", 0.5f);
 		artillery.aniWait = Prefabs.Clip("aniWait", 2);
-	}
-
-	/// <summary>A trigger of the catalogue (Trigers/name) on the cell x, z.</summary>
-	static void Pickup(string name, int x, int z)
-	{
-		Object.Instantiate(Prefabs.Get("Trigers/" + name), new Vector3(x, 0, z), Quaternion.identity).name = name;
 	}
 }
 

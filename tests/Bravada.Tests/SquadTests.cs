@@ -180,4 +180,80 @@ public class SquadTests
 		Assert.DoesNotContain(Engine.activeUnits, u => u.team == TeamTypes.Enemy1);
 		Assert.Empty(PlayerLoop.exceptions);
 	}
+
+	/// <summary>Clicks the consumable's button, then the unit (a mouse click over it).</summary>
+	static string UseOn(ConsumeTypes type, string unit)
+	{
+		return Turn("click consume" + (int)type, "clickon " + unit, "show");
+	}
+
+	[Fact]
+	public void ConsumablesOnUnitsHealLevelShieldParalyzeAndBombThenWaitTheirCooldown()
+	{
+		Start("Level0");
+		foreach (ConsumeTypes t in new[] { ConsumeTypes.Heal, ConsumeTypes.LevelUp, ConsumeTypes.Shield, ConsumeTypes.Paralyze, ConsumeTypes.Bomd })
+			Consumes.SetCountOf(t, 1);
+		Consumes.SetCountOf(ConsumeTypes.Heal, 2);
+		Unit hero = Hero.activeHero, archer = At(5, 4), goblin = At(5, 10);
+		hero.life = 20;
+		UseOn(ConsumeTypes.Heal, "Hero");
+		Assert.Equal(hero.maxLife, hero.life); // healed by the max life of its level
+		Assert.Equal(1, Consumes.GetCountOf(ConsumeTypes.Heal));
+		Assert.DoesNotContain("name=consume3 ", Run("show")); // its cooldown: a label, not a button
+		UseOn(ConsumeTypes.LevelUp, "DwarfArcher");
+		Assert.Equal(2, archer.level);
+		UseOn(ConsumeTypes.Shield, "Hero");
+		Assert.Equal(LevelUpSettings.GetMaxLife(1) * 0.5f, hero.defenceShield, 3);
+
+		Assert.Contains("Выберите другую цель", Run("click consume9", "clickon Hero", "show"));
+		Run("click infoOk");
+		Assert.Equal(1, Consumes.GetCountOf(ConsumeTypes.Paralyze));
+		UseOn(ConsumeTypes.Paralyze, "Goblin");
+		Assert.Equal(0, Consumes.GetCountOf(ConsumeTypes.Paralyze));
+		Assert.Equal(1, Count("EffectParalize(Clone)"));
+
+		Turn("press Wait");
+		Assert.Contains("name=consume3 ", Run("show")); // the cooldown has passed
+		Assert.Equal(10, goblin.z); // paralysed
+		UseOn(ConsumeTypes.Bomd, "Goblin");
+		Run("frames 60");
+		Assert.False(goblin);
+		Assert.Contains("Texture \"consumeHiden4\"", Run("show")); // none left
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void ConsumablesOnTheGroundFromTheBarAndTheQuickPanelAndARightClickCancels()
+	{
+		Start("Level0");
+		foreach (ConsumeTypes t in new[] { ConsumeTypes.Cookies, ConsumeTypes.Mine, ConsumeTypes.SuperChest })
+			Consumes.SetCountOf(t, 1);
+		Run("click consume8");
+		Assert.True(Consumes.isUseState);
+		Input.MouseButton(1, true);
+		Run("frames 2");
+		Input.MouseButton(1, false);
+		Assert.False(Consumes.isUseState);
+		Assert.Equal(1, Consumes.GetCountOf(ConsumeTypes.Mine));
+
+		Run("click consume8");
+		Mouse(7, 6);
+		Turn("mousedown", "mouseup");
+		Assert.Equal(0, Consumes.GetCountOf(ConsumeTypes.Mine));
+		Assert.Equal("MineConsume", Engine.GetTriger(7, 6).name);
+
+		Run("press QuickConsume");
+		Assert.Equal(2, Run("show").Split("name=consume7 ").Length - 1); // on the bar and on the quick panel
+		Run("click consume7");
+		Mouse(3, 6);
+		Turn("mousedown", "mouseup", "frames 60");
+		Unit cookie = At(3, 6);
+		Assert.Equal("ZCookie", cookie.name);
+		Assert.Equal(TeamTypes.Player, cookie.team);
+		Assert.Contains(cookie, Engine.playerUnits);
+
+		Run("click consume10", "click consume6");
+		Assert.Equal(new[] { 0, 1 }, new[] { Consumes.GetCountOf(ConsumeTypes.SuperChest), Consumes.GetCountOf(ConsumeTypes.Shield) });
+		Assert.Empty(PlayerLoop.exceptions);
+	}
 }
