@@ -1,5 +1,5 @@
 // The scene Level0, the tutorial battle: the hero and his squad at the foot of the column, goblins of every AI and
-// attack area ahead of them, a rock, an egg, a goblin camp that levels its group, and the drop table of the engine.
+// attack area ahead of them, a rock, an egg, a goblin camp that levels its group, the drop table of the engine, and two floor texts of the tutorial.
 using UnityEngine;
 
 public static partial class Scenes
@@ -31,5 +31,7 @@ public static partial class Scenes
 			Place("GoblinShield", 6, 23), Place("GoblinHorn", 5, 24) })
 			u.transform.parent = camp;
 		Place("Orc", 5, 29);
+		FloorText("Вперёд!", 5, 7);
+		FloorText("Гоблинский лагерь", 5, 20);
 	}
 }

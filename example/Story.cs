@@ -13,6 +13,20 @@ public static partial class Scenes
 		PlaceTriger("HintHeroShout", 5, 7);
 		PlaceTriger("VideoRain", 5, 8);
 	}
+
+	/// <summary>A tutorial text on the floor at x, z (GUI3DText: shown while z is not past GUI3DText.currentShow).</summary>
+	static void FloorText(string text, int x, int z)
+	{
+		GameObject go = new GameObject("FloorText");
+		go.transform.position = new Vector3(x, 0.01f, z);
+		go.transform.eulerAngles = new Vector3(90, 0, 0);
+		go.AddComponent<MeshRenderer>();
+		go.AddComponent<TextMesh>().text = text;
+		go.AddComponent<Animation>().clip = Prefabs.Clip("aniTextShow", 0.5f);
+		go.animation.playAutomatically = false;
+		go.AddComponent<GUI3DText>();
+	}
+
 }
 
 public static partial class Prefabs

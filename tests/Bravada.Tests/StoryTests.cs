@@ -10,22 +10,26 @@ public class StoryTests : IDisposable
 	readonly StringWriter output = new StringWriter();
 	readonly TextWriter console = Console.Out;
 
-	/// <summary>Every scene begins behind the expiry check (HeroHelper removed before its Start), as a new game.</summary>
-	readonly Action<string> behind = name => {
+	readonly System.Collections.Generic.List<string> loaded = new System.Collections.Generic.List<string>();
+
+	/// <summary>Every scene begins behind the expiry check (HeroHelper removed before its Start); the levels are noted.</summary>
+	void Behind(string name)
+	{
 		foreach (HeroHelper h in UnityEngine.Object.FindObjectsOfType(typeof(HeroHelper))) UnityEngine.Object.DestroyImmediate(h);
-	};
+		loaded.Add(name);
+	}
 
 	public StoryTests()
 	{
 		Console.SetOut(output);
-		PlayerLoop.sceneLoaded += behind;
+		PlayerLoop.sceneLoaded += Behind;
 		Engine.DoNotLoadFromStream();
 		Engine.isShowMenuDifficult = false;
 	}
 	public void Dispose()
 	{
 		Console.SetOut(console);
-		PlayerLoop.sceneLoaded -= behind;
+		PlayerLoop.sceneLoaded -= Behind;
 		SoundMaster.activeObj.MusicSource.Stop(); // the music of one test does not fade into the next one's
 	}
 
@@ -83,7 +87,7 @@ public class StoryTests : IDisposable
 		Assert.Equal(ClientSQL.GetTranslate("Загрузка"), Assert.Single(Labels()));
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(FadeOutIn)));
 		Seconds(0.6f);
-		Assert.Equal("Level1_1", Application.loadedLevelName); // through NewGamePreloader
+		Assert.Equal(new[] { "ComicsIntro", "NewGamePreloader", "Level1_1" }, loaded);
 	}
 
 	[Fact]
@@ -95,12 +99,20 @@ public class StoryTests : IDisposable
 		Assert.Contains("nothing to click: comicsSkip", output.ToString());
 		Play.Run("hold Wait 100", output);
 		Assert.Equal(5, Time.timeScale);
-		Assert.Contains(Labels(), l => l.StartsWith("Но однаж")); // a letter more or less: the letters wait on the running game time
+		Assert.Contains(Labels(), l => l.StartsWith("Но ")); // the goblins' slide (at 6 s) after 2 s
 		Play.Frames(1);
 		Assert.Equal(1, Time.timeScale);
 		Play.Run("click comicsSkip", output);
 		Seconds(0.6f);
-		Assert.Equal("Level1_1", Application.loadedLevelName);
+		Assert.Equal(new[] { "ComicsIntro", "NewGamePreloader", "Level1_1" }, loaded);
+
+		// a comics between levels goes on from the level-start save (here the one the new game just made)
+		Play.Start("ComicsIntro", false);
+		((Comics)UnityEngine.Object.FindObjectOfType(typeof(Comics))).isLoadFromLevelStart = true;
+		Seconds(1.1f);
+		Play.Run("click comicsSkip", output);
+		Seconds(1.1f); // the comics' fade, then the load's
+		Assert.Equal(new[] { "ComicsIntro", "Level1_1" }, loaded.Skip(3));
 	}
 
 	[Fact]
@@ -124,11 +136,13 @@ public class StoryTests : IDisposable
 		global::Directory.files.Remove(Save("chapter"));
 		global::Directory.files.Remove(Save("levelStart"));
 		Play.Start("NewGamePreloader", false);
-		Play.Frames(2);
+		Play.Frames(3);
 		Assert.Equal("Level1_1", Application.loadedLevelName);
+		Assert.Contains(ClientSQL.GetTranslate("Level1_1"), Labels()); // the level's name in big letters, for two seconds
 		Assert.True(HeroItems.current.ContainsKey("WoodenSword"));
 		Assert.True(global::File.Exists(Save("chapter")) && global::File.Exists(Save("levelStart")));
-		Play.Frames(60);
+		Seconds(2.1f);
+		Assert.DoesNotContain(ClientSQL.GetTranslate("Level1_1"), Labels());
 		Assert.NotNull(Engine.activeObject.GetComponent<MenuDifficult>());
 		Assert.Equal(new[] { "Dwarf", "Dwarf", "DwarfArcher", "DwarfHealer", "Hero" }, Engine.playerUnits.Select(u => u.name).OrderBy(n => n).ToArray());
 		Assert.NotEqual(Prefabs.Get("Units/Hero").GetComponent<Unit>().damage, Hero.activeHero.damage); // the sword
@@ -251,5 +265,29 @@ public class StoryTests : IDisposable
 		Assert.Equal(40, EffectManager.instance.effects["Fog"].particleSystem.emissionRate);
 		Assert.Equal(1, Children(MovieControll.instance.transform, "Rain(Clone)")); // the movie stays
 		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void TutorialTextsShowUpToTheirRowAndDamageLabelsRiseAndGo()
+	{
+		Play.Start("Level0", false);
+		Play.Frames(5);
+		GUI3DText[] texts = UnityEngine.Object.FindObjectsOfType(typeof(GUI3DText)).Cast<GUI3DText>().OrderBy(t => t.transform.position.z).ToArray();
+		Assert.Equal(2, GUI3DText.allTexts.Count);
+		Assert.True(texts[0].renderer.enabled); // row 7 is within GUI3DText.currentShow
+		Assert.False(texts[1].renderer.enabled); // the camp's row 20 is not
+		Run("press Forward");
+		GUIControl label = null;
+		for (int f = 0; f < 200 && label == null; f++)
+		{
+			Play.Frames(1);
+			label = GUI.controls.FirstOrDefault(c => c.kind == "Label" && c.text.Length > 0 && c.text.Trim('!').All(char.IsDigit));
+		}
+		Assert.NotNull(label); // a damage number over a unit
+		Play.Frames(10);
+		GUIControl later = GUI.controls.First(c => c.text == label.text && c.rect.x == label.rect.x);
+		Assert.True(later.rect.y < label.rect.y); // it rises
+		Seconds(1.2f);
+		Assert.DoesNotContain(GUI.controls, c => c.text == label.text && c.rect.x == label.rect.x);
 	}
 }
