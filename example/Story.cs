@@ -26,7 +26,6 @@ public static partial class Scenes
 		go.animation.playAutomatically = false;
 		go.AddComponent<GUI3DText>();
 	}
-
 }
 
 public static partial class Prefabs

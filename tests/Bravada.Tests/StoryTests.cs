@@ -31,6 +31,8 @@ public class StoryTests : IDisposable
 		Console.SetOut(console);
 		PlayerLoop.sceneLoaded -= Behind;
 		SoundMaster.activeObj.MusicSource.Stop(); // the music of one test does not fade into the next one's
+		global::Directory.files.Clear(); // nor do the profile's saves and items (the new game's wooden sword)
+		HeroItems.ReLoadProgress();
 	}
 
 	string Run(params string[] commands)
@@ -48,7 +50,7 @@ public class StoryTests : IDisposable
 		Run(command);
 		for (int i = 0; i < 1000 && !Engine.IsControllIsFree(); i++) Play.Frames(1);
 	}
-	static string Film() { return GUI.controls.First(c => c.kind == "Button").text; }
+	static string Film() { return GUI.controls.First(c => c.kind == "Button" && c.rect.width == 750).text; } // the film's text
 	static Unit Squad(string name) { return Engine.playerUnits.First(u => u.name == name); }
 
 	/// <summary>A new game as the player starts it after the comics: NewGamePreloader, then Level1_1 from the chapter
@@ -281,7 +283,8 @@ public class StoryTests : IDisposable
 		for (int f = 0; f < 200 && label == null; f++)
 		{
 			Play.Frames(1);
-			label = GUI.controls.FirstOrDefault(c => c.kind == "Label" && c.text.Length > 0 && c.text.Trim('!').All(char.IsDigit));
+			GUIDamageLabel damage = (GUIDamageLabel)UnityEngine.Object.FindObjectOfType(typeof(GUIDamageLabel));
+			if (damage) label = GUI.controls.FirstOrDefault(c => c.kind == "Label" && c.text == damage.text);
 		}
 		Assert.NotNull(label); // a damage number over a unit
 		Play.Frames(10);
