@@ -1,11 +1,12 @@
-// The prefabs of the story scenes: the comics slide, the second hero of MenuSelectWeapon, the triggers of chapter one (Trigers/<name>), the movie it swaps to
+// The story's parts of the scenes (the triggers at chapter one's start, the tutorial's floor texts) and its prefabs: the
+// comics slide, the second hero of MenuSelectWeapon, the triggers (Trigers/<name>), the movie that one swaps to
 // (Movies/<name>) and the scene effects (Effects/<name>).
 using UnityEngine;
 
 public static partial class Scenes
 {
-	/// <summary>The story's triggers at the start of chapter one: the goblin's taunt and the hero's answer on film as the squad reaches
-	/// row 6, the hero's shout in a speech bubble on row 7, the clouds turning to rain on row 8.</summary>
+	/// <summary>The story's triggers at the start of chapter one: the goblin's taunt and the hero's answer on film as the
+	/// squad reaches row 6, the hero's shout in a speech bubble on row 7, the clouds turning to rain on row 8.</summary>
 	static void StoryTrigers()
 	{
 		PlaceTriger("HintHeroAnswer", 5, 6);

@@ -90,6 +90,7 @@ public class StoryTests : IDisposable
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(FadeOutIn)));
 		Seconds(0.6f);
 		Assert.Equal(new[] { "ComicsIntro", "NewGamePreloader", "Level1_1" }, loaded);
+		Assert.Empty(PlayerLoop.exceptions); // the hero's slide played its voices (Slide.PlayVoices) without a throw
 	}
 
 	[Fact]
