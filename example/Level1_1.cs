@@ -1,5 +1,5 @@
 // The scene Level1_1, the camp at the first chapter's start: the squad with consumables to pick up (three on its first
-// step), a treasure chest with the money hat, the vendor (five rows ahead), a mortar for the squad and one that a
+// step) and the lesson that opens the tactic mode, a treasure chest with the money hat, the vendor (five rows ahead), a mortar for the squad and one that a
 // goblin crew fires (ArtilleryAttack), and a few goblins. Its prefabs: the chest, vendor and mortar units, the cookie
 // pot that the Cookies consumable puts down, the hero's items, and the mortar's shells.
 using UnityEngine;
@@ -18,6 +18,7 @@ public static partial class Scenes
 		PlaceTriger("Consume10SuperChest", 5, 6);
 		PlaceTriger("Consume3Heal", 6, 6);
 		PlaceTriger("Consume5LevelUp", 8, 6);
+		PlaceTriger("TacticLesson", 5, 7);
 		Place("Chest", 2, 6);
 		Place("Mortar", 8, 8);
 		Place("Vendor", 1, 10);
@@ -52,6 +53,7 @@ public static partial class Prefabs
 			ItemPrefab(name, Item.ItemTypes.Helm, 100, 15);
 		foreach (string name in new[] { "Axe", "Hammer", "Mace", "Spear", "Pick", "Sabre", "Club", "Flail", "Halberd", "Crossbow", "Staff" })
 			ItemPrefab(name, Item.ItemTypes.Weapon, 130, 0);
+		TrigerPrefab<AddAchievement>("TacticLesson", ActivationTypes.OnTile, t => t.achievePref_ = (Achieve)Resources.Load("Achievements/Tactic", typeof(Achieve)));
 		UnitPrefab<Unit>("ZCookie", TeamTypes.Player, u => Stats(u, 60, 0, 0, AttackTypes.None, 1, AITypes.None));
 		UnitPrefab<Treasure>("Chest", TeamTypes.None, u => {
 			Stats(u, 100, 0, 0, AttackTypes.Point, 1, AITypes.DoNotMove).ExpCoefForUnit = 0;

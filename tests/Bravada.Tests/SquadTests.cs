@@ -256,4 +256,68 @@ public class SquadTests
 		Assert.Equal(new[] { 0, 1 }, new[] { Consumes.GetCountOf(ConsumeTypes.SuperChest), Consumes.GetCountOf(ConsumeTypes.Shield) });
 		Assert.Empty(PlayerLoop.exceptions);
 	}
+
+	[Fact]
+	public void FiredUnitsLeaveSoulsThatHireACopyOfAnEnemyOnAFreeCellOnceTheColumnAdvances()
+	{
+		Start("Level0");
+		Assert.Contains("Button \"Нанять\" name=infoHire rect=(132,104,126,40) depth=4 disabled", Run("clickon Goblin", "click infoFull", "show"));
+		Run("click infoClose");
+		Unit dwarf = At(4, 5), archer = At(5, 4);
+		Run("clickon Dwarf", "click infoFull", "click Выгнать", "click confirmВыгнать", "frames 30");
+		Run("clickon DwarfArcher", "press FireUnit", "click confirmВыгнать", "frames 30");
+		Assert.False(dwarf);
+		Assert.False(archer);
+		Assert.Equal(3, Engine.playerUnits.Count);
+		Assert.Equal(2, Engine.activeSouls.Count);
+		Assert.Contains("Label \"2\" rect=(960,54,64,64)", Run("show")); // the souls regenerate
+		Turn("press Forward");
+		Assert.Contains("Toggle [x] \"2\" name=consume1", Run("show"));
+
+		Run("clickon Goblin", "click infoFull", "click Нанять", "click confirmНанять");
+		Assert.True(Consumes.isUseState);
+		Mouse(9, 12); // beyond the squad's rows
+		Assert.Contains("You must select free ceil for creation!", Run("mousedown", "mouseup", "show"));
+		Assert.Equal(2, Engine.activeSouls.Count);
+		Run("frames 120");
+
+		Run("click consume1", "clickon Goblin");
+		Mouse(3, 6);
+		Turn("mousedown", "mouseup", "frames 60");
+		Unit hired = At(3, 6);
+		Assert.Equal("Goblin", hired.name);
+		Assert.Equal(TeamTypes.Player, hired.team);
+		Assert.Equal(1, hired.level);
+		Assert.Equal(4, Engine.playerUnits.Count);
+		Assert.Single(Engine.activeSouls);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void TheTacticModeOpensWithItsAchievementMovesEachUnitOneCellAndAppliesOrCancels()
+	{
+		Start("Level1_1");
+		Run("press Tactic");
+		Assert.False(Engine.isTacticState);
+		Turn("press Forward");
+		Turn("press Forward"); // the hero steps on the lesson
+		Assert.Contains("name=tacticStart", Run("show"));
+		Unit hero = Hero.activeHero;
+		Vector3 start = hero.transform.position;
+		Run("click tacticStart");
+		Assert.True(Engine.isTacticState);
+		Run("press Right -1", "frames 20", "press Right -1", "frames 20");
+		Assert.Equal(start + Vector3.left, hero.transform.position); // one cell at most
+		Run("press Tactic", "frames 5");
+		Assert.False(Engine.isTacticState);
+		Assert.Equal(start, hero.transform.position);
+		Assert.Same(hero, At((int)start.x, (int)start.z));
+		Assert.Equal(2, Engine.turnNumber);
+
+		Run("press Tactic", "press Right -1", "frames 20");
+		Turn("press Wait");
+		Assert.Equal(3, Engine.turnNumber);
+		Assert.Same(hero, At((int)start.x - 1, (int)start.z));
+		Assert.Empty(PlayerLoop.exceptions);
+	}
 }
