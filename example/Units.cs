@@ -41,7 +41,7 @@ public static partial class Prefabs
 			AddConsume drop = Obj("Consume" + i + consumes[i], null).AddComponent<AddConsume>();
 			drop.consumeType = (ConsumeTypes)i;
 			drop.unitName = drop.unitDesc = consumes[i];
-			drop.gameObject.AddComponent<BoxCollider>();
+			drop.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.6f, 0.1f, 0.6f); // flat on the ground
 			Quad("mesh", drop.transform);
 			Register("Trigers/" + drop.name, drop);
 		}

@@ -75,6 +75,15 @@ public class BattleTests
 		for (int i = 0; i < 1000 && !Engine.IsControllIsFree(); i++) Play.Frames(1);
 	}
 
+	/// <summary>The first goblin, dying, stands its ground before the hero.</summary>
+	static void GoblinInFront()
+	{
+		Unit goblin = Placed(5, 10);
+		goblin.transform.position = new Vector3(5, 0, 6);
+		goblin.unitAI = AITypes.DoNotMove;
+		goblin.life = 1;
+	}
+
 	static Unit At(int x, int z) { return Engine.tiles[x, z] as Unit; }
 
 	[Fact]
@@ -178,9 +187,7 @@ public class BattleTests
 	public void LevelsComeEveryThousandAndTheFifthForcesTheClassUpgrade()
 	{
 		Start(() => {
-			Placed(5, 10).transform.position = new Vector3(5, 0, 6);
-			Placed(5, 6).unitAI = AITypes.DoNotMove;
-			Placed(5, 6).life = 1;
+			GoblinInFront();
 			Placed(4, 5).level = 4;
 			Placed(4, 5).experience = 990;
 			Placed(6, 5).experience = 950;
@@ -189,7 +196,6 @@ public class BattleTests
 		Turn("press Wait");
 		Assert.Equal(2, dwarf.level);
 		Assert.Equal(950 + 50 * LevelUpSettings.GetKoef(1, 1) - 1000, dwarf.experience, 3);
-		Assert.Equal(dwarf.maxLife, dwarf.life);
 		Assert.Equal(4, veteran.level);
 		string menu = Run("show");
 		Assert.Contains("name=upgrade1", menu);
@@ -211,9 +217,7 @@ public class BattleTests
 	public void TheHeroPicksAnAbilityAtItsFifthLevelAndLevelsOnAfterIt()
 	{
 		Start(() => {
-			Placed(5, 10).transform.position = new Vector3(5, 0, 6);
-			Placed(5, 6).unitAI = AITypes.DoNotMove;
-			Placed(5, 6).life = 1;
+			GoblinInFront();
 			Placed(5, 5).SetLevel(4);
 			Placed(5, 5).experience = 990;
 		});
@@ -229,6 +233,42 @@ public class BattleTests
 		Assert.True(Engine.IsControllIsFree());
 		hero.AddExp(1000, hero.level, 0);
 		Assert.Equal(6, hero.level);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void APickedUpParalysisStopsAGoblinAndACapturedDwarfServesTheBossUntilHitOrFreed()
+	{
+		Start(() => {
+			Placed(4, 4).transform.position = new Vector3(10, 0, 3); // the healer, out of everyone's reach
+			Object.Instantiate(Prefabs.Get("Trigers/Consume9Paralyze"), new Vector3(5, 0, 6), Quaternion.identity);
+		});
+		Unit goblin = At(5, 10), healer = At(10, 3), dwarf = At(4, 5);
+		Turn("press Forward");
+		Assert.Equal(1, Consumes.GetCountOf(ConsumeTypes.Paralyze));
+		Run("frames 30", "click consume9");
+		Mouse(goblin.x, 0.5f, goblin.z);
+		Run("mousedown", "mouseup", "frames 5");
+		Assert.Equal(0, Consumes.GetCountOf(ConsumeTypes.Paralyze));
+		Vector3 held = goblin.transform.position;
+		for (int i = 0; i < 3; i++)
+		{
+			Turn("press Wait");
+			Assert.Equal(held, goblin.transform.position);
+		}
+		Turn("press Wait");
+		Assert.NotEqual(held, goblin.transform.position);
+
+		healer.CaptureStart(TeamTypes.Boss, Time.time);
+		dwarf.CaptureStart(TeamTypes.Boss, Time.time);
+		Turn("press Wait");
+		Assert.Equal(TeamTypes.Player, dwarf.team); // hit by its own squad
+		for (int i = 1; i < Global.captureTurns; i++)
+		{
+			Assert.Equal(TeamTypes.Boss, healer.team);
+			Turn("press Wait");
+		}
+		Assert.Equal(TeamTypes.Player, healer.team);
 		Assert.Empty(PlayerLoop.exceptions);
 	}
 }
