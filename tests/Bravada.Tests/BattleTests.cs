@@ -19,6 +19,7 @@ public class BattleTests
 		PlayerLoop.sceneLoaded += behind;
 		Engine.DoNotLoadFromStream(); // a new game, as the main menu starts it (not a saved one)
 		Engine.isShowMenuDifficult = false; // a comics before it asked for the difficulty menu (a static)
+		HeroItems.current = new Dictionary<string, Item>(); // a new profile: no sword that a new game before it gave
 		try { Play.Start("Level0", false); }
 		finally { PlayerLoop.sceneLoaded -= behind; }
 		Global.difficultLevel = DifficultTypes.Normal;
@@ -115,7 +116,7 @@ public class BattleTests
 	public void TheMouseDragsUnitsAndTheSquadDoubleClicksWaitAndSelects()
 	{
 		Start(null);
-		Unit hero = Hero.activeHero, dwarf = At(4, 5), goblin = At(5, 10);
+		Unit hero = Hero.activeHero, dwarf = At(4, 5), archer = At(5, 4);
 		Drag(5, 0.5f, 5, 5, 7);
 		Assert.Same(hero, At(5, 7));
 		Assert.Equal(1, Engine.turnNumber);
@@ -131,13 +132,13 @@ public class BattleTests
 		for (int i = 0; i < 1000 && !Engine.IsControllIsFree(); i++) Play.Frames(1);
 		Assert.Same(hero, At(4, 6));
 		Assert.Equal(4, Engine.turnNumber);
-		foreach (Unit u in new[] { goblin, hero, dwarf })
+		foreach (Unit u in new[] { hero, dwarf, archer })
 		{
 			Mouse(u.x, 0.5f, u.z);
 			DoubleClick();
 		}
-		Assert.Equal(new[] { hero, dwarf }, Engine.selectUnits);
-		Assert.False(goblin.isUnitSelected);
+		Assert.Equal(new[] { dwarf, archer }, Engine.selectUnits);
+		Assert.False(hero.isUnitSelected);
 		Assert.Empty(PlayerLoop.exceptions);
 	}
 
