@@ -33,6 +33,7 @@ public static partial class Prefabs
 			case "EffectCritical":
 				o.AddComponent<DestroyAfter>().afterTime = 1;
 				o.AddComponent<StartRRotate>();
+				o.AddComponent<StartRScale>();
 				UVFromTo flash = Quad("flash", o.transform).AddComponent<UVFromTo>();
 				flash.toOffset = new Vector2(1, 0);
 				break;
@@ -49,10 +50,35 @@ public static partial class Prefabs
 				soul.AddComponent<Animation>().clips = new[] { Clip("AniSoulMove", 2) };
 				MoveSoul moveSoul = o.AddComponent<MoveSoul>();
 				moveSoul.meshTrans = soul.transform;
-				moveSoul.scrPoint = new Vector2(990, 40);
+				moveSoul.scrPoint = new Vector2(992, 86); // the soul consumable's fire on the right
 				moveSoul.showTime = 1;
 				break;
 		}
+	}
+
+	/// <summary>What the battle prefabs hold beside their units: the ranged units' arrow (its trail stays behind to fade),
+	/// the coin that the money hat sends to the money by the inventory.</summary>
+	static void BattleEffects()
+	{
+		Transform arrow = Asset("Arrow", o => {
+			o.AddComponent<DestroyAfter>().afterTime = 1;
+			Quad("mesh", o.transform);
+			GameObject trail = Obj("trail", o.transform);
+			trail.AddComponent<ParticleEmitter>();
+			trail.AddComponent<StopEmittionAfter>().afterTime = 0.3f;
+			trail.AddComponent<UnParent>();
+			trail.AddComponent<DestroyAfter>();
+		}).transform;
+		arrow.localPosition = new Vector3(0, 0.2f, 0.3f);
+		foreach (string archer in new[] { "DwarfArcher", "DwarfSniper", "GoblinArcher" })
+			Get("Units/" + archer).GetComponent<Unit>().bullet = arrow;
+		Get("Units/Hero").GetComponent<Hero>().moneyHatEffect = Asset("MoneyHatEffect", o => {
+			CoinToScore coin = o.AddComponent<CoinToScore>();
+			coin.meshTrans = Quad("coin", o.transform).transform;
+			coin.align = CoinToScore.AlignType.right;
+			coin.vertAlign = CoinToScore.VerticalAlignTypes.bottom;
+			coin.scrPoint = new Vector2(-30, -30);
+		}).transform;
 	}
 
 	/// <summary>A quad whose texture is a 4x4 sheet of frames that UVAnimator shows at 30 frames a second.</summary>
@@ -80,5 +106,18 @@ public static partial class Prefabs
 		AnimationAsinc asinc = banner.AddComponent<AnimationAsinc>();
 		asinc.targetClip = wind.clip;
 		asinc.targetSpeed = 0.7f;
+	}
+}
+
+public static partial class Scenes
+{
+	/// <summary>The level's music and ambience, which PlayMisicOnStart starts when the squad stands near z.</summary>
+	public static void LevelMusic(string music, string ambience, float z)
+	{
+		GameObject go = new GameObject("Music");
+		go.transform.position = new Vector3(0, 0, z);
+		PlayMisicOnStart play = go.AddComponent<PlayMisicOnStart>();
+		play.music = Prefabs.Sound(music);
+		play.ambience = Prefabs.Sound(ambience);
 	}
 }

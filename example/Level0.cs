@@ -7,6 +7,7 @@ public static partial class Scenes
 	public static void Level0()
 	{
 		Battle(4);
+		LevelMusic("tutorialMusic", "forestAmbience", 4);
 		Place("Hero", 5, 5);
 		Place("Dwarf", 4, 5);
 		Place("Dwarf", 6, 5);

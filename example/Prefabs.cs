@@ -95,6 +95,7 @@ public static partial class Prefabs
 			Asset(effect, o => { o.AddComponent<ParticleSystem>(); Effect(o); });
 		Asset("HeroMesh", o => Quad("body", o.transform));
 		BattlePrefabs();
+		BattleEffects();
 		Camp();
 		Trigers();
 		Story();

@@ -10,7 +10,7 @@ using Object = UnityEngine.Object;
 public class BattleTests
 {
 	/// <summary>Starts Level0; board (if any) changes the scene before its first frame: units placed there start with it.</summary>
-	static void Start(Action board)
+	internal static void Start(Action board, bool debug = false)
 	{
 		Action<string> behind = name => {
 			foreach (HeroHelper h in Object.FindObjectsOfType(typeof(HeroHelper))) Object.DestroyImmediate(h);
@@ -20,14 +20,14 @@ public class BattleTests
 		Engine.DoNotLoadFromStream(); // a new game, as the main menu starts it (not a saved one)
 		Engine.isShowMenuDifficult = false; // a comics before it asked for the difficulty menu (a static)
 		HeroItems.current = new Dictionary<string, Item>(); // a new profile: no sword that a new game before it gave
-		try { Play.Start("Level0", false); }
+		try { Play.Start("Level0", debug); }
 		finally { PlayerLoop.sceneLoaded -= behind; }
 		Global.difficultLevel = DifficultTypes.Normal;
 		UnityEngine.Random.seed = 7;
 		Run("frames 5");
 	}
 
-	static string Run(params string[] commands)
+	internal static string Run(params string[] commands)
 	{
 		StringWriter output = new StringWriter();
 		foreach (string c in commands) Play.Run(c, output);
@@ -36,7 +36,7 @@ public class BattleTests
 
 	/// <summary>Presses the button and runs the turn it starts to its end (the engine free for the next command);
 	/// returns the damage labels that it showed.</summary>
-	static List<string> Turn(string press)
+	internal static List<string> Turn(string press)
 	{
 		List<string> labels = new List<string>();
 		Run(press);
@@ -50,7 +50,7 @@ public class BattleTests
 	}
 
 	/// <summary>The unit that the scene placed on the cell (before its Start puts it on the field).</summary>
-	static Unit Placed(int x, int z)
+	internal static Unit Placed(int x, int z)
 	{
 		foreach (Unit u in Object.FindObjectsOfType(typeof(Unit)))
 			if (u.transform.position == new Vector3(x, 0, z)) return u;

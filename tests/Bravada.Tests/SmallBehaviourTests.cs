@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -10,6 +11,13 @@ public class SmallBehaviourTests
 		StringWriter output = new StringWriter();
 		foreach (string c in commands) Play.Run(c, output);
 		return output.ToString();
+	}
+
+	/// <summary>Runs frames until an active object of that name is in the scene (or a thousand frames have passed).</summary>
+	static GameObject WaitFor(string name)
+	{
+		for (int i = 0; i < 1000 && !GameObject.Find(name); i++) Play.Frames(1);
+		return GameObject.Find(name);
 	}
 
 	[Fact]
@@ -104,6 +112,115 @@ public class SmallBehaviourTests
 		Assert.False(Screen.lockCursor);
 		Assert.DoesNotContain("curArrow", mouse);
 		Assert.DoesNotContain("name=optionsMusic", mouse);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void InBattleArrowsTrailsAndTheParalysisLiveTheirSecondsOrTurns()
+	{
+		BattleTests.Start(() => Object.Instantiate(Prefabs.Get("Trigers/Consume9Paralyze"), new Vector3(5, 0, 6), Quaternion.identity));
+		BattleTests.Turn("press Forward");
+		FireController[] fires = Object.FindObjectsOfType(typeof(FireController)).Cast<FireController>().ToArray();
+		Assert.Single(fires, f => f.particleSystem.enableEmission);
+		Run("press Forward");
+		GameObject arrow = WaitFor("Arrow(Clone)"), trail = GameObject.Find("trail");
+		Vector3 shot = arrow.transform.position;
+		Assert.Null(trail.transform.parent);
+		Assert.True(trail.particleEmitter.emit);
+		Play.Frames(20);
+		Assert.False(trail.particleEmitter.emit);
+		Assert.True(Vector3.Distance(shot, arrow.transform.position) > 1);
+		Play.Frames(40);
+		Assert.False(arrow);
+		Assert.True(trail);
+		Play.Frames(60);
+		Assert.False(trail);
+		BattleTests.Turn("frames 1");
+		Run("click consume9", "frames 5", "clickon Goblin", "frames 30");
+		DestroyAfterTurns paralysis = Object.FindObjectOfType<DestroyAfterTurns>();
+		Assert.Equal("mesh", paralysis.transform.parent.name);
+		Assert.DoesNotContain(fires, f => f.particleSystem.enableEmission);
+		BattleTests.Turn("press Wait");
+		BattleTests.Turn("press Wait");
+		Assert.Equal(1, paralysis.turns);
+		BattleTests.Turn("press Wait");
+		Run("frames 20");
+		Assert.False(paralysis);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void InBattleTheStickDragsTheSquadAndTheFiredUnitsSoulFliesToItsFire()
+	{
+		BattleTests.Start(null);
+		Run("mouse 500 300", "press JoystickRight 0.6", "hold JoystickMoveForward 3 -1", "frames 100");
+		Assert.Equal(6, Hero.activeHero.z);
+		Run("mousedown", "mouseup", "hold JoystickMoveForward 3 -1", "frames 100");
+		Assert.Equal(6, Hero.activeHero.z);
+		Run("clickon DwarfHealer", "frames 10", "click infoFull", "frames 10", "click infoHire", "frames 5", "click confirmВыгнать");
+		GameObject soul = GameObject.Find("EffectSoulMove(Clone)");
+		Transform mesh = soul.transform.Find("soul");
+		Play.Frames(48);
+		Vector3 screen = Camera.main.WorldToScreenPoint(mesh.position);
+		Assert.InRange(screen.x, 940, 992);
+		Assert.InRange(screen.y, 768 - 140, 768 - 86);
+		Assert.InRange(mesh.localScale.x, 0.5f, 0.56f);
+		Play.Frames(4);
+		Assert.False(soul);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void BattleMusicCrossFadesHitSoundsComeLateAndDampedWhenAlikeAndACriticalFlashes()
+	{
+		Play.Start("MainMenu", false);
+		Play.Frames(300);
+		AudioSource music = SoundMaster.activeObj.MusicSource, ambience = SoundMaster.activeObj.AmbienceSource;
+		BattleTests.Start(() => { // the wolf slashes the front row, critically
+			Unit wolf = BattleTests.Placed(8, 14);
+			wolf.transform.position = new Vector3(5, 0, 6);
+			wolf.critical = 100;
+		});
+		Assert.Equal("menuMusic", music.clip.name);
+		Assert.True(music.volume < 1);
+		Run("press Wait");
+		AudioSource[] hits = new AudioSource[0];
+		for (int i = 0; i < 100 && hits.Length == 0; i++, Play.Frames(1))
+			hits = Object.FindObjectsOfType(typeof(AudioSource)).Cast<AudioSource>().Where(a => a.clip != null && a.clip.name == "DwarfHit0").ToArray();
+		Assert.Equal(2, hits.Length);
+		Assert.DoesNotContain(hits, a => a.isPlaying);
+		Play.Frames(10);
+		Assert.Equal("tutorialMusic", music.clip.name);
+		Assert.Equal(Mathf.Clamp01(SoundMaster.MusicVolume), music.volume);
+		Assert.Equal("forestAmbience", ambience.clip.name);
+		Assert.True(hits.All(a => a.isPlaying));
+		Assert.Equal(hits[0].volume * 0.3f, hits[1].volume, 4);
+		GameObject critical = WaitFor("EffectCritical(Clone)"); // its size and turn random
+		Play.Frames(1);
+		Assert.InRange(critical.transform.localScale.x, 0.7f, 1.3f);
+		Assert.NotEqual(0, critical.transform.eulerAngles.y);
+		Material flash = critical.transform.Find("flash").renderer.sharedMaterial;
+		Play.Frames(15);
+		Assert.Equal(new Vector2(1, 0), flash.mainTextureOffset);
+		Play.Frames(40);
+		Assert.False(critical);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void DevelopmentBuildEditsAUnitsNameBesideItAndTheGameShowsIt()
+	{
+		BattleTests.Start(null, true);
+		string before = ClientSQL.GetTranslate("DwarfArcher");
+		string shown = Run("clickon DwarfArcher", "frames 30", "show");
+		Assert.Contains("Label \"" + before + "\" rect=(10,10,320,240) depth=6\nButton \"\" rect=(10,10,10,10)", shown);
+		string editor = Run("click 15,15", "frames 5", "show");
+		Assert.Contains("TextArea \"DwarfArcher\" rect=(112,384,400,300)", editor);
+		string saved = Run("type Dwarf bowman", "click 515,375", "frames 5", "show");
+		Assert.Contains("Label \"Dwarf bowman\" rect=(10,10,320,240)", saved);
+		Assert.DoesNotContain("TextArea", saved);
+		Assert.Equal("Dwarf bowman", ClientSQL.GetTranslate("DwarfArcher"));
+		ClientSQL.SetTranslate("DwarfArcher", TranslateTypes.Description, before); // the translations are static: the next test sees the file's
 		Assert.Empty(PlayerLoop.exceptions);
 	}
 }
