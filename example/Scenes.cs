@@ -13,8 +13,8 @@ public static partial class Scenes
 		PlayerLoop.RegisterScene("Level1_2", Level1_2);
 		PlayerLoop.RegisterScene("ComicsIntro", ComicsIntro);
 		PlayerLoop.RegisterScene("NewGamePreloader", NewGamePreloader);
-		PlayerLoop.RegisterScene("Credits", null);
-		PlayerLoop.RegisterScene("Preorder", null);
+		PlayerLoop.RegisterScene("Credits", Credits);
+		PlayerLoop.RegisterScene("Preorder", Preorder);
 		PlayerLoop.RegisterScene("Develop", Develop);
 		PlayerLoop.RegisterScene("ComicsHappyEnd", ComicsHappyEnd);
 		PlayerLoop.RegisterScene("MenuSelectWeapon", MenuSelectWeapon);

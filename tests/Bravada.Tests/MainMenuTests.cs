@@ -302,4 +302,40 @@ public class MainMenuTests
 		Run("key Space", "click menuExit", "click confirmExit");
 		Assert.True(PlayerLoop.quit);
 	}
+
+	[Fact]
+	public void TheStudioLogoFadesToTheCreditsWhosePagesGoOnToPreorder()
+	{
+		Play.Start("MainMenu", false);
+		Run("key Space", "click menuCredits", "frames 40");
+		Assert.Equal("Credits", Application.loadedLevelName);
+		Run("frames 60");
+		Assert.Contains("Label \"Bravada\"", Show());
+		Run("click 500,500");
+		Assert.Contains("Label \"Thanks for playing!\"", Show());
+		Run("frames 400");
+		Assert.Contains("Label \"Bravada\"", Show());
+		Assert.Contains("OpenURL: http://studio.example/index_eng.html", Run("click creditsSite"));
+		Run("click creditsNext", "frames 40");
+		Assert.Equal("Preorder", Application.loadedLevelName);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void PreorderOpensItsAddressesAndMenuGoesBackToTheDemoMainMenu()
+	{
+		Play.Start("Preorder", false);
+		Run("frames 100");
+		string opened = Run("click preorderButton", "click preorderLogo", "click creditsYoutube", "click creditsGreenlight");
+		Assert.Contains("OpenURL: http://studio.example/game/play_eng.php", opened);
+		Assert.Contains("OpenURL: http://studio.example/game/index_eng.html", opened);
+		Assert.Contains("OpenURL: http://youtube.example/user/studioVideo", opened);
+		Assert.Contains("OpenURL: http://steamcommunity.example/sharedfiles/filedetails/?id=0", opened);
+		Run("press Menu", "frames 40", "key Space");
+		Assert.Equal("MainMenu", Application.loadedLevelName);
+		Assert.True(Global.isDemo);
+		Assert.Contains("Label \"v 1.012 demo\"", Show());
+		Assert.Contains("OpenURL: http://studio.example/game/play_eng.php", Run("click preorderButton"));
+		Assert.Contains("OpenURL: http://steamcommunity.com/sharedfiles/filedetails/?id=132480936", Run("click menuGreenLight"));
+	}
 }
