@@ -180,6 +180,7 @@ public class MainMenuTests
 		Run("click confirmNew");
 		Assert.Contains("Label \"Do you want to play the tutorial?\"", Show());
 		Assert.True(Loaded(Run("click confirmCancel", "frames 5"), "ComicsIntro"));
+		Engine.isShowMenuDifficult = false; // the intro asks the next battle for the difficulty menu: not the next test's
 	}
 
 	[Fact]
