@@ -28,18 +28,7 @@ public static partial class Scenes
 		Place("Mortar", 2, 13);
 		Place("GoblinBombard", 2, 14);
 
-		ArtilleryAttack artillery = new GameObject("Artillery").AddComponent<ArtilleryAttack>();
-		artillery.damageCenter = 60;
-		artillery.damageSplash = 30;
-		artillery.attackArea = new[] { new Vector2(1, 0), new Vector2(-1, 0), new Vector2(0, 1), new Vector2(0, -1) };
-		artillery.bulletShadow = Prefabs.Get("Prefabs/BulletShadow");
-		artillery.bulletObjs = new[] { Prefabs.Get("Prefabs/Bullet") };
-		artillery.bombEffect = artillery.shotEffect = Prefabs.Get("Prefabs/EffectCritical");
-		artillery.soundBombEffect = Prefabs.Sound("bomb");
-		artillery.soundShotEffect = Prefabs.Sound("shot");
-		artillery.aniShot = Prefabs.Clip("aniShot", 0.5f);
-		artillery.aniPrepared = Prefabs.Clip("aniPrepared", 0.5f);
-		artillery.aniWait = Prefabs.Clip("aniWait", 2);
+		Artillery();
 	}
 }
 

@@ -99,6 +99,7 @@ public static partial class Prefabs
 		Camp();
 		Trigers();
 		Story();
+		TurnEffects();
 	}
 
 	/// <summary>A registered prefab's transform by its path.</summary>
