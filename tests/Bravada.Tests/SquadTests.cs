@@ -320,4 +320,70 @@ public class SquadTests
 		Assert.Same(hero, At((int)start.x - 1, (int)start.z));
 		Assert.Empty(PlayerLoop.exceptions);
 	}
+
+	static bool Has<T>() where T : Component { return Engine.activeObject && Engine.activeObject.GetComponent<T>(); }
+
+	[Fact]
+	public void TheMenuInALevelClosesWindowsFirstPausesAndLeadsToOptionsLoadReportAndExit()
+	{
+		Start("Level0");
+		Turn("press Forward");
+		Run("clickon Goblin", "click infoFull", "press Menu");
+		Assert.Null(Unit.ActiveDescrUnit);
+		Assert.False(Has<MenuGame>());
+		Run("press Menu");
+		Assert.True(Has<MenuGame>());
+		Assert.Equal(0.01f, Time.timeScale);
+		Run("click menuContinue");
+		Assert.False(Has<MenuGame>());
+		Assert.Equal(1, Time.timeScale);
+		Run("press Menu", "click menuOptions");
+		Assert.True(Has<MenuOptions>());
+		Run("press Menu", "click menuLoading");
+		Assert.True(Has<MenuLoad>());
+		Run("click loadCancel", "click menuFeedback", "click 500,300", "type Great game");
+		string sent = Run("click feedbackОтправить", "show");
+		Assert.Contains("OpenURL: mailto:studio.team@mail.example?Subject=" + Global.profile + " game version 1.012&Body=Level0 forward_1 turn_1 difficult_Normal\nGreat game", sent);
+		Assert.Contains("Сообщение отправлено", sent);
+		Run("click infoOk", "press Menu", "click menuFeedback");
+		Assert.Contains("Ошибка активации!", Run("click feedbackАктивировать", "show"));
+		Run("click infoOk", "click feedbackCancel");
+		Assert.False(Has<MenuFeedback>());
+		Assert.Equal(0, Achievements.current.ContainsKey("Backer") ? Achievements.current["Backer"].progress : 0);
+
+		string save = "save/" + Global.profile + "/save.dat";
+		Run("press Menu", "click menuExit");
+		Assert.Contains("Do you really want to quit the game?", Run("show"));
+		Run("click confirmExit", "frames 60");
+		Assert.Equal("MainMenu", Application.loadedLevelName);
+		Assert.True(File.Exists(save));
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void TheChapterStartAsksTheDifficultyAndLoadsAgainFromTheLoadWindow()
+	{
+		Start("NewGamePreloader");
+		Run("frames 60");
+		Assert.Equal("Level1_1", Application.loadedLevelName);
+		string menu = Run("show");
+		Assert.Contains("Toggle [x] \"Normal\" name=diffNormal", menu);
+		Assert.Contains("Комическое описание сложности Normal", menu);
+		Run("click diffEasy");
+		Assert.Equal(DifficultTypes.Easy, Global.difficultLevel);
+		Assert.Contains("Комическое описание сложности Hard", Run("click diffHard", "show"));
+		Run("click diffPlay");
+		Assert.False(Has<MenuDifficult>());
+		Assert.Equal(DifficultTypes.Hard, Global.difficultLevel);
+
+		Engine engine = Engine.activeObject;
+		string levelStart = ClientSQL.GetTranslate("Начало уровня") + " (" + ClientSQL.GetTranslate("ход") + " 0)";
+		Assert.Contains(ClientSQL.GetTranslate("Начало Главы") + " (", Run("press Menu", "click menuLoading", "show"));
+		Run("click load" + levelStart, "click confirm" + ClientSQL.GetTranslate("Загрузка"), "frames 100");
+		Assert.NotSame(engine, Engine.activeObject);
+		Assert.Equal("Level1_1", Application.loadedLevelName);
+		Assert.True(Has<MenuDifficult>()); // the chapter's start asks again
+		Assert.Equal(DifficultTypes.Hard, Global.difficultLevel);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
 }
