@@ -31,7 +31,7 @@ public static partial class Scenes
 		Place("Mortar", 2, 13);
 		Place("GoblinBombard", 2, 14);
 
-		Artillery();
+		Artillery(60, 30);
 	}
 }
 

@@ -18,11 +18,11 @@ public static partial class Scenes
 		PlayerLoop.RegisterScene("Develop", Develop);
 		PlayerLoop.RegisterScene("ComicsHappyEnd", ComicsHappyEnd);
 		PlayerLoop.RegisterScene("MenuSelectWeapon", MenuSelectWeapon);
-		PlayerLoop.RegisterScene("Level3_1", Level3_1);
-		PlayerLoop.RegisterScene("Level3_2", Level3_2);
-		PlayerLoop.RegisterScene("Level3_3", Level3_3);
-		PlayerLoop.RegisterScene("Level3_4", Level3_4);
 		PlayerLoop.RegisterScene("Level4_1", Level4_1);
+		PlayerLoop.RegisterScene("Level4_2", Level4_2);
+		PlayerLoop.RegisterScene("Level4_3", Level4_3);
+		PlayerLoop.RegisterScene("Level4_4", Level4_4);
+		PlayerLoop.RegisterScene("Level5_1", Level5_1);
 	}
 
 	/// <summary>The main camera (tagged MainCamera) with what the GUI3D panels need.</summary>

@@ -1,6 +1,6 @@
 // The turn effects' prefabs and parts (a TurnEffect acts every turn and is saved with it): the fire line of Pursuit,
 // the sea monster and bubbles of MarineStorm, the shells and crewed mortars of ArtilleryAttack, the rocks of Collapse,
-// the lightning of LightningBolts. Each effect acts in a level of its own (Level3_1 to Level3_4, Level4_1).
+// the lightning of LightningBolts. Each effect acts in a level of its own (Level4_1 to Level4_4, Level5_1).
 using UnityEngine;
 
 public static partial class Scenes
@@ -17,12 +17,13 @@ public static partial class Scenes
 	}
 
 	/// <summary>The ArtilleryAttack that every mortar shoots through (the crewed Mortar units and the boss's), with its
-	/// own mortars (children named "mortire", with a body and the crew's head) at the given points.</summary>
-	public static ArtilleryAttack Artillery(params Vector3[] mortires)
+	/// own mortars (children named "mortire", with a body and the crew's head) at the given points. Its shells hurt their
+	/// cell and the four around it.</summary>
+	public static ArtilleryAttack Artillery(float damageCenter, float damageSplash, params Vector3[] mortires)
 	{
 		ArtilleryAttack artillery = new GameObject("Artillery").AddComponent<ArtilleryAttack>();
-		artillery.damageCenter = 60;
-		artillery.damageSplash = 30;
+		artillery.damageCenter = damageCenter;
+		artillery.damageSplash = damageSplash;
 		artillery.attackArea = new[] { new Vector2(1, 0), new Vector2(-1, 0), new Vector2(0, 1), new Vector2(0, -1) };
 		artillery.bulletShadow = Prefabs.Get("Prefabs/BulletShadow");
 		artillery.bulletObjs = new[] { Prefabs.Get("Prefabs/Bullet") };

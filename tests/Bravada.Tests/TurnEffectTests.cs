@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>The turn effects, each in its level as the start runs it (example/Level3_1.cs ...), behind the expiry check,
+/// <summary>The turn effects, each in its level as the start runs it (example/Level4_1.cs ...), behind the expiry check,
 /// with a seeded Random and units that never dodge: what each does to the board after the turns it needs, and an
 /// effect's state brought back by an undo.</summary>
 public class TurnEffectTests
@@ -67,7 +67,7 @@ public class TurnEffectTests
 	[Fact]
 	public void PursuitsLineOfFireMovesUpAndBurnsTheUnitsBehindItTheDeeperTheMore()
 	{
-		Start("Level3_1", () => Find<Pursuit>().startPosZ = 1); // the line starts on the squad's front row
+		Start("Level4_1", () => Find<Pursuit>().startPosZ = 1); // the line starts on the squad's front row
 		Pursuit pursuit = Find<Pursuit>();
 		Assert.Equal(Enumerable.Repeat(5f, 10), Marks("PursuitFire(Clone)").Select(p => p.z));
 		Dictionary<Unit, float> life = Lives();
@@ -86,7 +86,7 @@ public class TurnEffectTests
 	[Fact]
 	public void TheSeasWaveEveryFourthTurnPushesUnitsLeftDrownsThoseAtTheEdgeAndBringsCrabs()
 	{
-		Start("Level3_2");
+		Start("Level4_2");
 		Unit hero = Hero.activeHero, rightDwarf = Engine.tiles[6, 5] as Unit, goblin = Engine.tiles[3, 9] as Unit;
 		for (int i = 0; i < 3; i++) Turn("press Wait");
 		Assert.Equal(new Vector3(5, 0, 5), hero.transform.position);
@@ -103,7 +103,7 @@ public class TurnEffectTests
 	[Fact]
 	public void ArtilleryMarksTargetsInTheSquadsRowsEveryThirdTurnAndHitsThemTheTurnAfter()
 	{
-		Start("Level3_3");
+		Start("Level4_3");
 		ArtilleryAttack artillery = Find<ArtilleryAttack>();
 		bool hit = false;
 		for (int turn = 1; turn <= 12 && !hit; turn++)
@@ -132,7 +132,7 @@ public class TurnEffectTests
 	[Fact]
 	public void RocksFallMoreEachTurnOnTheCellsMarkedBlockingFreeOnesAndHurtingUnits()
 	{
-		Start("Level3_4", () => { Find<Collapse>().rockCount = 40; Find<Collapse>().liveRockChance = 0; }); // deep in the collapse
+		Start("Level4_4", () => { Find<Collapse>().rockCount = 40; Find<Collapse>().liveRockChance = 0; }); // deep in the collapse
 		Collapse collapse = Find<Collapse>();
 		bool hurt = false, blocked = false;
 		for (int turn = 1; turn <= 10 && !(hurt && blocked); turn++)
@@ -159,7 +159,7 @@ public class TurnEffectTests
 	[Fact]
 	public void AnUndoBringsBackTheEffectsStateAndItActsFromThatTurn()
 	{
-		Start("Level3_4", () => Find<Collapse>().rockCount = 10);
+		Start("Level4_4", () => Find<Collapse>().rockCount = 10);
 		Turn("press Forward"); // the hero picks up the hourglass
 		Turn("press Wait");
 		float count = Find<Collapse>().rockCount;

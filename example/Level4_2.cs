@@ -1,10 +1,10 @@
-// The scene Level3_2, the shore: the sea on the left (MarineStorm, two parts of the sea) sends a wave every fourth
+// The scene Level4_2, the shore: the sea on the left (MarineStorm, two parts of the sea) sends a wave every fourth
 // turn that pushes the units on the left further left, drowns those at the edge and brings crabs in on the first column.
 using UnityEngine;
 
 public static partial class Scenes
 {
-	public static void Level3_2()
+	public static void Level4_2()
 	{
 		Battle(4);
 		Squad();

@@ -1,10 +1,10 @@
-// The scene Level3_4, the collapsing cave: rocks fall (Collapse), more each turn; their shadows mark the cells a turn
+// The scene Level4_4, the collapsing cave: rocks fall (Collapse), more each turn; their shadows mark the cells a turn
 // ahead, a rock that lands on a free cell blocks it (a live one later on), one that lands on a unit hurts it.
 using UnityEngine;
 
 public static partial class Scenes
 {
-	public static void Level3_4()
+	public static void Level4_4()
 	{
 		Battle(4);
 		Squad();
