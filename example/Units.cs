@@ -70,7 +70,7 @@ public static partial class Prefabs
 		UnitPrefab<Unit>("Bat", TeamTypes.Enemy1, u => Stats(u, 20, 6, 9, AttackTypes.AllAround, 1, AITypes.None).dexterity = 20);
 		UnitPrefab<Unit>("Orc", TeamTypes.Enemy1, u => { Stats(u, 90, 20, 3, AttackTypes.Slash2, 1, AITypes.MoveToHero).defence = 20; u.ExpCoefForUnit = 2; u.regeneration = 5; });
 		UnitPrefab<Healer>("GoblinHealer", TeamTypes.Enemy1, u => Stats(u, 30, 12, 5, AttackTypes.HealPoint, 2, AITypes.BufferAttack));
-		UnitPrefab<BufferDamage>("GoblinDrummer", TeamTypes.Enemy1, u => Stats(u, 30, 10, 8, AttackTypes.FwdPointInit, 2, AITypes.BufferAttack));
+		UnitPrefab<BufferDamage>("GoblinDrummer", TeamTypes.Enemy1, u => Stats(u, 30, 10, 8, AttackTypes.FwdPointFirst, 2, AITypes.BufferAttack));
 		UnitPrefab<BufferDefence>("GoblinShield", TeamTypes.Enemy1, u => Stats(u, 30, 20, 8, AttackTypes.FwdPointFirst, 2, AITypes.BufferAttack));
 		UnitPrefab<BufferTurn>("GoblinHorn", TeamTypes.Enemy1, u => Stats(u, 30, 0, 9, AttackTypes.FwdPointFirst, 2, AITypes.BufferAttack));
 		UnitPrefab<Kamikadze>("GoblinBomber", TeamTypes.Enemy1, u => Stats(u, 20, 5, 2, AttackTypes.Point, 1, AITypes.MoveForward).damageOnKnockout = 30);

@@ -24,7 +24,7 @@ public class BattleTests
 		finally { PlayerLoop.sceneLoaded -= behind; }
 		Global.difficultLevel = DifficultTypes.Normal;
 		UnityEngine.Random.seed = 7;
-		Run("frames 5");
+		Run("frames 30"); // past the level's fade
 	}
 
 	internal static string Run(params string[] commands)
@@ -74,6 +74,20 @@ public class BattleTests
 		Mouse(toX, 0, toZ);
 		Run("frames 5", "mouseup");
 		for (int i = 0; i < 1000 && !Engine.IsControllIsFree(); i++) Play.Frames(1);
+	}
+
+	/// <summary>Level0 with only its hero; then units ("Name x z") are placed: a known board.</summary>
+	static void KnownBoard(params string[] units)
+	{
+		Start(() => {
+			foreach (Unit u in Object.FindObjectsOfType(typeof(Unit)))
+				if (!(u is Hero)) Object.DestroyImmediate(u.gameObject);
+			foreach (string u in units)
+			{
+				string[] w = u.Split(' ');
+				Scenes.Place(w[0], int.Parse(w[1]), int.Parse(w[2]));
+			}
+		});
 	}
 
 	/// <summary>The first goblin, dying, stands its ground before the hero.</summary>
@@ -271,5 +285,132 @@ public class BattleTests
 		}
 		Assert.Equal(TeamTypes.Player, healer.team);
 		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void TheSpecialUnitsHealBlastBlockHatchAndLevelTheirGroup()
+	{
+		Start(() => {
+			Object.DestroyImmediate(Placed(5, 5).gameObject);
+			Scenes.Place("Elder", 5, 5);
+			Placed(4, 4).transform.position = new Vector3(10, 0, 3);
+			Placed(4, 5).life = 40;
+			Placed(4, 12).transform.position = new Vector3(6, 0, 6); // the rock
+			Placed(2, 18).transform.position = new Vector3(3, 0, 7); // the egg, in the bomber's blast
+			Placed(6, 16).transform.position = new Vector3(4, 0, 6); // the bomber
+			foreach (Unit u in new[] { Placed(3, 7), Placed(4, 6) }) { u.life = 1; u.unitAI = AITypes.DoNotMove; }
+		});
+		Unit elder = Hero.activeHero, dwarf = At(4, 5), rock = At(6, 6), bomber = At(4, 6), camp = At(4, 21);
+		Assert.Equal(3, camp.level);
+		Assert.Equal(40 * Mathf.Pow(1 + Global.unitGrainByLevel, 2), camp.life, 3);
+		Turn("press Wait");
+		Assert.Equal(40 + elder.damage - 30 * 0.95f, dwarf.life, 3); // the elder's heal, then the bomber's blast
+		Assert.Equal(elder.maxLife - 30, elder.life, 3);
+		Unit spider = At(3, 7);
+		Assert.Equal("Spider", spider.name);
+		Assert.Equal(2, spider.level);
+		Assert.Equal(TeamTypes.Enemy1, spider.team);
+		Turn("press Forward");
+		Assert.False(bomber);
+		Assert.Equal("Dwarf", At(6, 5).name); // the rock holds it back
+		Assert.Equal(500, rock.life);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void EachAttackAreaHitsItsCells()
+	{
+		KnownBoard("Goblin 5 12", "Dwarf 5 11", "Dwarf 4 12", "Dwarf 6 12", "Dwarf 5 13", "Dwarf 4 11", "Dwarf 6 13", "Dwarf 5 14");
+		Unit goblin = At(5, 12);
+		goblin.critical = 0;
+		var cases = new (AttackTypes type, int range, string cells)[] {
+			(AttackTypes.Point, 1, "4,11"), // all alike: the first found
+			(AttackTypes.Cross5, 1, "4,12 5,11 5,13 6,12"),
+			(AttackTypes.Explosion9, 1, "4,11 4,12 5,11 5,13 6,12 6,13"),
+			(AttackTypes.AllAround, 1, "4,11 4,12 5,11 5,13 6,12 6,13"),
+			(AttackTypes.Line, 3, "5,13 5,14"),
+			(AttackTypes.Slash2, 1, "5,13 6,13"),
+			(AttackTypes.Slash3, 1, "5,13 6,12 6,13"),
+			(AttackTypes.FwdPointFirst, 3, "5,11"), // the enemy's forward is the squad's back
+			(AttackTypes.FwdLineRange, 3, "5,13 5,14"),
+			(AttackTypes.FwdPointInit, 3, "5,14"),
+		};
+		foreach (var c in cases)
+		{
+			foreach (Unit u in Engine.playerUnits) { u.maxLife = u.life = 1000; u.dexterity = 0; }
+			goblin.attackType = c.type;
+			goblin.hitRange = c.range;
+			int dead;
+			float time = Time.time;
+			goblin.Attack(out dead, ref time);
+			List<string> hit = Engine.playerUnits.FindAll(u => u.life < 1000).ConvertAll(u => u.x + "," + u.z);
+			hit.Sort(StringComparer.Ordinal);
+			Assert.True(c.cells == string.Join(" ", hit), c.type + ": " + string.Join(" ", hit));
+		}
+	}
+
+	[Fact]
+	public void CritsDodgesShieldsDefencesAndBuffersChangeTheBlow()
+	{
+		KnownBoard("Goblin 4 12", "GoblinShield 4 13", "Goblin 5 12", "GoblinDrummer 5 13", "Goblin 6 12", "GoblinHorn 6 13",
+			"Dwarf 4 11", "Dwarf 5 11", "Dwarf 6 11");
+		Unit goblin = At(5, 12), dwarf = At(5, 11);
+		Func<Unit, int, float> blow = (attacker, critical) => { // the life that the squad lost
+			foreach (Unit u in Engine.playerUnits) { u.maxLife = u.life = 1000; u.dexterity = 0; }
+			foreach (Unit u in Engine.activeUnits) u.critical = u == attacker ? critical : 0;
+			int dead;
+			float time = Time.time, before = 0;
+			foreach (Unit u in Engine.playerUnits) before += u.life;
+			attacker.Attack(out dead, ref time);
+			foreach (Unit u in Engine.playerUnits) before -= u.life;
+			return before;
+		};
+		Assert.Equal(goblin.damage * 0.95f, blow(goblin, 0), 3); // the dwarf's defence: 5 %
+		Assert.Equal(goblin.damage * Global.criticalCoef * 0.95f, blow(goblin, 100), 3);
+		dwarf.dexterity = 100;
+		Assert.Equal(Time.time + Global.activeObj.aniAvoid.length, dwarf.InputDamage(10, DamageTypes.Physic, Time.time, false), 3);
+		Assert.Equal(1000, dwarf.life); // dodged
+		dwarf.dexterity = 0;
+		dwarf.defenceShield = 6;
+		dwarf.InputDamage(10, DamageTypes.Physic, Time.time, false);
+		Assert.Equal(1000 - 4 * 0.95f, dwarf.life, 3);
+		Assert.Equal(0, dwarf.defenceShield);
+
+		blow(At(4, 13), 0);
+		Assert.Equal(At(4, 13).damage, At(4, 12).defenceShield, 3);
+		blow(At(5, 13), 0);
+		Assert.Equal(At(5, 13).damage, goblin.damageBuff, 3);
+		Assert.Equal((goblin.damage + At(5, 13).damage) * 0.95f, blow(goblin, 0), 3);
+		Assert.Equal(At(6, 12).damage * 0.95f, blow(At(6, 13), 0), 3); // the horn's turn for the goblin before it
+	}
+
+	[Fact]
+	public void TheSquadKeepsFourRowsAndTheColumnAdvancesOverEmptyRearRows()
+	{
+		KnownBoard("Dwarf 5 4", "Dwarf 5 6", "Dwarf 5 7", "Dwarf 5 8");
+		Turn("press Forward");
+		string[] phrases = (string[])typeof(Engine).GetField("noWayMessages", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+		Assert.Contains(GUI.controls, c => c.kind == "Label" && Array.IndexOf(phrases, c.text) >= 0);
+		Assert.Equal("Dwarf", At(5, 8).name);
+		Assert.Equal(4, Engine.activeObject.z);
+
+		KnownBoard();
+		Turn("press Wait");
+		Assert.Equal(5, Engine.activeObject.z);
+		Turn("press Wait");
+		Assert.Equal(5, Engine.activeObject.z);
+		Assert.Equal(1, Engine.forwardTurnNumber);
+	}
+
+	[Fact]
+	public void UnitsAttackInInitiativeOrderTheHigherLevelFirst()
+	{
+		Start(null);
+		Turn("press Wait");
+		List<Unit> order = Engine.activeUnits;
+		Assert.Contains(order, u => u.level == 3);
+		for (int i = 1; i < order.Count; i++)
+			Assert.True(order[i - 1].initiative > order[i].initiative || order[i - 1].initiative == order[i].initiative && order[i - 1].level >= order[i].level,
+				order[i - 1].name + " before " + order[i].name);
 	}
 }
