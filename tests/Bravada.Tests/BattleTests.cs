@@ -24,7 +24,7 @@ public class BattleTests
 		finally { PlayerLoop.sceneLoaded -= behind; }
 		Global.difficultLevel = DifficultTypes.Normal;
 		UnityEngine.Random.seed = 7;
-		Run("frames 30"); // past the level's fade
+		Run("frames 5");
 	}
 
 	internal static string Run(params string[] commands)
@@ -388,6 +388,7 @@ public class BattleTests
 	public void TheSquadKeepsFourRowsAndTheColumnAdvancesOverEmptyRearRows()
 	{
 		KnownBoard("Dwarf 5 4", "Dwarf 5 6", "Dwarf 5 7", "Dwarf 5 8");
+		Run("frames 25"); // past the level's fade, that hides the GUI
 		Turn("press Forward");
 		string[] phrases = (string[])typeof(Engine).GetField("noWayMessages", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
 		Assert.Contains(GUI.controls, c => c.kind == "Label" && Array.IndexOf(phrases, c.text) >= 0);
