@@ -28,13 +28,16 @@ public static partial class Prefabs
 		return go;
 	}
 
-	/// <summary>A quad with a renderer: the GUI3D panels, cells and meshes.</summary>
+	/// <summary>A quad with a renderer: the GUI3D panels, cells and meshes (flat: a box collider added to it fits it).</summary>
 	public static GameObject Quad(string name, Transform parent)
 	{
 		GameObject go = Obj(name, parent);
+		go.AddComponent<MeshFilter>().sharedMesh = quad;
 		go.AddComponent<MeshRenderer>().sharedMaterial = Mat(name);
 		return go;
 	}
+
+	static Mesh quad = new Mesh { name = "Quad", bounds = new Bounds(Vector3.zero, new Vector3(1, 1, 0)) };
 
 	/// <summary>A prefab that a field names (no path of the game's): registered under Prefabs/name, built by build.</summary>
 	public static GameObject Asset(string name, Action<GameObject> build)

@@ -32,7 +32,7 @@ namespace UnityEngine
 		public void Pause() { isPlaying = false; }
 	}
 	public class Font : Object { }
-	public class Mesh : Object { }
+	public class Mesh : Object { public Bounds bounds; }
 
 	public class Shader : Object
 	{
@@ -98,11 +98,39 @@ namespace UnityEngine
 		public bool enabled { get { return enabledField; } set { enabledField = value; } }
 		public bool isTrigger;
 		public virtual Bounds bounds { get { return new Bounds(transform.position, Renderer.Abs(transform.lossyScale)); } }
+		internal virtual bool IntersectRay(Ray ray, out float distance) { return bounds.IntersectRay(ray, out distance); }
 	}
 	public class BoxCollider : Collider
 	{
 		public Vector3 center = Vector3.zero, size = Vector3.one;
 		public override Bounds bounds { get { return new Bounds(transform.TransformPoint(center), Renderer.Abs(Vector3.Scale(transform.lossyScale, size))); } }
+		/// <summary>Added to an object with a mesh, the box fits the mesh (a quad's box is flat).</summary>
+		internal void FitMesh()
+		{
+			MeshFilter filter = GetComponent<MeshFilter>();
+			if (filter == null || filter.sharedMesh == null) return;
+			center = filter.sharedMesh.bounds.center;
+			size = filter.sharedMesh.bounds.size;
+		}
+		/// <summary>The box turns with its transform.</summary>
+		internal override bool IntersectRay(Ray ray, out float distance)
+		{
+			Vector3 half = Renderer.Abs(Vector3.Scale(transform.lossyScale, size)) * 0.5f, p = transform.TransformPoint(center) - ray.origin;
+			Vector3[] axes = { transform.right, transform.up, transform.forward };
+			float tmin = 0, tmax = float.MaxValue;
+			distance = 0;
+			for (int i = 0; i < 3; i++)
+			{
+				float e = Vector3.Dot(axes[i], p), f = Vector3.Dot(axes[i], ray.direction);
+				if (Mathf.Abs(f) < 1e-8f) { if (Mathf.Abs(e) > half[i]) return false; continue; }
+				float t1 = (e - half[i]) / f, t2 = (e + half[i]) / f;
+				if (t1 > t2) { float t = t1; t1 = t2; t2 = t; }
+				tmin = Mathf.Max(tmin, t1); tmax = Mathf.Min(tmax, t2);
+				if (tmin > tmax) return false;
+			}
+			distance = tmin;
+			return true;
+		}
 	}
 	public class MeshCollider : Collider { }
 	public class SphereCollider : Collider { public float radius = 0.5f; }
@@ -120,7 +148,7 @@ namespace UnityEngine
 		public const int DefaultRaycastLayers = ~(1 << 2);
 		public static bool Raycast(Ray ray, out RaycastHit hit) { return Raycast(ray, out hit, float.PositiveInfinity, DefaultRaycastLayers); }
 		public static bool Raycast(Ray ray, out RaycastHit hit, float distance) { return Raycast(ray, out hit, distance, DefaultRaycastLayers); }
-		/// <summary>Against the world bounds of enabled colliders, layer mask respected; the nearest hit.</summary>
+		/// <summary>Against enabled colliders (a box turned with its transform, others by their world bounds), layer mask respected; the nearest hit.</summary>
 		public static bool Raycast(Ray ray, out RaycastHit hit, float distance, int layerMask)
 		{
 			hit = new RaycastHit();
@@ -133,7 +161,7 @@ namespace UnityEngine
 				{
 					Collider col = c as Collider;
 					float d;
-					if (col == null || col.destroyed || !col.enabledField || !col.bounds.IntersectRay(ray, out d) || d > best) continue;
+					if (col == null || col.destroyed || !col.enabledField || !col.IntersectRay(ray, out d) || d > best) continue;
 					if (found && d == best) continue;
 					best = d; found = true;
 					hit = new RaycastHit { point = ray.GetPoint(d), distance = d, collider = col };

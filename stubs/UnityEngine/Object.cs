@@ -140,6 +140,7 @@ namespace UnityEngine
 		{
 			Component c = (Component)Activator.CreateInstance(type, true);
 			AttachComponent(c);
+			if (c is BoxCollider) ((BoxCollider)c).FitMesh();
 			if (activeInHierarchy) Messages.Awaken(c);
 			return c;
 		}

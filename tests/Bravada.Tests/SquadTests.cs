@@ -386,4 +386,63 @@ public class SquadTests
 		Assert.Equal(DifficultTypes.Hard, Global.difficultLevel);
 		Assert.Empty(PlayerLoop.exceptions);
 	}
+
+	[Fact]
+	public void TheInventoryShowsTheItemsInPagesAndEquipsAHelmAndAWeaponThatTheHerosParametersFollow()
+	{
+		Start("Level0", () => {
+			foreach (UnityEngine.Object o in Resources.LoadAll("Items")) // the profile holds every item but the empty cell
+				if (o.name != "EmptyCell") (HeroItems.current[o.name] = Item.LoadItem(o.name)).quality = o.name == "IronHelm" ? 2 : 0;
+		});
+		Hero hero = Hero.activeHero;
+		Assert.Equal(new[] { 30 * 1.2f, 0 }, new[] { hero.damage, hero.defence }); // the wooden sword
+		Run("press Inventory", "frames 5");
+		Assert.Same(hero, Unit.ActiveDescrUnit);
+		Assert.True(GameObject.Find("IronHelm")); // the best first
+		Assert.False(GameObject.Find("EmptyCell")); // fifteen items a page: the first is full
+		Run("click inventoryNextList", "frames 2");
+		Assert.False(GameObject.Find("IronHelm"));
+		Assert.True(GameObject.Find("EmptyCell"));
+		Run("click inventoryPrevList", "frames 2");
+
+		Run("clickon IronHelm");
+		string info = Run("show");
+		Assert.Contains("name=inventoryChangeSkin", info);
+		Assert.Contains("Button \"Надеть\" name=inventoryUseItem", info);
+		Run("click inventoryChangeSkin", "click inventoryChangeSkin", "click inventoryUseItem"); // from its own quality 2 round to 1
+		Assert.Equal(1, HeroItems.current["IronHelm"].skin);
+		Run("clickon Axe", "click inventoryUseItem");
+		Assert.Equal(new[] { 30 * 1.3f, 30 }, new[] { hero.damage, hero.defence });
+		Run("click InventoryClose");
+		Assert.Null(Unit.ActiveDescrUnit);
+		Assert.True(hero.objectRender.transform.Find("Head")); // the profile's head on the model
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void ANewItemIsTakenFromItsPopupTheMoneyHatPaysForAKillAndAnAchievementGivesItsPrize()
+	{
+		Start("Level0", () => Scenes.Place("GoblinBombard", 6, 6)); // it stays beside the hero, who strikes before the dwarves
+		Hero hero = Hero.activeHero;
+		HeroItems.UpdateItem("Сylinder_hat", 1);
+		Assert.Contains("Button \"Взять\" name=itemTake", Run("frames 2", "show"));
+		Run("click itemTake");
+		Assert.Same(hero, Unit.ActiveDescrUnit); // the inventory with the new item on
+		Run("click InventoryClose");
+		Assert.Equal(15, hero.defence);
+
+		At(6, 6).life = 1;
+		Turn("press Wait");
+		Assert.InRange(Engine.money, 1, 4); // the hat's coins for the hero's knock-out
+
+		int items = HeroItems.current.Count;
+		Engine.money = 100;
+		string prize = Run("frames 2", "show");
+		Assert.Contains(ClientSQL.GetTranslate("Достижение"), prize);
+		Assert.Contains("Scrooge", prize);
+		Run("click infoOk");
+		Assert.Equal(items + 1, HeroItems.current.Count); // a random item of the first quality
+		Assert.Contains("Button \"Взять\" name=itemTake", Run("show"));
+		Assert.Empty(PlayerLoop.exceptions);
+	}
 }
