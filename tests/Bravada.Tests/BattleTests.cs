@@ -14,13 +14,13 @@ public class BattleTests
 	{
 		Action<string> behind = name => {
 			foreach (HeroHelper h in Object.FindObjectsOfType(typeof(HeroHelper))) Object.DestroyImmediate(h);
+			HeroItems.current = new Dictionary<string, Item>(); // a new profile: no sword that a new game before it gave
 			if (board != null) board();
 		};
 		PlayerLoop.sceneLoaded += behind;
 		Engine.DoNotLoadFromStream(); // a new game, as the main menu starts it (not a saved one)
 		Engine.isShowMenuDifficult = false; // a comics before it asked for the difficulty menu (a static)
-		HeroItems.current = new Dictionary<string, Item>(); // a new profile: no sword that a new game before it gave
-		try { Play.Start("Level0", debug); }
+		try { Play.Start("Level0", debug); } // (HeroItems is first read once the items are registered)
 		finally { PlayerLoop.sceneLoaded -= behind; }
 		Global.difficultLevel = DifficultTypes.Normal;
 		UnityEngine.Random.seed = 7;
