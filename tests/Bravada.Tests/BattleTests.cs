@@ -414,4 +414,43 @@ public class BattleTests
 			Assert.True(order[i - 1].initiative > order[i].initiative || order[i - 1].initiative == order[i].initiative && order[i - 1].level >= order[i].level,
 				order[i - 1].name + " before " + order[i].name);
 	}
+
+	[Fact]
+	public void TheHudShowsHealthBarsTheSpeedOrderHintArrowsAndTheUnitDescription()
+	{
+		Start(null);
+		Hero hero = Hero.activeHero;
+		hero.life = 20;
+		Consumes.SetCountOf(ConsumeTypes.Heal, 1);
+		Turn("press Wait"); // the hero ends it below a third of its life, with a heal at hand
+		Func<string, bool> shown = texture => GUI.controls.Exists(c => c.text == texture);
+		bool arrow = false;
+		for (int i = 0; i < 80 && !arrow; i++) arrow = Run("frames 1") == "" && shown("texUpgradeArrow");
+		Assert.True(arrow);
+		Assert.Contains(GUI.controls, c => c.text == "texHBFront" && Math.Abs(c.rect.width - 58 * hero.lifePart) < 0.5f);
+		Assert.Equal(Engine.activeUnits.FindAll(u => u.isUnitDesrc).Count, GUI.controls.FindAll(c => c.text == "texHBBack").Count);
+		Global.difficultLevel = DifficultTypes.Hard;
+		for (int i = 0; i < 80 && arrow; i++) arrow = !(Run("frames 1") == "" && shown("texUpgradeArrow"));
+		Assert.True(arrow);
+
+		Run("press ShowSpeed");
+		Rect enemyRect = new Rect(Engine.activeRect.x, Engine.activeRect.y + 2, Engine.activeRect.width, 12);
+		Unit fastest = Engine.activeUnits.Find(u => u.isUnitDesrc && enemyRect.Contains(u.pos));
+		GUIControl first = GUI.controls.Find(c => c.kind == "Label" && c.text == "1");
+		Assert.Equal(Camera.main.WorldToScreenPoint(fastest.transform.position).x, first.rect.x, 0);
+		Assert.Contains(GUI.controls, c => c.kind == "Label" && c.text == "2");
+
+		string description = Run("clickon Goblin", "show");
+		Assert.Contains("Label \"Goblin\" rect=(10,10,320,240) depth=6", description);
+		Assert.Contains("Toggle [ ] \"\" name=infoPin", description);
+		string full = Run("click infoPin", "click infoFull", "show");
+		Assert.Contains("Box \"Информация\"", full);
+		Assert.Contains("Button \"Нанять\" name=infoHire rect=(132,104,126,40) depth=4 disabled", full); // no soul to hire it with
+		string pinned = Run("click infoClose", "show");
+		Assert.Contains("Toggle [x] \"\" name=infoPin", pinned);
+		Assert.Contains("Label \"Goblin\" rect=(10,10,320,240) depth=6", pinned);
+		Run("click infoPin");
+		Assert.False(DescrMonoBeh.isPin);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
 }
