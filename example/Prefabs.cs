@@ -90,7 +90,8 @@ public static partial class Prefabs
 	{
 		LayerMask.layerNames = new[] { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Ground" };
 		Register("Defaults", DefaultsPrefab());
-		Register("heads/_Default", HeadPrefab("_Default"));
+		foreach (string head in new[] { "_Default", "RedBeard", "Bald" })
+			Register("heads/" + head, HeadPrefab(head));
 		Asset("Grid", o => Quad("grid", o.transform));
 		Asset("AttackAreaCube", o => o.AddComponent<MeshRenderer>());
 		Asset("MoveArrow", o => Quad("arrow", o.transform));

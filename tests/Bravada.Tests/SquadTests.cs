@@ -391,6 +391,8 @@ public class SquadTests
 	public void TheInventoryShowsTheItemsInPagesAndEquipsAHelmAndAWeaponThatTheHerosParametersFollow()
 	{
 		Start("Level0", () => {
+			HeroItems.CreateNewProfileFile(Global.profile, Head.LoadHead("RedBeard")); // a profile with its own head
+			HeroItems.ReLoadProgress();
 			foreach (UnityEngine.Object o in Resources.LoadAll("Items")) // the profile holds every item but the empty cell
 				if (o.name != "EmptyCell") (HeroItems.current[o.name] = Item.LoadItem(o.name)).quality = o.name == "IronHelm" ? 2 : 0;
 		});
@@ -415,7 +417,8 @@ public class SquadTests
 		Assert.Equal(new[] { 30 * 1.3f, 30 }, new[] { hero.damage, hero.defence });
 		Run("click InventoryClose");
 		Assert.Null(Unit.ActiveDescrUnit);
-		Assert.True(hero.objectRender.transform.Find("Head")); // the profile's head on the model
+		Assert.Same(Head.LoadHead("RedBeard").transform.Find("mesh").renderer.sharedMaterial, hero.objectRender.transform.Find("Head").renderer.sharedMaterial);
+		Head.current = Head.LoadHead("_Default");
 		Assert.Empty(PlayerLoop.exceptions);
 	}
 
