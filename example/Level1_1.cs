@@ -1,8 +1,8 @@
 // The scene Level1_1, the camp at the first chapter's start: the squad with consumables to pick up (three on its first
-// step) and the lesson that opens the tactic mode, a treasure chest with the money hat, the vendor (five rows ahead), a mortar for the squad and one that a
-// goblin crew fires (ArtilleryAttack), and a few goblins. Its prefabs: the chest, vendor and mortar units, the cookie
-// pot that the Cookies consumable puts down, the hero's items, the mortar's shells, and the portraits of the
-// difficulty menu that the chapter start shows.
+// step) and the lesson that opens the tactic mode, a treasure chest with the money hat, the vendor (five rows ahead),
+// a mortar for the squad and one that a goblin crew fires (ArtilleryAttack), and a few goblins. Its prefabs: the chest,
+// vendor and mortar units, the cookie pot that the Cookies consumable puts down, the hero's items, the mortar's shells,
+// and the portraits of the difficulty menu that the chapter start shows.
 using System;
 using UnityEngine;
 using Object = UnityEngine.Object;
