@@ -13,7 +13,7 @@ public class BattleTests
 	internal static void Start(Action board, bool debug = false)
 	{
 		Action<string> behind = name => {
-			foreach (HeroHelper h in Object.FindObjectsOfType(typeof(HeroHelper))) Object.DestroyImmediate(h);
+			Behind(name);
 			HeroItems.current = new Dictionary<string, Item>(); // a new profile: no sword that a new game before it gave
 			if (board != null) board();
 		};
@@ -25,6 +25,12 @@ public class BattleTests
 		Global.difficultLevel = DifficultTypes.Normal;
 		UnityEngine.Random.seed = 7;
 		Run("frames 5");
+	}
+
+	/// <summary>The expiry check removed from a scene just built, before its Start.</summary>
+	static void Behind(string scene)
+	{
+		foreach (HeroHelper h in Object.FindObjectsOfType(typeof(HeroHelper))) Object.DestroyImmediate(h);
 	}
 
 	internal static string Run(params string[] commands)
@@ -451,6 +457,42 @@ public class BattleTests
 		Assert.Contains("Label \"Goblin\" rect=(10,10,320,240) depth=6", pinned);
 		Run("click infoPin");
 		Assert.False(DescrMonoBeh.isPin);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void TheHerosDeathEndsTheGameInTheLoadWindowWhoseUndoRestoresTheTurnBefore()
+	{
+		Start(() => {
+			Unit goblin = Placed(5, 10);
+			goblin.transform.position = new Vector3(5, 0, 6);
+			goblin.unitAI = AITypes.DoNotMove;
+			goblin.maxLife = goblin.life = 1000;
+			goblin.damage = 1;
+		});
+		Consumes.SetCountOf(ConsumeTypes.TurnBack, 1);
+		Hero hero = Hero.activeHero;
+		Turn("press Wait");
+		float firstTurn = At(5, 6).life;
+		Turn("press Wait");
+		Unit goblin = At(5, 6);
+		goblin.damage = 1000;
+		goblin.critical = hero.dexterity = 0;
+		Run("press Wait");
+		bool phrase = false;
+		for (int i = 0; i < 300 && !Engine.activeObject.GetComponent<MenuLoad>(); i++)
+			phrase |= Run("frames 1") == "" && GUI.controls.Exists(c => c.text == ClientSQL.GetTranslate("ГЕРОЙ КОНТУЖЕН"));
+		Assert.True(phrase);
+		Assert.True(hero.life <= 0);
+		string load = Run("frames 5", "show");
+		Assert.Contains("Button \"" + ClientSQL.GetTranslate("Ход назад") + "(-1)\" name=load", load);
+		PlayerLoop.sceneLoaded += Behind; // the undo loads the level again
+		try { Run("click load" + ClientSQL.GetTranslate("Ход назад"), "click confirmOk", "frames 200"); }
+		finally { PlayerLoop.sceneLoaded -= Behind; }
+		Assert.NotSame(hero, Hero.activeHero); // the level again, as the last turn but one left it (the fatal one saved nothing)
+		Assert.True(Hero.activeHero.life > 0);
+		Assert.Equal(firstTurn, At(5, 6).life);
+		Assert.Equal(0, Consumes.GetCountOf(ConsumeTypes.TurnBack));
 		Assert.Empty(PlayerLoop.exceptions);
 	}
 }
