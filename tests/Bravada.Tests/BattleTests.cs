@@ -22,6 +22,7 @@ public class BattleTests
 		Engine.isShowMenuDifficult = false; // a comics before it asked for the difficulty menu (a static)
 		try { Play.Start("Level0", debug); } // (HeroItems is first read once the items are registered)
 		finally { PlayerLoop.sceneLoaded -= behind; }
+		foreach (ConsumeTypes type in Enum.GetValues(typeof(ConsumeTypes))) Consumes.SetCountOf(type, 0); // none left from an earlier test
 		Global.difficultLevel = DifficultTypes.Normal;
 		UnityEngine.Random.seed = 7;
 		Run("frames 5");
