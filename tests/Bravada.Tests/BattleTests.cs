@@ -111,6 +111,7 @@ public class BattleTests
 	[Fact]
 	public void ForwardMovesTheSquadOneCellTheEnemiesAnswerAndTheColumnAdvances()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Start(null);
 		Unit hero = Hero.activeHero, archer = At(5, 4), healer = At(4, 4), goblin = At(5, 10);
 		float cameraZ = Camera.main.transform.position.z;
@@ -136,6 +137,7 @@ public class BattleTests
 	[Fact]
 	public void TheMouseDragsUnitsAndTheSquadDoubleClicksWaitAndSelects()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Start(null);
 		Unit hero = Hero.activeHero, dwarf = At(4, 5), archer = At(5, 4);
 		Drag(5, 0.5f, 5, 5, 7);
@@ -166,6 +168,7 @@ public class BattleTests
 	[Fact]
 	public void ATurnMovesTheEnemiesAndAttacksInInitiativeOrderWithLabelsAndSharedExperience()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Start(() => Placed(5, 10).transform.position = new Vector3(5, 0, 6));
 		Unit goblin = At(5, 6), hero = Hero.activeHero, killer = At(4, 5);
 		Assert.Equal(new[] { "12", "30", "25", "12" }, Turn("press Wait").GetRange(0, 4)); // the goblin, the hero, the dwarf, the healer
@@ -183,6 +186,7 @@ public class BattleTests
 	[Fact]
 	public void TheDeadDropTheirItemsAFallenDwarfLeavesASoulAndAKnockoutTriggerFires()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Start(() => {
 			Placed(5, 10).transform.position = new Vector3(1, 0, 6); // the goblin, beside a lone dwarf
 			Placed(4, 5).transform.position = new Vector3(1, 0, 5);
@@ -208,6 +212,7 @@ public class BattleTests
 	[Fact]
 	public void LevelsComeEveryThousandAndTheFifthForcesTheClassUpgrade()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Start(() => {
 			GoblinInFront();
 			Placed(4, 5).level = 4;
@@ -238,6 +243,7 @@ public class BattleTests
 	[Fact]
 	public void TheHeroPicksAnAbilityAtItsFifthLevelAndLevelsOnAfterIt()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Start(() => {
 			GoblinInFront();
 			Placed(5, 5).SetLevel(4);
@@ -261,6 +267,7 @@ public class BattleTests
 	[Fact]
 	public void APickedUpParalysisStopsAGoblinAndACapturedDwarfServesTheBossUntilHitOrFreed()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Start(() => {
 			Placed(4, 4).transform.position = new Vector3(10, 0, 3); // the healer, out of everyone's reach
 			Object.Instantiate(Prefabs.Get("Trigers/Consume9Paralyze"), new Vector3(5, 0, 6), Quaternion.identity);

@@ -65,6 +65,7 @@ public class MainMenuTests
 	[Fact]
 	public void MainMenuComesUpInEnglishAndOpensOptions()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Play.Start("MainMenu", false);
 		string menu = Run("frames 300", "show");
 		Assert.Contains("Button \"Achievements\" name=menuAchieve", menu);
@@ -86,6 +87,7 @@ public class MainMenuTests
 	[Fact]
 	public void ButtonsAppearOneByOneOrAtOnceOnAKeyAndTheMusicStarts()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Play.Start("MainMenu", false);
 		Run("frames 5");
 		Assert.NotNull(Object.FindObjectOfType(typeof(FadeOutIn)));
@@ -107,6 +109,7 @@ public class MainMenuTests
 	[Fact]
 	public void ProfilesAreCreatedRefusedSelectedAndDeleted()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Directory.files.Clear();
 		Play.Start("MainMenu", false);
 		Run("key Space", "click menuProfile", "click New_Profile", "type Alice", "click profileOk");
@@ -132,6 +135,7 @@ public class MainMenuTests
 	[Fact]
 	public void PlayWithoutAProfileMakesOneThenLoadsTheTutorial()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Directory.files.Clear();
 		Play.Start("MainMenu", false);
 		Run("key Space", "click menuPlay");
@@ -145,6 +149,7 @@ public class MainMenuTests
 	[Fact]
 	public void LoadWindowListsTheSavesByTurnAndLoadsTheChosenOne()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		StartWithAlice();
 		Save("save", "1.005", "Level1_1", 7);
 		Save("check", "1.005", "Level1_1", 5);
@@ -163,6 +168,7 @@ public class MainMenuTests
 	[Fact]
 	public void ASaveThatCannotLoadSaysSo()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		StartWithAlice();
 		Save("save", "0.5", "Level1_1", 7);
 		Run("click menuPlay", "click loadSave");
@@ -173,6 +179,7 @@ public class MainMenuTests
 	[Fact]
 	public void NewGameOverAChapterAsksTwiceThenTheTutorialOrTheIntro()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		StartWithAlice();
 		Save("chapter", "1.005", "Level1_1", 1);
 		Run("click menuPlay", "click New game");
@@ -186,6 +193,7 @@ public class MainMenuTests
 	[Fact]
 	public void OptionsPreviewTheVolumesApplyWritesTheConfigAndBackRestores()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Play.Start("MainMenu", false);
 		int quality = Global.qualityLevel;
 		try
@@ -212,6 +220,7 @@ public class MainMenuTests
 	[Fact]
 	public void AResolutionIsKeptOnOkAndGoesBackOnCancelOrTimeOut()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Play.Start("MainMenu", false);
 		Run("key Space", "click menuOptions", "click optionsScreen");
 		string list = Show();
@@ -235,6 +244,7 @@ public class MainMenuTests
 	[Fact]
 	public void AchievementsShowInTheirColumnsAndOpenTheirPopup()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		StartWithAlice();
 		Run("click menuAchieve");
 		Assert.Contains("Label \"You have no achievements yet!\"", Show());
@@ -270,6 +280,7 @@ public class MainMenuTests
 	[Fact]
 	public void ALanguageFlagAsksInItsLanguageThenSavesItAndQuits()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Play.Start("MainMenu", false);
 		try
 		{
@@ -288,6 +299,7 @@ public class MainMenuTests
 	[Fact]
 	public void ExitAsksByItsToggleOrTheMenuKeyAndTheDialogKeysAnswer()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Play.Start("MainMenu", false);
 		Run("key Space", "click menuExit");
 		Assert.Contains("Label \"Do you really want to quit the game?\"", Show());
@@ -307,6 +319,7 @@ public class MainMenuTests
 	[Fact]
 	public void TheStudioLogoFadesToTheCreditsWhosePagesGoOnToPreorder()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Play.Start("MainMenu", false);
 		Run("key Space", "click menuCredits", "frames 40");
 		Assert.Equal("Credits", Application.loadedLevelName);
@@ -325,6 +338,7 @@ public class MainMenuTests
 	[Fact]
 	public void PreorderOpensItsAddressesAndMenuGoesBackToTheDemoMainMenu()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Play.Start("Preorder", false);
 		Run("frames 100");
 		string opened = Run("click preorderButton", "click preorderLogo", "click creditsYoutube", "click creditsGreenlight");

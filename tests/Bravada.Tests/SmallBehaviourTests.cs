@@ -23,6 +23,7 @@ public class SmallBehaviourTests
 	[Fact]
 	public void MenuBackgroundTexturesScrollAndTheFlipbookShowsThirtyFramesASecond()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Play.Start("MainMenu", false);
 		Play.Frames(50);
 		Material clouds = GameObject.Find("mmClouds").renderer.sharedMaterial;
@@ -44,6 +45,7 @@ public class SmallBehaviourTests
 	[Fact]
 	public void BackgroundAnimationsAndTheDevelopersModelMove()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Play.Start("MainMenu", false);
 		Play.Frames(50);
 		Animation background = GameObject.Find("mmBackground").animation;
@@ -70,6 +72,7 @@ public class SmallBehaviourTests
 	[Fact]
 	public void MenuPlaysItsMusicAmbienceAndButtonSounds()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Play.Start("MainMenu", false);
 		Play.Frames(300);
 		SoundMaster sound = SoundMaster.activeObj;
@@ -94,6 +97,7 @@ public class SmallBehaviourTests
 	[Fact]
 	public void GamepadCursorPressesMenuButtonsSlidersAndGridUntilTheMouseClicks()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Play.Start("MainMenu", false);
 		Screen.SetResolution(800, 600, false);
 		Play.Frames(300);
@@ -118,6 +122,7 @@ public class SmallBehaviourTests
 	[Fact]
 	public void InBattleArrowsTrailsAndTheParalysisLiveTheirSecondsOrTurns()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		BattleTests.Start(() => Object.Instantiate(Prefabs.Get("Trigers/Consume9Paralyze"), new Vector3(5, 0, 6), Quaternion.identity));
 		BattleTests.Turn("press Forward");
 		FireController[] fires = Object.FindObjectsOfType(typeof(FireController)).Cast<FireController>().ToArray();
@@ -152,6 +157,7 @@ public class SmallBehaviourTests
 	[Fact]
 	public void InBattleTheStickDragsTheSquadAndTheFiredUnitsSoulFliesToItsFire()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		BattleTests.Start(null);
 		Run("mouse 500 300", "press JoystickRight 0.6", "hold JoystickMoveForward 3 -1", "frames 100");
 		Assert.Equal(6, Hero.activeHero.z);
@@ -173,6 +179,7 @@ public class SmallBehaviourTests
 	[Fact]
 	public void BattleMusicCrossFadesHitSoundsComeLateAndDampedWhenAlikeAndACriticalFlashes()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Play.Start("MainMenu", false);
 		Play.Frames(300);
 		AudioSource music = SoundMaster.activeObj.MusicSource, ambience = SoundMaster.activeObj.AmbienceSource;
@@ -210,6 +217,7 @@ public class SmallBehaviourTests
 	[Fact]
 	public void DevelopmentBuildEditsAUnitsNameBesideItAndTheGameShowsIt()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		BattleTests.Start(null, true);
 		string before = ClientSQL.GetTranslate("DwarfArcher");
 		string shown = Run("clickon DwarfArcher", "frames 30", "show");

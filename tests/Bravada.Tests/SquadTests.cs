@@ -68,6 +68,7 @@ public class SquadTests
 	[Fact]
 	public void TheChestOpensOnceForTheSquadAndDropsItsItem()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Start("Level1_1");
 		Turn("press Forward");
 		Engine.activeObject.RemoveAllEnemies();
@@ -90,6 +91,7 @@ public class SquadTests
 	[Fact]
 	public void TheVendorSellsAConsumableAtOnceAndAnItemAfterTheConfirm()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Start("Level1_1");
 		Assert.DoesNotContain("vendor(", Run("show")); // six rows ahead
 		Turn("press Forward");
@@ -116,6 +118,7 @@ public class SquadTests
 	[Fact]
 	public void ASquadCrewFiresTheMortarAtTheClickedCellAndAGoblinCrewFiresOnItsOwn()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Start("Level1_1");
 		Unit bombard = At(2, 14);
 		Turn("press Forward");
@@ -137,6 +140,7 @@ public class SquadTests
 	[Fact]
 	public void UndoTurnBringsBackTheTurnBeforeWithItsUnitsTriggersEffectsAndConsumables()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Start("Level1_1");
 		Assert.DoesNotContain("confirmOk", Run("press UndoTurn", "show")); // no TurnBack yet
 		Turn("press Forward");
@@ -161,6 +165,7 @@ public class SquadTests
 	[Fact]
 	public void ADevelopmentBuildQuickSavesLoadsTheLastSaveAndRemovesTheEnemies()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Start("Level0", null, false, true);
 		Turn("press Forward");
 		Vector3 hero = Hero.activeHero.transform.position;
@@ -190,6 +195,7 @@ public class SquadTests
 	[Fact]
 	public void ConsumablesOnUnitsHealLevelShieldParalyzeAndBombThenWaitTheirCooldown()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Start("Level0");
 		foreach (ConsumeTypes t in new[] { ConsumeTypes.Heal, ConsumeTypes.LevelUp, ConsumeTypes.Shield, ConsumeTypes.Paralyze, ConsumeTypes.Bomd })
 			Consumes.SetCountOf(t, 1);
@@ -225,6 +231,7 @@ public class SquadTests
 	[Fact]
 	public void ConsumablesOnTheGroundFromTheBarAndTheQuickPanelAndARightClickCancels()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Start("Level0");
 		foreach (ConsumeTypes t in new[] { ConsumeTypes.Cookies, ConsumeTypes.Mine, ConsumeTypes.SuperChest })
 			Consumes.SetCountOf(t, 1);
@@ -260,6 +267,7 @@ public class SquadTests
 	[Fact]
 	public void FiredUnitsLeaveSoulsThatHireACopyOfAnEnemyOnAFreeCellOnceTheColumnAdvances()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Start("Level0");
 		Assert.Contains("Button \"Нанять\" name=infoHire rect=(132,104,126,40) depth=4 disabled", Run("clickon Goblin", "click infoFull", "show"));
 		Run("click infoClose");
@@ -296,6 +304,7 @@ public class SquadTests
 	[Fact]
 	public void TheTacticModeOpensWithItsAchievementMovesEachUnitOneCellAndAppliesOrCancels()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Start("Level1_1");
 		Run("press Tactic");
 		Assert.False(Engine.isTacticState);
@@ -326,6 +335,7 @@ public class SquadTests
 	[Fact]
 	public void TheMenuInALevelClosesWindowsFirstPausesAndLeadsToOptionsLoadReportAndExit()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Start("Level0");
 		Turn("press Forward");
 		Run("clickon Goblin", "click infoFull", "press Menu");
@@ -363,6 +373,7 @@ public class SquadTests
 	[Fact]
 	public void TheChapterStartAsksTheDifficultyAndLoadsAgainFromTheLoadWindow()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Start("NewGamePreloader");
 		Run("frames 60");
 		Assert.Equal("Level1_1", Application.loadedLevelName);

@@ -30,9 +30,6 @@ public class StoryTests : IDisposable
 	{
 		Console.SetOut(console);
 		PlayerLoop.sceneLoaded -= Behind;
-		SoundMaster.activeObj.MusicSource.Stop(); // the music of one test does not fade into the next one's
-		global::Directory.files.Clear(); // nor do the profile's saves and items (the new game's wooden sword)
-		HeroItems.ReLoadProgress();
 	}
 
 	string Run(params string[] commands)
@@ -74,6 +71,7 @@ public class StoryTests : IDisposable
 	[Fact]
 	public void IntroComicsTypesItsSlidesThenFadesToTheNewGame()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Play.Start("ComicsIntro", false);
 		Seconds(1);
 		string first = "Давным-давно в далёких горах жили гномы.";
@@ -96,6 +94,7 @@ public class StoryTests : IDisposable
 	[Fact]
 	public void ComicsSkipComesAfterASecondAndAHeldKeyPlaysFaster()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Play.Start("ComicsIntro", false);
 		Play.Frames(10);
 		Play.Run("click comicsSkip", output);
@@ -121,6 +120,7 @@ public class StoryTests : IDisposable
 	[Fact]
 	public void BlenderComicsPinsTextAboveItsObjectsAndAnyKeySkips()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Play.Start("ComicsHappyEnd", false);
 		Seconds(0.8f);
 		Assert.Empty(Labels());
@@ -136,6 +136,7 @@ public class StoryTests : IDisposable
 	[Fact]
 	public void NewGamePreloaderGrantsTheSwordAndStartsTheChapterWithTheDifficultyMenu()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		global::Directory.files.Remove(Save("chapter"));
 		global::Directory.files.Remove(Save("levelStart"));
 		Play.Start("NewGamePreloader", false);
@@ -154,6 +155,7 @@ public class StoryTests : IDisposable
 	[Fact]
 	public void SelectWeaponKeepsTheChosenHeroIntoLevel1_1()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Play.Start("MenuSelectWeapon", false);
 		Play.Frames(5);
 		Assert.DoesNotContain("Взять", Run("show"));
@@ -167,6 +169,7 @@ public class StoryTests : IDisposable
 	[Fact]
 	public void TheBatBringsFilmMessagesInTurnAndFliesInWithItsOwn()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		NewGame();
 		Transform cam = Camera.main.transform;
 		int panels = Children(cam, "GUI3DPanel(Clone)"); // the fade's, which stays
@@ -211,6 +214,7 @@ public class StoryTests : IDisposable
 	[Fact]
 	public void AHintSpeaksInABubbleAboveTheHeroForItsTime()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		NewGame();
 		Run("press Forward", "frames 20");
 		for (int i = 0; i < 6 && Helper.activeHelper.isHelperShowing; i++) Run("key Return"); // the films of row 6
@@ -228,6 +232,7 @@ public class StoryTests : IDisposable
 	[Fact]
 	public void TheRainMovieTheFogAndTheCameraLastAcrossTurnsSavesAndLevels()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		NewGame();
 		Transform cam = Camera.main.transform;
 		Assert.Equal(1, Children(cam, "HelperMesh(Clone)")); // CameraController's helper picture
@@ -273,6 +278,7 @@ public class StoryTests : IDisposable
 	[Fact]
 	public void TutorialTextsShowUpToTheirRowAndDamageLabelsRiseAndGo()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Play.Start("Level0", false);
 		Play.Frames(5);
 		GUI3DText[] texts = UnityEngine.Object.FindObjectsOfType(typeof(GUI3DText)).Cast<GUI3DText>().OrderBy(t => t.transform.position.z).ToArray();

@@ -75,6 +75,7 @@ public class TrigerTests
 	[Fact]
 	public void TheFirstRowGivesExperienceAnEffectAndAchievementProgressAndTheCampfireStays()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Start();
 		Triger campfire = Engine.GetTriger(4, 6);
 		Walk(1);
@@ -90,6 +91,7 @@ public class TrigerTests
 	[Fact]
 	public void TheSecondRowPicksUpAMineShowsTheSplashAndStartsTheBossStateAndTheScoutCrushesAPickup()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Start();
 		Walk(2);
 		Assert.Equal(1, Consumes.GetCountOf(ConsumeTypes.Mine)); // AddConsume, by the hero
@@ -103,6 +105,7 @@ public class TrigerTests
 	[Fact]
 	public void TheThirdRowChangesTheMovieAndADwarfSpeaksThenTheHeroSpeaksInTheFilm()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Start();
 		MovieControll.instance.LoadMovie("Clouds");
 		Walk(2);
@@ -119,6 +122,7 @@ public class TrigerTests
 	[Fact]
 	public void TheBatPresentsTheSpiderEggWhenTheSquadReachesItsRow()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Start();
 		Walk(4);
 		Run("press Forward");
@@ -131,6 +135,7 @@ public class TrigerTests
 	[Fact]
 	public void TheBossAndTheDragonArrive()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Start();
 		Walk(6);
 		Unit orc = Engine.tiles[5, 16] as Unit; // AddBoss, five rows ahead of its trigger
@@ -147,6 +152,7 @@ public class TrigerTests
 	[Fact]
 	public void AMinePlacedOnAFreeCellKillsTheScoutThatStepsOnIt()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Start();
 		Walk(4);
 		Unit scout = Engine.tiles[9, 10] as Unit;
@@ -165,6 +171,7 @@ public class TrigerTests
 	[Fact]
 	public void UndoBringsBackTheTrigersOfTheSavedTurnOnly()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Start();
 		Walk(4);
 		Assert.Null(Engine.GetTriger(5, 9)); // HintFilm fired in the fourth turn
@@ -185,6 +192,7 @@ public class TrigerTests
 	[Fact]
 	public void RemoveFromArraysUnregistersEveryCellAndLeavesTheOthers()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Start();
 		Triger points = Scenes.PlaceTriger("ExpBonus", 8, 8);
 		points.activationType = ActivationTypes.OnSelectPoints;
@@ -205,6 +213,7 @@ public class TrigerTests
 	[Fact]
 	public void ATrigerIsSavedOnceAndRestoredByNameWithItsPayloadAndAnUnknownOneIsSkipped()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Start();
 		DynamicTriger line = (DynamicTriger)Engine.GetTriger(1, 10);
 		DealDamage mine = (DealDamage)Scenes.PlaceTriger("MineConsume", 8, 9);
@@ -233,6 +242,7 @@ public class TrigerTests
 	[Fact]
 	public void DeleteTakesTheTrigerOffTheBoardAndASecondDeleteDoesNothing()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Start();
 		DynamicTriger line = (DynamicTriger)Engine.GetTriger(1, 10);
 		StringWriter output = new StringWriter();

@@ -67,6 +67,7 @@ public class TurnEffectTests
 	[Fact]
 	public void PursuitsLineOfFireMovesUpAndBurnsTheUnitsBehindItTheDeeperTheMore()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Start("Level4_1", () => Find<Pursuit>().startPosZ = 1); // the line starts on the squad's front row
 		Pursuit pursuit = Find<Pursuit>();
 		Assert.Equal(Enumerable.Repeat(5f, 10), Marks("PursuitFire(Clone)").Select(p => p.z));
@@ -86,6 +87,7 @@ public class TurnEffectTests
 	[Fact]
 	public void TheSeasWaveEveryFourthTurnPushesUnitsLeftDrownsThoseAtTheEdgeAndBringsCrabs()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Start("Level4_2");
 		Unit hero = Hero.activeHero, rightDwarf = Engine.tiles[6, 5] as Unit, goblin = Engine.tiles[3, 9] as Unit;
 		for (int i = 0; i < 3; i++) Turn("press Wait");
@@ -103,6 +105,7 @@ public class TurnEffectTests
 	[Fact]
 	public void ArtilleryMarksTargetsInTheSquadsRowsEveryThirdTurnAndHitsThemTheTurnAfter()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Start("Level4_3");
 		ArtilleryAttack artillery = Find<ArtilleryAttack>();
 		bool hit = false;
@@ -132,6 +135,7 @@ public class TurnEffectTests
 	[Fact]
 	public void RocksFallMoreEachTurnOnTheCellsMarkedBlockingFreeOnesAndHurtingUnits()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Start("Level4_4", () => { Find<Collapse>().rockCount = 40; Find<Collapse>().liveRockChance = 0; }); // deep in the collapse
 		Collapse collapse = Find<Collapse>();
 		bool hurt = false, blocked = false;
@@ -159,6 +163,7 @@ public class TurnEffectTests
 	[Fact]
 	public void AnUndoBringsBackTheEffectsStateAndItActsFromThatTurn()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Start("Level4_4", () => Find<Collapse>().rockCount = 10);
 		Turn("press Forward"); // the hero picks up the hourglass
 		Turn("press Wait");
