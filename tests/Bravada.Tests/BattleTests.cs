@@ -304,6 +304,7 @@ public class BattleTests
 	[Fact]
 	public void TheSpecialUnitsHealBlastBlockHatchAndLevelTheirGroup()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Start(() => {
 			Object.DestroyImmediate(Placed(5, 5).gameObject);
 			Scenes.Place("Elder", 5, 5);
@@ -334,6 +335,7 @@ public class BattleTests
 	[Fact]
 	public void EachAttackAreaHitsItsCells()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		KnownBoard("Goblin 5 12", "Dwarf 5 11", "Dwarf 4 12", "Dwarf 6 12", "Dwarf 5 13", "Dwarf 4 11", "Dwarf 6 13", "Dwarf 5 14");
 		Unit goblin = At(5, 12);
 		goblin.critical = 0;
@@ -366,6 +368,7 @@ public class BattleTests
 	[Fact]
 	public void CritsDodgesShieldsDefencesAndBuffersChangeTheBlow()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		KnownBoard("Goblin 4 12", "GoblinShield 4 13", "Goblin 5 12", "GoblinDrummer 5 13", "Goblin 6 12", "GoblinHorn 6 13",
 			"Dwarf 4 11", "Dwarf 5 11", "Dwarf 6 11");
 		Unit goblin = At(5, 12), dwarf = At(5, 11);
@@ -401,6 +404,7 @@ public class BattleTests
 	[Fact]
 	public void TheSquadKeepsFourRowsAndTheColumnAdvancesOverEmptyRearRows()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		KnownBoard("Dwarf 5 4", "Dwarf 5 6", "Dwarf 5 7", "Dwarf 5 8");
 		Run("frames 25"); // past the level's fade, that hides the GUI
 		Turn("press Forward");
@@ -420,6 +424,7 @@ public class BattleTests
 	[Fact]
 	public void UnitsAttackInInitiativeOrderTheHigherLevelFirst()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Start(null);
 		Turn("press Wait");
 		List<Unit> order = Engine.activeUnits;
@@ -432,6 +437,7 @@ public class BattleTests
 	[Fact]
 	public void TheHudShowsHealthBarsTheSpeedOrderHintArrowsAndTheUnitDescription()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Start(null);
 		Hero hero = Hero.activeHero;
 		hero.life = 20;

@@ -401,6 +401,7 @@ public class SquadTests
 	[Fact]
 	public void TheInventoryShowsTheItemsInPagesAndEquipsAHelmAndAWeaponThatTheHerosParametersFollow()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Start("Level0", () => {
 			HeroItems.CreateNewProfileFile(Global.profile, Head.LoadHead("RedBeard")); // a profile with its own head
 			HeroItems.ReLoadProgress();
@@ -436,6 +437,7 @@ public class SquadTests
 	[Fact]
 	public void ANewItemIsTakenFromItsPopupTheMoneyHatPaysForAKillAndAnAchievementGivesItsPrize()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Start("Level0", () => Scenes.Place("GoblinBombard", 6, 6)); // it stays beside the hero, who strikes before the dwarves
 		Hero hero = Hero.activeHero;
 		HeroItems.UpdateItem("Сylinder_hat", 1);
