@@ -477,6 +477,7 @@ public class BattleTests
 	[Fact]
 	public void TheHerosDeathEndsTheGameInTheLoadWindowWhoseUndoRestoresTheTurnBefore()
 	{
+		if (Fresh.Elsewhere(this)) return;
 		Start(() => {
 			Unit goblin = Placed(5, 10);
 			goblin.transform.position = new Vector3(5, 0, 6);
