@@ -169,10 +169,14 @@ public class BattleTests
 	public void ATurnMovesTheEnemiesAndAttacksInInitiativeOrderWithLabelsAndSharedExperience()
 	{
 		if (Fresh.Elsewhere(this)) return;
-		Start(() => Placed(5, 10).transform.position = new Vector3(5, 0, 6));
-		Unit goblin = At(5, 6), hero = Hero.activeHero, killer = At(4, 5);
-		Assert.Equal(new[] { "12", "30", "25", "12" }, Turn("press Wait").GetRange(0, 4)); // the goblin, the hero, the dwarf, the healer
+		Start(() => {
+			Placed(5, 10).transform.position = new Vector3(5, 0, 6);
+			Placed(5, 17).life = 50; // the orc regenerates
+		});
+		Unit goblin = At(5, 6), hero = Hero.activeHero, killer = At(4, 5), orc = At(5, 17);
+		Assert.Equal(new[] { "5", "12", "30", "25", "12" }, Turn("press Wait").GetRange(0, 5)); // the orc regenerates; the goblin, the hero, the dwarf, the healer
 		Assert.Equal(new Vector3(4, 0, 6), goblin.transform.position);
+		Assert.Equal(50 + orc.maxLife * orc.regeneration * 0.01f, orc.life, 3);
 		Assert.True(goblin.life <= 0);
 		Assert.Null(At(4, 6));
 		Assert.Equal(hero.maxLife, hero.life);
