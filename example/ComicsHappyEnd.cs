@@ -15,6 +15,16 @@ public static partial class Scenes
 			PinnedText("Hero", new Vector3(-2, 1, 0), 1, 4, "Золото снова дома!", VoiseTypes.Hero),
 			PinnedText("Elder", new Vector3(2, 1, 0), 5, 4, "Слава герою!", VoiseTypes.Hendalf),
 		};
+		// the stage's clip starts the elder's bow and the crowd's cheer through its animation events
+		GameObject stage = new GameObject("Stage");
+		blender.objects[1].snapObject.parent = stage.transform;
+		blender.objects[1].snapObject.animation.AddClip(Prefabs.Clip("aniBow", 1), "aniBow");
+		stage.AddComponent<AnimationStarter>().musics = new[] { Prefabs.Sound("cheer") };
+		AnimationClip clip = Prefabs.Clip("aniStage", 10);
+		clip.AddEvent(new AnimationEvent { time = 5, functionName = "SelectObject", stringParameter = "Elder" });
+		clip.AddEvent(new AnimationEvent { time = 5, functionName = "PlayAnimation", stringParameter = "aniBow" });
+		clip.AddEvent(new AnimationEvent { time = 6, functionName = "PlayMusic", stringParameter = "cheer" });
+		stage.AddComponent<Animation>().clip = clip;
 	}
 
 	/// <summary>An animated scene object and the text pinned above it.</summary>

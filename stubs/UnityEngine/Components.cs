@@ -321,6 +321,30 @@ namespace UnityEngine
 		/// <summary>Seconds (set by the example; one second when unset).</summary>
 		public float length = 1;
 		public WrapMode wrapMode;
+		internal List<AnimationEvent> events = new List<AnimationEvent>();
+		public void AddEvent(AnimationEvent e) { events.Add(e); }
+	}
+
+	/// <summary>A call that the clip makes on its object's scripts when its time passes (held by the clip asset).</summary>
+	public class AnimationEvent
+	{
+		public float time, floatParameter;
+		public int intParameter;
+		public string functionName, stringParameter;
+
+		/// <summary>Sends it to the scripts of the object: the parameter that each method takes, or none.</summary>
+		internal void Send(GameObject go)
+		{
+			foreach (Component c in go.components.ToArray())
+			{
+				System.Reflection.MethodInfo m = c is MonoBehaviour ? Messages.Find(c.GetType(), functionName, 1) : null;
+				if (m == null || c.destroyed) continue;
+				Type p = m.GetParameters().Length == 0 ? null : m.GetParameters()[0].ParameterType;
+				object arg = p == typeof(string) ? stringParameter : p == typeof(float) ? floatParameter : p == typeof(int) ? (object)intParameter : this;
+				try { m.Invoke(c, p == null ? null : new[] { arg }); }
+				catch (System.Reflection.TargetInvocationException e) { PlayerLoop.Report(e.InnerException ?? e); }
+			}
+		}
 	}
 
 	public class AnimationState
@@ -424,7 +448,10 @@ namespace UnityEngine
 			foreach (AnimationState s in States.ToArray())
 			{
 				if (!s.enabled) continue;
+				float from = s.time;
 				s.time += dt * s.speed;
+				foreach (AnimationEvent e in s.clip.events.ToArray())
+					if (s.speed >= 0 && ((from < e.time || from == 0 && e.time == 0) && e.time <= s.time || from < e.time + s.length && e.time + s.length <= s.time)) e.Send(go);
 				WrapMode mode = s.wrapMode != WrapMode.Default ? s.wrapMode : wrapMode;
 				bool ended = s.speed >= 0 ? s.time >= s.length : s.time <= 0;
 				if (!ended) continue;

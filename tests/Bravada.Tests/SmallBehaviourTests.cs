@@ -231,4 +231,17 @@ public class SmallBehaviourTests
 		ClientSQL.SetTranslate("DwarfArcher", TranslateTypes.Description, before); // the translations are static: the next test sees the file's
 		Assert.Empty(PlayerLoop.exceptions);
 	}
+
+	[Fact]
+	public void TheStagesAnimationEventsStartTheEldersBowThenTheCheer()
+	{
+		if (Fresh.Elsewhere(this)) return;
+		Play.Start("ComicsHappyEnd", false);
+		Play.Frames(260);
+		Assert.True(GameObject.Find("Stage/Elder").animation.IsPlaying("aniBow"));
+		Assert.Null(GameObject.Find("One_shot_audio_effect"));
+		Play.Frames(50);
+		Assert.Equal("cheer", GameObject.Find("One_shot_audio_effect").audio.clip.name);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
 }
