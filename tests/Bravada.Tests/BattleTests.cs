@@ -370,7 +370,7 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void CritsDodgesShieldsDefencesAndBuffersChangeTheBlow()
+	public void CritsDodgesShieldsDefencesBuffersAndSelectionChangeTheBlow()
 	{
 		if (Fresh.Elsewhere(this)) return;
 		KnownBoard("Goblin 4 12", "GoblinShield 4 13", "Goblin 5 12", "GoblinDrummer 5 13", "Goblin 6 12", "GoblinHorn 6 13",
@@ -386,6 +386,15 @@ public class BattleTests
 			foreach (Unit u in Engine.playerUnits) before -= u.life;
 			return before;
 		};
+		Unit left = At(4, 12);
+		left.dexterity = goblin.dexterity = 0;
+		goblin.Select(); // the squad strikes the selected enemy first
+		int hit;
+		float now = Time.time;
+		At(4, 11).Attack(out hit, ref now);
+		Assert.Equal(left.maxLife, left.life);
+		Assert.True(goblin.life < goblin.maxLife);
+		goblin.UnSelect();
 		Assert.Equal(goblin.damage * 0.95f, blow(goblin, 0), 3); // the dwarf's defence: 5 %
 		Assert.Equal(goblin.damage * Global.criticalCoef * 0.95f, blow(goblin, 100), 3);
 		dwarf.dexterity = 100;
