@@ -101,6 +101,7 @@ public static partial class Prefabs
 		BattlePrefabs();
 		BattleEffects();
 		Camp();
+		Bosses();
 		Trigers();
 		Story();
 		TurnEffects();

@@ -23,6 +23,12 @@ public static partial class Scenes
 		PlayerLoop.RegisterScene("Level4_3", Level4_3);
 		PlayerLoop.RegisterScene("Level4_4", Level4_4);
 		PlayerLoop.RegisterScene("Level5_1", Level5_1);
+		PlayerLoop.RegisterScene("Level2_1", Level2_1);
+		PlayerLoop.RegisterScene("Level2_2", Level2_2);
+		PlayerLoop.RegisterScene("Level2_3", Level2_3);
+		PlayerLoop.RegisterScene("Level2_4", Level2_4);
+		PlayerLoop.RegisterScene("Level3_1", Level3_1);
+		PlayerLoop.RegisterScene("Level3_2", Level3_2);
 	}
 
 	/// <summary>The main camera (tagged MainCamera) with what the GUI3D panels need.</summary>

@@ -33,15 +33,6 @@ public static partial class Prefabs
 
 		Unit orc = UnitPrefab<Unit>("OrcChief", TeamTypes.Boss, u => { Stats(u, 300, 30, 4, AttackTypes.Slash3, 1, AITypes.MoveToHero); Obj("skin", u.transform.GetChild(0)).AddComponent<SkinnedMeshRenderer>(); });
 		TrigerPrefab<AddBoss>("BossOrcChief", ActivationTypes.OnTile, t => { t.unitToAdd = orc.transform; t.aniPresent = Clip("aniPresent", 1.5f); t.relativePos = new Vector3(0, 0, 5); t.showEffect = fire; });
-		Unit dragon = UnitPrefab<BossDragon>("Dragon", TeamTypes.Boss, u => {
-			Stats(u, 600, 40, 5, AttackTypes.PointForBig, 1, AITypes.Attack);
-			u.skinedRender = Obj("skin", u.transform.GetChild(0)).AddComponent<SkinnedMeshRenderer>();
-			u.headTrans = u.skinedRender.transform;
-			u.aniAttack = Clip("aniAttack");
-			u.aniTeleport1 = Clip("aniTeleport1");
-			u.aniTeleport2 = Clip("aniTeleport2");
-			u.dragonForms = new[] { new DragonForms { name = "fire", material = Mat("dragonFire"), formAttacks = new[] { new AttackWalues { damage = 40 } } } };
-		});
-		TrigerPrefab<AddBossDragon>("BossDragon", ActivationTypes.OnTile, t => { t.unitToAdd = dragon.transform; t.relativePos = new Vector3(0, 0, 5); t.showEffect = fire; });
+		TrigerPrefab<AddBossDragon>("BossDragon", ActivationTypes.OnTile, t => { t.unitToAdd = Get("Units/Dragon"); t.relativePos = new Vector3(0, 0, 5); t.showEffect = fire; });
 	}
 }

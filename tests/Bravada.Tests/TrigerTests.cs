@@ -143,9 +143,10 @@ public class TrigerTests
 		Assert.Equal(TeamTypes.Boss, orc.team);
 		Assert.True(orc.transform.GetChild(0).gameObject.activeSelf);
 		Walk(1);
-		Unit dragon = Engine.tiles[5, 17] as Unit; // AddBossDragon
+		Unit dragon = Engine.tiles[5, 17] as Unit; // AddBossDragon: shown and on its team at the turn's end
 		Assert.IsType<BossDragon>(dragon);
-		Assert.Equal(TeamTypes.None, dragon.team);
+		Assert.Equal(TeamTypes.Boss, dragon.team);
+		Assert.True(dragon.transform.GetChild(0).gameObject.activeSelf);
 		Assert.Empty(PlayerLoop.exceptions);
 	}
 

@@ -59,7 +59,13 @@ public class AddBossDragon : DynamicTriger
 	//---------------------------------------------------------------
 	private void ChangeBossCommand()
 	{
+		for (int i = newUnit.transform.childCount - 1; i > -1; i--)
+			newUnit.transform.GetChild(i).gameObject.SetActive(true);
 
+		Unit.AIFunction onAIMove = newUnit.OnAIMove; // Дракон ходит сам в конце хода
+		newUnit.SetCommandTo(unitToAdd.GetComponent<Unit>().team);
+		newUnit.OnAIMove = onAIMove;
+		Destroy(gameObject);
 	}
     //---------------------------------------------------------------
     public override int Serialize(int i, int j, Stream stream)
