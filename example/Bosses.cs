@@ -36,9 +36,9 @@ public static partial class Prefabs
 
 		// The dragon: three forms, one a teleport; reborn as two smaller dragons.
 		DragonForms[] forms = {
-			new DragonForms { name = "fire", formAttacks = new[] { Attack(AttackTypes.LineForBig, 40, 4), Attack(AttackTypes.LineForBig, 5, 4) } },
+			new DragonForms { name = "fire", formAttacks = new[] { Attack(AttackTypes.LineForBig, 40, 4), Attack(AttackTypes.LineForBig, 5, 4) }, isMelee = true },
 			new DragonForms { name = "heal", formAttacks = new[] { Attack(AttackTypes.HealPointForBig, 60, 9), Attack(AttackTypes.PointForBig, 30, 2) }, defence = 20 },
-			new DragonForms { name = "copy", formAttacks = new[] { Attack(AttackTypes.Cross5ForBig, 3, 6), Attack(AttackTypes.PointForBig, 40, 1) }, isMelee = true, magicDefence = 20 } };
+			new DragonForms { name = "copy", formAttacks = new[] { Attack(AttackTypes.Cross5ForBig, 3, 6), Attack(AttackTypes.PointForBig, 40, 1) }, magicDefence = 20 } };
 		foreach (DragonForms f in forms)
 		{
 			f.material = Mat("dragon_" + f.name);
@@ -53,6 +53,7 @@ public static partial class Prefabs
 			u.aniTeleport2 = Clip("aniTeleport2", 0.5f);
 			u.soundTeleport = Sound("teleport");
 			u.dragonForms = forms;
+			u.teleportEvery = 2;
 		};
 		BossDragon small = Boss("DragonSmall", 2, 2, 200, AITypes.Dragon, forms[0].formAttacks, dragon);
 		Boss<BossDragon>("Dragon", 3, 3, 600, AITypes.Dragon, forms[0].formAttacks, u => { dragon(u); u.rebornDragons = new[] { small, small }; });
