@@ -364,6 +364,7 @@ public class BossDragon : BigUnit{
 	void ApplyDragonForm(int NextFormNumber, bool isApplyMaterial){
 		currentFormNumber = NextFormNumber % dragonForms.Length;
 		currentForm.ApplyDragonForm(this, isApplyMaterial);
+		defences = new float[] { defence, magicDefence };
 		print("dragon "+lng_name+" change form to "+currentForm.name);
 	}
 	

@@ -100,6 +100,10 @@ public class BossTests
 		Assert.NotEmpty(Team(TeamTypes.BossHelper)); // copies of the squad's units
 		Assert.True(Holds(dragon));
 		Assert.All(Team(TeamTypes.BossHelper), u => Assert.StartsWith("Dwarf", u.name));
+		TurnsUntil("Wait", 6, () => dragon.defence > 0); // the heal form's armour holds
+		float before = dragon.life;
+		Hit(dragon, 100);
+		Assert.Equal(before - 100 * (100 - dragon.defence) * 0.01f, dragon.life, 3);
 
 		Hit(dragon, 10000); // reborn as two smaller dragons
 		BossDragon[] reborn = All<BossDragon>();
