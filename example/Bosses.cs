@@ -34,7 +34,8 @@ public static partial class Prefabs
 		Transform fire = Asset("EffectBossFire", o => o.AddComponent<DestroyAfter>()).transform;
 		Transform bullet = Asset("BossBullet", o => { Quad("mesh", o.transform); o.AddComponent<DestroyAfter>().afterTime = 1; }).transform;
 
-		// The dragon: three forms, one a teleport; reborn as two smaller dragons.
+		// The dragon: three forms (it teleports into the next every second turn: close in to breathe and paralyse, away to
+		// heal, anywhere to copy the squad); reborn as two smaller dragons.
 		DragonForms[] forms = {
 			new DragonForms { name = "fire", formAttacks = new[] { Attack(AttackTypes.LineForBig, 40, 4), Attack(AttackTypes.LineForBig, 5, 4) }, isMelee = true },
 			new DragonForms { name = "heal", formAttacks = new[] { Attack(AttackTypes.HealPointForBig, 60, 9), Attack(AttackTypes.PointForBig, 30, 2) }, defence = 20 },
