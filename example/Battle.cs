@@ -17,6 +17,7 @@ public static partial class Scenes
 		GameObject engineObj = new GameObject("Engine");
 		engineObj.transform.position = new Vector3(0, 0, z - 0.5f);
 		Engine engine = engineObj.AddComponent<Engine>();
+		engine.height = 60; // the column looks 23 rows ahead of the squad: the field reaches past the last row of a level
 		engine.dropChance = new DropChance { chance = 20, dropItems = new[] {
 			Drop("Consume3Heal", 3), Drop("Consume1Soul", 1), Drop("Consume2TurnBack", 1), Drop("Consume6Shield", 1) } };
 		engine.mainLight = Light("Point light", engineObj.transform, new Vector3(5.5f, 5, 4), LightType.Point);
