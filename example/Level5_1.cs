@@ -1,6 +1,6 @@
-// The scene Level5_1, the dragon's forest: a dragon worn down by the fights before, ahead of the squad; when it dies
-// the storm (LightningBolts) is switched on and lightning strikes a tree at the edges of the column on its own every
-// half minute, setting it on fire.
+// The scene Level5_1, the dragon's forest: the last small dragon ahead of the squad; when it dies the storm
+// (LightningBolts) is switched on and lightning strikes a tree at the edges of the column on its own every half minute,
+// setting it on fire.
 using UnityEngine;
 
 public static partial class Scenes
@@ -9,8 +9,7 @@ public static partial class Scenes
 	{
 		Battle(4);
 		Squad();
-		Unit dragon = Place("Dragon", 5, 7);
-		dragon.maxLife = dragon.life = 200; // worn down by the fights before
+		Place("DragonSmall", 5, 7);
 		LightningBolts bolts = new GameObject("LightningBolts").AddComponent<LightningBolts>();
 		Vector3[] trees = { new Vector3(0, 0, 6), new Vector3(11, 0, 8), new Vector3(0, 0, 11), new Vector3(11, 0, 13) };
 		bolts.lightningPoses = new LightningPos[trees.Length];

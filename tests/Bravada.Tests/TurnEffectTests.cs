@@ -161,6 +161,25 @@ public class TurnEffectTests
 	}
 
 	[Fact]
+	public void TheDragonsDeathSwitchesOnTheLightningThatSetsATreeOnFireEveryHalfMinute()
+	{
+		Start("Level5_1");
+		LightningBolts bolts = Find<LightningBolts>();
+		Func<int> burning = () => bolts.lightningPoses.Count(p => p.targetTree.FindChild("rotator").childCount > 0);
+		Assert.Single(BossDragon.Dragons);
+		for (int i = 0; i < 5000 && !bolts.lightningEnabled; i++) // the squad goes at the dragon
+			if (Engine.IsControllIsFree()) Run("press Forward");
+			else Play.Frames(1);
+		Assert.Empty(BossDragon.Dragons);
+		Assert.Equal(1, burning());
+		Play.Frames(1000); // 20 s
+		Assert.Equal(1, burning());
+		for (int i = 0; i < 100 && burning() < 2; i++) Play.Frames(50); // half a minute on, a strike (if it finds a tree not on fire)
+		Assert.Equal(2, burning());
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
 	public void AnUndoBringsBackTheEffectsStateAndItActsFromThatTurn()
 	{
 		if (Fresh.Elsewhere(this)) return;
