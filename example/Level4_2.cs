@@ -14,6 +14,7 @@ public static partial class Scenes
 		storm.seaIdle = Prefabs.Clip("seaIdle", 4);
 		storm.seaIdle.wrapMode = WrapMode.Loop;
 		storm.seaWave = Prefabs.Clip("seaWave", 3);
+		storm.seaWave.AddEvent(new AnimationEvent { time = 0.5f, functionName = "PlaySound" }); // the wave's roar
 		storm.soundBigWave = Prefabs.Sound("bigWave");
 		storm.aniDrowned = Prefabs.Clip("aniDrowned");
 		storm.aniDrownedPlayer = Prefabs.Clip("aniDrownedPlayer");
@@ -25,6 +26,7 @@ public static partial class Scenes
 			GameObject sea = Prefabs.Quad("sea" + i, storm.transform);
 			sea.transform.position = new Vector3(-4, 0, 0);
 			sea.AddComponent<Animation>().clips = new[] { storm.seaIdle };
+			sea.AddComponent<PlaySeaSoundEffect>().sounds = Prefabs.Sounds("surf", 2);
 		}
 	}
 }

@@ -201,4 +201,22 @@ public class TurnEffectTests
 		Assert.All(marks, m => Assert.DoesNotContain(m, Marks("RockShadow(Clone)")));
 		Assert.Empty(PlayerLoop.exceptions);
 	}
+
+	[Fact]
+	public void AnUndoKeepsTheSeasCountOfTurnsToItsNextWave()
+	{
+		if (Fresh.Elsewhere(this)) return;
+		Start("Level4_2");
+		Turn("press Forward"); // the hero picks up the hourglass
+		Turn("press Wait");
+		Turn("press Wait");
+		Run("press UndoTurn");
+		Turn("click confirmOk", "frames 100"); // back to the second turn's end
+		Assert.Equal(5, Hero.activeHero.x);
+		Turn("press Wait");
+		Assert.Equal(5, Hero.activeHero.x);
+		Turn("press Wait", "frames 200"); // the fourth turn: the wave
+		Assert.True(Hero.activeHero.x < 5);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
 }

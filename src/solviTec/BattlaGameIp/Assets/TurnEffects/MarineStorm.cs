@@ -281,10 +281,11 @@ public class MarineStorm : TurnEffect {
 	public override void Serialize (Stream stream)
 	{
 		Serializer.SerializeString(name, stream);
-		Serializer.SerializeInt(12 *partsTotal, stream);
+		Serializer.SerializeInt(12 *partsTotal +4, stream);
 		foreach(Animation part in seaParts) {
 			Serializer.SerializeVector3(part.transform.position, stream);
 		}
+		Serializer.SerializeInt(seaPhase, stream);
 	}
 	
 	public override void RestoreFromData (ref int index, byte [] data)
@@ -293,6 +294,7 @@ public class MarineStorm : TurnEffect {
 		foreach(Transform part in transform) {
 			part.position = Serializer.GetVector3(ref index, data);
 		}
+		seaPhase = Serializer.GetInt(ref index, data);
 		wasLoaded = true;
 	}
 }
