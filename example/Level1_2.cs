@@ -21,6 +21,7 @@ public static partial class Scenes
 		PlaceTriger("HintTalk", 4, 8);
 		PlaceTriger("MovieLava", 6, 8);
 		PlaceTriger("HintFilm", 5, 9);
+		PlaceTriger("CheckPoint", 4, 9);
 		Place("SpiderEgg", 2, 10);
 		PlaceTriger("PresentEgg", 2, 10);
 		PlaceTriger("BossOrcChief", 5, 11);

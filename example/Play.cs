@@ -52,7 +52,12 @@ public static class Play
 			case "frames": Frames(int.Parse(w[1])); break;
 			case "press": Input.PressButton(w[1], 2, Axis(w, 2)); Frames(2); break;
 			case "hold": Input.PressButton(w[1], int.Parse(w[2]), Axis(w, 3)); Frames(int.Parse(w[2])); break;
-			case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true), 1); Frames(2); break;
+			case "key":
+				KeyCode key;
+				if (w.Length < 2 || !Enum.TryParse(w[1], true, out key) || !Enum.IsDefined(typeof(KeyCode), key)) { output.WriteLine("unknown key: " + rest); break; }
+				Input.PressKey(key, 1);
+				Frames(2);
+				break;
 			case "click":
 				GUI.Click(rest);
 				Frames(2);
@@ -60,8 +65,13 @@ public static class Play
 				break;
 			case "type": GUI.Type(rest); Frames(2); break;
 			case "mouse": Input.mousePosition = new Vector3(float.Parse(w[1], CultureInfo.InvariantCulture), float.Parse(w[2], CultureInfo.InvariantCulture), 0); Frames(1); break;
-			case "mousedown": Input.MouseButton(0, true); Frames(1); break;
-			case "mouseup": Input.MouseButton(0, false); Frames(1); break;
+			case "mousedown":
+			case "mouseup":
+				int button = 0;
+				if (w.Length > 1 && (!int.TryParse(w[1], out button) || button < 0 || button > 2)) { output.WriteLine("unknown button: " + rest); break; }
+				Input.MouseButton(button, w[0] == "mousedown");
+				Frames(1);
+				break;
 			case "clickon": ClickOn(rest, output); break;
 			case "show": foreach (GUIControl c in GUI.controls) output.WriteLine(c); break;
 			case "scene": ShowScene(output); break;

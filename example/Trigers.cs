@@ -28,6 +28,7 @@ public static partial class Prefabs
 		ParticleSystem lava = Register("Movies/Lava", Obj("Lava", null).AddComponent<ParticleSystem>());
 		TrigerPrefab<VideoCanger>("MovieLava", ActivationTypes.OnTile, t => t.movie_ = lava);
 		TrigerPrefab<AddExp>("ExpBonus", ActivationTypes.OnTile, t => t.experience_ = 1000);
+		TrigerPrefab<SetCheckPoint>("CheckPoint", ActivationTypes.OnTile, null);
 		TrigerPrefab<AddAchievement>("SecretStone", ActivationTypes.OnTile, t => t.achievePref_ = AchievePrefab("Secret"));
 		TrigerPrefab<DealDamage>("MineConsume", ActivationTypes.OnTile, t => { Quad("mesh", t.transform); t.showEffect = fire; t.playTime = 0.5f; });
 

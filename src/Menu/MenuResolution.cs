@@ -168,7 +168,7 @@ public class MenuResolution : MonoBehaviour
         isEnabled = false;
         MenuConfirm confirm = MenuConfirm.Create(lng_resIsOk, lng_ok, gameObject, guiDepth,
             delegate { isEnabled = true; },
-            delegate { Screen.SetResolution(prevRes.width, prevRes.height, isPrevFullScreen); isEnabled = true; });
+            delegate { Screen.SetResolution(prevRes.width, prevRes.height, isPrevFullScreen); currentResNumber = supportedReses.IndexOf(prevRes); isEnabled = true; });
         int times = 0;
         while (confirm && times < timeToConfirm)
         {

@@ -538,7 +538,7 @@ namespace UnityEngine
 			if (Array.IndexOf(art, type) >= 0)
 			{
 				Object blank = type == typeof(Texture) ? new Texture2D() : (Object)Activator.CreateInstance(type);
-				blank.name = path;
+				blank.name = path.Substring(path.LastIndexOf('/') + 1);
 				return blank;
 			}
 			return null;

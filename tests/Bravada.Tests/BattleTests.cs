@@ -265,6 +265,13 @@ public class BattleTests
 		Assert.True(Engine.IsControllIsFree());
 		hero.AddExp(1000, hero.level, 0);
 		Assert.Equal(6, hero.level);
+		for (int i = 0; i < 4; i++) hero.AddExp(1000, hero.level, 0);
+		Turn("press Wait"); // the tenth level: the second ability menu, with its own pictures only
+		menu = Run("show");
+		Assert.Contains("name=upgrade2", menu);
+		Assert.DoesNotContain("name=upgrade3", menu);
+		Run("click upgrade2", "click upgradeOk", "frames 200");
+		Assert.Equal(10, hero.level);
 		Assert.Empty(PlayerLoop.exceptions);
 	}
 
@@ -432,6 +439,18 @@ public class BattleTests
 		Turn("press Wait");
 		Assert.Equal(5, Engine.activeObject.z);
 		Assert.Equal(1, Engine.forwardTurnNumber);
+	}
+
+	[Fact]
+	public void TheSquadStopsAtTheBorderOfTheField()
+	{
+		if (Fresh.Elsewhere(this)) return;
+		Start(null, true);
+		Run("key K", "frames 30"); // a development build's K: no enemies left
+		Turn("press Right"); // past the rock
+		for (int i = 0; i < Engine.activeObject.height; i++) Turn("press Forward");
+		Assert.Equal(Engine.activeObject.height, Hero.activeHero.z);
+		Assert.Empty(PlayerLoop.exceptions);
 	}
 
 	[Fact]

@@ -33,7 +33,7 @@ public class MainMenuTests
 	/// <summary>A save file's head as Engine.SaveToLevel writes it: version, level, offset, music, ambience, menu flag, difficulty, turn.</summary>
 	static void Save(string name, string version, string level, int turn)
 	{
-		Stream s = File.Create("save/Alice/" + name + ".dat");
+		Stream s = File.Create("save/" + Global.profile + "/" + name + ".dat");
 		Serializer.SerializeString(version, s);
 		Serializer.SerializeString(level, s);
 		Serializer.SerializeVector3(Vector3.zero, s);
@@ -150,7 +150,9 @@ public class MainMenuTests
 	public void LoadWindowListsTheSavesByTurnAndLoadsTheChosenOne()
 	{
 		if (Fresh.Elsewhere(this)) return;
-		StartWithAlice();
+		Directory.files.Clear();
+		Play.Start("MainMenu", false);
+		Run("key Space", "click menuProfile", "click New_Profile", "type Dain", "click profileOk"); // a name of four letters
 		Save("save", "1.005", "Level1_1", 7);
 		Save("check", "1.005", "Level1_1", 5);
 		Save("levelStart", "1.005", "Level1_1", 3);
@@ -160,6 +162,7 @@ public class MainMenuTests
 		int cont = list.IndexOf("\"Continue (turn 7)\""), check = list.IndexOf("\"Checkpoint (turn 5)\""),
 			start = list.IndexOf("\"Level start (turn 3)\""), chapter = list.IndexOf("\"Chapter start (turn 1)\"");
 		Assert.True(cont >= 0 && cont < check && check < start && start < chapter, list);
+		Assert.Empty(PlayerLoop.exceptions);
 		Run("click Chapter start (turn 1)");
 		Assert.Contains("Label \"Do you really want to load Chapter start (turn 1)?\"", Show());
 		Assert.True(Loaded(Run("click confirmLoading", "frames 40"), "Level1_1"));
@@ -238,6 +241,8 @@ public class MainMenuTests
 		Run("click 1920x1080:60", "frames 400");
 		Assert.Equal(1920, Screen.width);
 		Run("frames 200");
+		Assert.Equal(1280, Screen.width);
+		Run("click 1920x1080:60", "click confirmCancel", "click 1280x1024:60", "click confirmCancel"); // the mark back on the resolution restored
 		Assert.Equal(1280, Screen.width);
 	}
 

@@ -175,6 +175,7 @@ public class SquadTests
 		Turn("press LoadLast", "frames 100");
 		Assert.Equal(hero, Hero.activeHero.transform.position);
 		Assert.Equal(1, Engine.forwardTurnNumber);
+		Assert.Equal("tutorialMusic", SoundMaster.activeObj.MusicSource.clip.name); // the save holds it as it was loaded
 
 		Stream save = File.Create("save/" + Global.profile + "/save.dat"); // a save of a later version
 		Serializer.SerializeString("2.0", save);
@@ -237,9 +238,8 @@ public class SquadTests
 			Consumes.SetCountOf(t, 1);
 		Run("click consume8");
 		Assert.True(Consumes.isUseState);
-		Input.MouseButton(1, true);
-		Run("frames 2");
-		Input.MouseButton(1, false);
+		Assert.Contains("unknown key: Mouse9", Run("key Mouse9")); // the start goes on
+		Run("mousedown 1", "mouseup 1");
 		Assert.False(Consumes.isUseState);
 		Assert.Equal(1, Consumes.GetCountOf(ConsumeTypes.Mine));
 

@@ -188,6 +188,23 @@ public class TrigerTests
 		Engine.DoNotLoadFromStream();
 	}
 
+	[Fact]
+	public void TheCheckpointSavesItsTurnWhichTheLoadWindowListsAndLoads()
+	{
+		if (Fresh.Elsewhere(this)) return;
+		Start();
+		Walk(4); // a dwarf on the checkpoint (4, 9): at the turn's end check.dat, and the label
+		Assert.NotNull(Object.FindObjectsOfType(typeof(GUIBigLabel)).Cast<GUIBigLabel>().FirstOrDefault(l => l.text == "КОНТРОЛЬНАЯ ТОЧКА"));
+		Assert.Null(Engine.GetTriger(4, 9));
+		Walk(1);
+		Run("press Menu", "click menuLoading", "click Checkpoint (turn 2)", "click confirmLoading");
+		Settle();
+		Assert.Equal(9, Hero.activeHero.z);
+		Assert.Null(Engine.GetTriger(4, 9)); // fired before its save
+		Assert.Empty(PlayerLoop.exceptions);
+		Engine.DoNotLoadFromStream();
+	}
+
 	// The rules of DynamicTriger.
 
 	[Fact]

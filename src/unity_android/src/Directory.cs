@@ -37,7 +37,7 @@ public class Directory {
     public static string[] GetFiles(string path) {
         List<string> result = new List<string>();
         foreach (string file in files.Keys) {
-            if (file.Contains(path)) {
+            if (file.Contains(path) && files[file] != null) {
                 result.Add(file);
             }
         }

@@ -702,7 +702,7 @@ public class Engine : MonoBehaviour {
 		activeRect.y += direction.z;
 
 		if( direction.z > 0 ){
-			int forwardLine	= (int)(activeRect.y + activeRect.height + 1);
+			int forwardLine	= (int)Mathf.Min(height + 1, activeRect.y + activeRect.height + 1);
 			for( int y = (int)Mathf.Max(z - 3, forwardLine - direction.z); y < forwardLine; y++ ){
 				for( int x = (int)(activeRect.xMin + 0.5); x <= (int)(activeRect.xMax - 0.5); x++ ){
 					inTile = tiles[x, y];
@@ -933,7 +933,7 @@ public class Engine : MonoBehaviour {
     private bool IsPlayerInFirstLine() {
         Tile item;
         for( int x = 1; x <= width; x++ ){
-            item = tiles[x, z + PLAYER_CEILS - 1];
+            item = tiles[x, Mathf.Min(height + 1, z + PLAYER_CEILS - 1)];
             if( item != null && (item.team & TeamTypes.Player) > 0 && (item as Unit) && (item as Unit).isUnitDesrc )
 				return(true);
 		}

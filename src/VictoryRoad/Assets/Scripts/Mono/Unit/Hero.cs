@@ -956,6 +956,7 @@ public class Hero : Unit
         {
             guiFotoUpgrades[i].Destroy();
         }
+        guiFotoUpgrades.Clear();
         Engine.isShowGUI = true;
         StartCoroutine(FreeAfterFrame());
         Invoke("ItemsUpdateMeshesForHero", 1.5f);
