@@ -133,6 +133,24 @@ public class TurnEffectTests
 	}
 
 	[Fact]
+	public void UnderTheBatteriesTheElderHealsAWoundedUnitBesideHim()
+	{
+		if (Fresh.Elsewhere(this)) return;
+		Start("Level4_3");
+		Unit elder = Hero.activeHero, wounded = null;
+		Assert.IsType<HeroHealer>(elder);
+		for (int turn = 1; turn <= 12 && wounded == null; turn++)
+		{
+			Turn("press Wait");
+			wounded = Engine.playerUnits.FirstOrDefault(u => u != elder && u.life < u.maxLife);
+		}
+		float life = wounded.life;
+		Turn("press Wait");
+		Assert.Equal(Mathf.Min(wounded.maxLife, life + elder.damage), wounded.life, 3);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
 	public void RocksFallMoreEachTurnOnTheCellsMarkedBlockingFreeOnesAndHurtingUnits()
 	{
 		if (Fresh.Elsewhere(this)) return;
