@@ -96,6 +96,7 @@ namespace UnityEngine
 		}
 	}
 
+	[Serializable]
 	public class GUIContent
 	{
 		public string text = string.Empty, tooltip = string.Empty;

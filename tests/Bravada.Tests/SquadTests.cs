@@ -125,6 +125,8 @@ public class SquadTests
 		Assert.DoesNotContain("mortire(", Run("show"));
 		Turn("press ForwardRight"); // a dwarf beside the mortar; the goblins' mortar fires at the squad
 		Assert.Equal(1, Count("BulletShadow(Clone)"));
+		Run("click mortire(8.0, 0.0, 8.0)", "mousedown 1", "mouseup 1"); // a right click cancels the aim
+		Assert.False(Consumes.isUseState);
 		Run("click mortire(8.0, 0.0, 8.0)");
 		Assert.True(Consumes.isUseState);
 		Mouse(2, 14);
