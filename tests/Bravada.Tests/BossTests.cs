@@ -204,6 +204,23 @@ public class BossTests
 	}
 
 	[Fact]
+	public void TheLogKilledByTheSquadGivesItsAchievementAndTheColumnMovesAgain()
+	{
+		if (Fresh.Elsewhere(this)) return;
+		Start("Level3_1");
+		BossTree log = All<BossTree>().Single();
+		TurnsUntil("Forward", 30, () => log == null || log.life <= 0); // the hero's blows: the log keeps the others captured
+		Assert.Equal((int)DifficultTypes.Normal + 1, Progress("BossLog"));
+		Assert.False(Engine.isBoss);
+		foreach (string c in new[] { "infoOk", "itemTake", "InventoryClose" }) // its achievement, the dropped item
+			Play.Run("click " + c, TextWriter.Null);
+		int z = Engine.activeObject.z;
+		Turn("Forward");
+		Assert.Equal(z + 1, Engine.activeObject.z);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
 	public void TheBossStateHoldsTheColumnAndGivesTheSquadNineRowsUntilTheTrainingBossDies()
 	{
 		if (Fresh.Elsewhere(this)) return;
