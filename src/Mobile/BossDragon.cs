@@ -259,7 +259,10 @@ public class BossDragon : BigUnit{
 						for (int k = 0, kLen = ceilsPriority.GetLength(0); k < kLen; k++)
 							for (int l = 0, lLen = ceilsPriority.GetLength(1); l < lLen; l++)
 								ceilsPriority[k,l].CalcMaxSize();
-						CreateNewDragonAt(rebornDragon.GetBestPos(), rebornDragon.name);
+						foreach (PriorityCeil item in ceilsPriority)
+							if(item.size >= rebornDragon.unitWidth && (pos.size < rebornDragon.unitWidth || Vector3.SqrMagnitude(unitCenter - new Vector3(item.x, 0, item.z)) < Vector3.SqrMagnitude(unitCenter - new Vector3(pos.x, 0, pos.z))))
+								pos = item;
+						CreateNewDragonAt(new Vector3(pos.x, 0, pos.z), rebornDragon.name);
 					}
 				}
 			}

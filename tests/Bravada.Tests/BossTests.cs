@@ -119,6 +119,30 @@ public class BossTests
 	}
 
 	[Fact]
+	public void TheDragonDyingAmongTheSquadIsRebornAsTwoSmallDragonsOnTheField()
+	{
+		if (Fresh.Elsewhere(this)) return;
+		Start("Level2_1");
+		Turn("Forward");
+		Turn("Forward");
+		Turn("Wait");
+		Turn("Wait"); // from its second turn it moves at the turn's end, weighing the cells about the squad
+		BossDragon dragon = All<BossDragon>().Single();
+		Scenes.Place("Dwarf", dragon.x + 3, dragon.z); // the squad close around it: no room for a small dragon at its right nor past it
+		Scenes.Place("Dwarf", dragon.x, dragon.z + 3);
+		Play.Frames(1);
+		Hit(dragon, 10000);
+		BossDragon[] reborn = All<BossDragon>();
+		Assert.Equal(2, reborn.Length);
+		Assert.All(reborn, d => Assert.True(Holds(d)));
+		Hit(reborn[0], 10000);
+		Hit(reborn[1], 10000);
+		Assert.Equal((int)DifficultTypes.Normal + 1, Progress("BossDragon"));
+		Assert.False(Engine.isBoss);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
 	public void ThePhoenixLaysEggsBurnsItsPadsRespawnsWhileAPadIsFreeThenDies()
 	{
 		if (Fresh.Elsewhere(this)) return;
