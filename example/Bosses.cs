@@ -133,11 +133,15 @@ public static partial class Scenes
 		PlaceTriger("BossState", 4, 6);
 	}
 
-	/// <summary>The dragon, brought by the AddBossDragon trigger on the squad's second row.</summary>
+	/// <summary>The dragon, brought by the AddBossDragon trigger on the squad's second row; three bombs to pick up at
+	/// the sides of the squad (a level-one squad does not outlast the dragon's six hundred without them).</summary>
 	public static void Level2_1()
 	{
 		BossBattle();
 		PlaceTriger("BossDragon", 5, 7);
+		PlaceTriger("Consume4Bomb", 3, 5);
+		PlaceTriger("Consume4Bomb", 3, 6);
+		PlaceTriger("Consume4Bomb", 7, 6);
 	}
 
 	/// <summary>The phoenix between its two respawn pads.</summary>
