@@ -14,7 +14,7 @@ public class SetCheckPoint : DynamicTriger
 	//---------------------------------------------------------------
 	public override float OnTriger(Unit fromUnit, float waitTime)
 	{
-		if (fromUnit.team == TeamTypes.Player || (activationType == ActivationTypes.OnGorizontalLine && Engine.activeObject.z == z))
+		if (fromUnit.team == TeamTypes.Player)
         {
 			RemoveFromArrays();
 			Engine.isCheckPoint = true;
