@@ -55,6 +55,7 @@ public static partial class Prefabs
 		UnitPrefab<Unit>("Dwarf", TeamTypes.Player, u => { Stats(u, 80, 25, 5, AttackTypes.Point, 1, AITypes.None).upgradeTo = new[] { warrior, guard }; u.defence = 5; });
 		UnitPrefab<Unit>("DwarfArcher", TeamTypes.Player, u => Stats(u, 50, 18, 7, AttackTypes.Line, 3, AITypes.None).upgradeTo = new[] { sniper });
 		UnitPrefab<Healer>("DwarfHealer", TeamTypes.Player, u => Stats(u, 50, 15, 4, AttackTypes.HealPoint, 2, AITypes.None));
+		UnitPrefab<Unit>("Dwarf4_2blaster2", TeamTypes.Player, null); // the game menu's picture when the field holds no other unit
 		UnitPrefab<HeroHealer>("Elder", TeamTypes.Player, u => HeroParts(Stats(u, 120, 20, 5, AttackTypes.HealCross5, 1, AITypes.None)));
 		UnitPrefab<Hero>("Hero", TeamTypes.Player, h => HeroParts(Stats(h, 120, 30, 6, AttackTypes.Point, 1, AITypes.None)));
 

@@ -373,6 +373,19 @@ public class SquadTests
 	}
 
 	[Fact]
+	public void TheGameMenuWithTheHeroAloneOnTheFieldShowsTheFallbackDwarf()
+	{
+		if (Fresh.Elsewhere(this)) return;
+		Start("Level2_1", () => {
+			foreach (Unit u in Object.FindObjectsOfType(typeof(Unit))) if (!(u is Hero)) Object.DestroyImmediate(u.gameObject);
+		});
+		string menu = Run("press Menu", "show");
+		Assert.True(Has<MenuGame>());
+		Assert.Contains("Label \"Dwarf4_2blaster2:\"", menu);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
 	public void TheChapterStartAsksTheDifficultyAndLoadsAgainFromTheLoadWindow()
 	{
 		if (Fresh.Elsewhere(this)) return;
