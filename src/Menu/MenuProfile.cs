@@ -119,7 +119,7 @@ public class MenuProfile : MonoBehaviour
             if (ev.keyCode == KeyCode.Return)
                 ButtonCreateProfile();
 
-            if (ev.type == EventType.MouseDown && !isTextClick)
+            if (ev.type == EventType.MouseDown && !isTextClick && rect.Contains(ev.mousePosition))
             {
                 newProfile = string.Empty;
                 isTextClick = true;

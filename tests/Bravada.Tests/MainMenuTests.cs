@@ -115,7 +115,7 @@ public class MainMenuTests
 		Run("key Space", "click menuProfile", "click New_Profile", "type Alice", "click profileOk");
 		Assert.True(File.Exists("save/Alice/items.dat"));
 		Assert.Equal("Alice", PlayerPrefs.GetString("profile"));
-		Run("click menuProfile", "click profileCreate", "click profileOk");
+		Run("click menuProfile", "click profileCreate", "click New_Profile", "type Alice", "click profileOk");
 		Assert.Contains("Label \"This profile already exists\"", Show());
 		Run("click infoOk", "click 400,400", "type ", "click profileOk");
 		Assert.Contains("Label \"This profile already exists\"", Show());
@@ -129,6 +129,8 @@ public class MainMenuTests
 		Assert.False(Directory.Exists("save/Alice"));
 		Run("click Bob", "click profileSelect");
 		Assert.Contains("Hello, Bob!", Show());
+		Run("click menuProfile", "click profileCreate", "click profileOk"); // the given name kept: the press on Ok is not in its field
+		Assert.True(File.Exists("save/New_Profile/items.dat"));
 		Assert.Empty(PlayerLoop.exceptions);
 	}
 

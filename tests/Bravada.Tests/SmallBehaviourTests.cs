@@ -120,6 +120,26 @@ public class SmallBehaviourTests
 	}
 
 	[Fact]
+	public void GamepadCursorMovesWhileTheTimeStands()
+	{
+		if (Fresh.Elsewhere(this)) return;
+		Play.Start("Develop", false);
+		Play.Frames(5);
+		Time.timeScale = 0;
+		Assert.Contains("Texture \"curArrow\" rect=(177,668,32,32)", Run("mouse 100 100", "hold JoystickRight 10", "show"));
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void TheDevelopersSqlTabKeepsTheTypedQuery()
+	{
+		if (Fresh.Elsewhere(this)) return;
+		Play.Start("Develop", false);
+		Assert.Contains("TextField \"SELECT 1\"", Run("frames 5", "click SQL", "type SELECT 1", "frames 2", "show"));
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
 	public void InBattleArrowsTrailsAndTheParalysisLiveTheirSecondsOrTurns()
 	{
 		if (Fresh.Elsewhere(this)) return;

@@ -7,6 +7,7 @@ public class DBAdmin : MonoBehaviour
     bool isConfig = false;
     bool isTranslation = true;
 
+    string sqlQuery = "INSERT ...";
     string sqlQueryResult = string.Empty;
 
     void OnGUI()
@@ -34,9 +35,9 @@ public class DBAdmin : MonoBehaviour
         }
         else
         {
-            GUI.TextField(
+            sqlQuery = GUI.TextField(
                 new Rect(10, 40, Screen.width - 20, Screen.height - 80),
-                "INSERT ..."
+                sqlQuery
                 );
 
             if (GUI.Button(new Rect(10, Screen.height - 30, 100, 30), "Выполнить"))

@@ -30,6 +30,7 @@ public class Joystick : MonoBehaviour
 
 	private bool isADrag = false;
 	private GameObject dragObject;
+	private float lastRealtime;
 
 	public static bool isJoystickMouse
 	{
@@ -73,12 +74,15 @@ public class Joystick : MonoBehaviour
 	{
 		instance = this;
 		cursorSpeed = Screen.height*0.5f;
+		lastRealtime = Time.realtimeSinceStartup;
 		if (Screen.lockCursor)
 			StartCoroutine(ClampCursorPos());
 	}
 
 	void Update ()
 	{
+		float realDeltaTime = Time.realtimeSinceStartup - lastRealtime;
+		lastRealtime = Time.realtimeSinceStartup;
 		if (Input.GetAxis("JoystickRight") > 0.5f)
 			isJoystickMouse = true;
 		if (isJoystickMouse)
@@ -89,7 +93,7 @@ public class Joystick : MonoBehaviour
 				return;
 			}
 			
-			float move = Time.deltaTime*cursorSpeed/Time.timeScale;
+			float move = realDeltaTime*cursorSpeed;
 			cursorRect.x += Input.GetAxis("JoystickRight")*move;
 			cursorRect.y += Input.GetAxis("JoystickUp")*move;
 			
