@@ -14,7 +14,7 @@ public static class Mailer
 	{
 		bool isSended = false;
 
-		Application.OpenURL ("mailto:"+mail+"?Subject="+subject+"&Body="+body);
+		Application.OpenURL ("mailto:"+mail+"?Subject="+System.Uri.EscapeDataString(subject)+"&Body="+System.Uri.EscapeDataString(body));
 
 		isSended = true;
 

@@ -116,7 +116,7 @@ public class MenuProfile : MonoBehaviour
             newProfile = GUI.TextField(rect, newProfile).getFileName();
 
             Event ev = Event.current;
-            if (ev.keyCode == KeyCode.Return)
+            if (!isMessage && ev.type == EventType.KeyDown && ev.keyCode == KeyCode.Return)
                 ButtonCreateProfile();
 
             if (ev.type == EventType.MouseDown && !isTextClick && rect.Contains(ev.mousePosition))
@@ -297,6 +297,7 @@ public class MenuProfile : MonoBehaviour
 
     private void DeleteSelectProfile()
     {
+        isMessage = false;
         try
         {
             Directory.Delete(MenuLoad.savePath + profiles[selectItem], true);
@@ -309,7 +310,6 @@ public class MenuProfile : MonoBehaviour
         }
         UpdateProfileList();
         selectItem = -1;
-        isMessage = false;
     }
 
     private void ButtonNewProfile()

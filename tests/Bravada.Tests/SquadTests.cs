@@ -355,7 +355,7 @@ public class SquadTests
 		Assert.True(Has<MenuLoad>());
 		Run("click loadCancel", "click menuFeedback", "click 500,300", "type Great game");
 		string sent = Run("click feedbackОтправить", "show");
-		Assert.Contains("OpenURL: mailto:studio.team@mail.example?Subject=" + Global.profile + " game version 1.012&Body=Level0 forward_1 turn_1 difficult_Normal\nGreat game", sent);
+		Assert.Contains("OpenURL: mailto:studio.team@mail.example?Subject=" + Global.profile + "%20game%20version%201.012&Body=Level0%20forward_1%20turn_1%20difficult_Normal%0AGreat%20game", sent);
 		Assert.Contains("Сообщение отправлено", sent);
 		Run("click infoOk", "press Menu", "click menuFeedback");
 		Assert.Contains("Ошибка активации!", Run("click feedbackАктивировать", "show"));

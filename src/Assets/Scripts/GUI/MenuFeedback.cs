@@ -97,10 +97,10 @@ public class MenuFeedback : MenuGame
     }
 
     private void ButtonSaveNote() {
+        StreamWriter writer = null;
         try {
 
-            StreamWriter writer;
-            if (!File.Exists(feedbackFileName)) {
+            if (!System.IO.File.Exists(feedbackFileName)) {
                 writer = new StreamWriter(feedbackFileName, false, Encoding.UTF8);
                 writer.WriteLine("Send your notes to our email address: " + ClientSQL.GetConfigParam("mail"));
                 writer.WriteLine("Thank you for your feedback!");
@@ -116,13 +116,15 @@ public class MenuFeedback : MenuGame
             writer.Write(noteText);
             writer.Flush();
             writer.Close();
+            noteText = string.Empty;
 
             MenuInfo.Create(lng_noteSaved, Global.activeObj.gameObject, messageGUIDepth, delegate { });
         } catch (Exception e) {
             MenuInfo.Create(e.Message, Global.activeObj.gameObject, messageGUIDepth, delegate { });
+        } finally {
+            if (writer != null)
+                writer.Close();
         }
-
-        noteText = string.Empty;
     }
 
     private void ButtonSendNote() {

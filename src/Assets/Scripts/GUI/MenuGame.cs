@@ -40,12 +40,11 @@ public class MenuGame : MonoBehaviour
         Unit foundUnit = null;
         int iteration = 0;
         do {
-            iteration++;
             foundUnit = Engine.activeUnits[Random.Range(0, Engine.activeUnits.Count)];
             if (foundUnit.team != TeamTypes.Boss && !(foundUnit is Hero) && foundUnit.collider) {
                 break;
             }
-        } while (iteration < 10);
+        } while (++iteration < 10);
 
         if (iteration >= 10) {
             foundUnit = Serializer.GetUnitEtalon("Dwarf4_2blaster2");

@@ -49,7 +49,8 @@ public class DescrMonoBeh : MonoBehaviour {
 		LoadTranslates ();
 		// Высчитывается высота, которую должен иметь объект на панеле описания
 		if (collider) {
-			objectRenderer = transform.FindChild("mesh").renderer;
+			Transform mesh = transform.FindChild("mesh");
+			objectRenderer = mesh ? mesh.renderer : null;
 			if (objectRenderer == null)
 				Debug.LogWarning ("Не могу найти объект \"mesh\" для " + name + "(" + lng_name + ")");
 			else

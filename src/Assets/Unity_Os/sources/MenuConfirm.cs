@@ -13,6 +13,7 @@ public class MenuConfirm : MonoBehaviour
 		set{msgContent.text = value;}
 	}
 	private GUIContent msgContent;
+	private bool isClosed;
 
 	public string btnConfimText;
 	public string btnCancelText;
@@ -87,18 +88,23 @@ public class MenuConfirm : MonoBehaviour
 	}
 	void ButtonConfim()
 	{
+		if (isClosed)
+			return;
 		DestroyMenu ();
 		OnConfirm ();
 		SoundMaster.PlayUISound ( Defaults.instance.soundButtonPress );
 	}
 	public void buttonCancel()
 	{
+		if (isClosed)
+			return;
 		DestroyMenu ();
 		OnCancel ();
 		SoundMaster.PlayUISound ( Defaults.instance.soundButtonUndo );
 	}
 	void DestroyMenu()
 	{
+		isClosed = true;
 		Engine.FreeControll ();
 		Destroy (this);
 	}

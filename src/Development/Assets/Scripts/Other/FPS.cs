@@ -9,13 +9,16 @@ public class FPS : MonoBehaviour {
 
 	float lastFrame;
 	float localMax;
+	float lastRealtime;
 
 	void Start() {
+		lastRealtime = Time.realtimeSinceStartup;
 		StartCoroutine(UpdateMax());
 	}
 
 	void Update() {
-		lastFrame = Time.deltaTime / Time.timeScale;
+		lastFrame = Time.realtimeSinceStartup - lastRealtime;
+		lastRealtime = Time.realtimeSinceStartup;
 		avarage = avarage * 0.95f + lastFrame * 0.05f;
 		fps = 1/avarage;
 		if( localMax < lastFrame ) {
