@@ -133,6 +133,18 @@ public class MainMenuTests
 	}
 
 	[Fact]
+	public void AProfileNamedSaveListsItselfAndNoneOfItsFiles()
+	{
+		if (Fresh.Elsewhere(this)) return;
+		Directory.files.Clear();
+		Play.Start("MainMenu", false);
+		Run("key Space", "click menuProfile", "click New_Profile", "type save", "click profileOk", "click menuProfile");
+		string list = Show();
+		Assert.Contains("Toggle [x] \"save\" name=profile0", list);
+		Assert.DoesNotContain("name=profile1", list); // its items.dat is no profile
+	}
+
+	[Fact]
 	public void PlayWithoutAProfileMakesOneThenLoadsTheTutorial()
 	{
 		if (Fresh.Elsewhere(this)) return;

@@ -51,10 +51,10 @@ public class Directory {
             path += '/';
         }
         foreach (string file in files.Keys) {
-            if (file.Contains(path)) {
-                file.Replace(path, string.Empty);
-                if (file.Contains("/") || file.Contains("\\")) {
-                    result.Add(file);
+            if (file.StartsWith(path, StringComparison.Ordinal) && files[file] == null) {
+                string name = file.Substring(path.Length).TrimEnd('/', '\\');
+                if (name.Length > 0 && !name.Contains("/") && !name.Contains("\\")) {
+                    result.Add(path + name);
                 }
             }
         }
