@@ -29,8 +29,9 @@ public class Directory {
             foreach ( string remove in removeList ) {
                 files.Remove( remove );
             }
-        } else if ( files.ContainsKey( path ) ) {
+        } else if ( Exists( path ) ) {
             files.Remove( path );
+            files.Remove( path.TrimEnd( '/', '\\' ) );
         }
     }
 
