@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 public class MenuLoad : MenuGame
 {
-    public static string saveDirectory { get { return "save"; } }
+    public static string saveDirectory { get { return savePath.TrimEnd('/'); } }
     public static string savePath { get { return (Application.platform == RuntimePlatform.IPhonePlayer ? "Bravada.app/save/" : (Application.platform == RuntimePlatform.Android ? "/sdcard/Bravada/save/" : "save/")); } }
 
     public static void CheckSaveDirectory()
