@@ -22,7 +22,7 @@ public class Directory {
         if ( isRecursive ) {
             List<string> removeList = new List<string>();
             foreach ( string file in files.Keys ) {
-                if ( file.Contains( path ) || file + '/' == path ) {
+                if ( file.StartsWith( path, StringComparison.Ordinal ) || file + '/' == path ) {
                     removeList.Add( file );
                 }
             }
@@ -37,8 +37,9 @@ public class Directory {
 
     public static string[] GetFiles(string path) {
         List<string> result = new List<string>();
+        string folder = path.TrimEnd('/', '\\') + '/';
         foreach (string file in files.Keys) {
-            if (file.Contains(path) && files[file] != null) {
+            if (file.StartsWith(folder, StringComparison.Ordinal) && file.IndexOfAny(new char[] { '/', '\\' }, folder.Length) < 0 && files[file] != null) {
                 result.Add(file);
             }
         }
