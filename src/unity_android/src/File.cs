@@ -17,7 +17,9 @@ public class File {
         if (isOverride || !Directory.files.ContainsKey(dest) ) {
             MemoryStream value;
             if ( Directory.files.TryGetValue( source, out value ) ) {
-                Directory.files[dest] = value;
+                byte[] data = value.ToArray();
+                Directory.files[dest] = new MemoryStream();
+                Directory.files[dest].Write( data, 0, data.Length );
             } else {
                 throw new Exception("Error to copy file! Source file " + source + " is not present.");
             }
