@@ -20,6 +20,7 @@ public class XMLBase : IDataBase {
 
 	void IDataBase.SetTranslate(string key, TranslateTypes type, string val, Languages lang) {
 		if(lang != Global.lang) return; // only the current language's table is kept (the other is read from its file)
+		UpdateDataConnection();
 		data[key] = val;
 	}
 
