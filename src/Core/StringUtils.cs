@@ -14,8 +14,8 @@ public static class StringUtils {
 	{
 		line = removeSlashes(line);
 		line = line.Replace('?','_');
-		line = line.Replace(':','|');
-		line = line.Replace('"','|');
+		line = line.Replace(':','_');
+		line = line.Replace('"','_');
 		line = line.Replace('*','+');
 		return line;
 	}
