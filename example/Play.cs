@@ -41,12 +41,29 @@ public static class Play
 
 	static float Axis(string[] w, int i) { return w.Length > i ? float.Parse(w[i], CultureInfo.InvariantCulture) : 1; }
 
+	/// <summary>Whether the words that a command reads as numbers are there and are numbers: frames N, press BUTTON [AXIS], hold BUTTON N [AXIS], mouse X Y.</summary>
+	static bool HasNumbers(string[] w)
+	{
+		int n;
+		switch (w[0])
+		{
+			case "frames": return w.Length > 1 && int.TryParse(w[1], out n);
+			case "press": return w.Length > 1 && IsNumber(w, 2, true);
+			case "hold": return w.Length > 2 && int.TryParse(w[2], out n) && IsNumber(w, 3, true);
+			case "mouse": return IsNumber(w, 1, false) && IsNumber(w, 2, false);
+			default: return true;
+		}
+	}
+
+	static bool IsNumber(string[] w, int i, bool optional) { float x; return w.Length > i ? float.TryParse(w[i], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out x) : optional; }
+
 	/// <summary>Runs one command; the input commands run the frames they take.</summary>
 	public static void Run(string line, TextWriter output)
 	{
 		string[] w = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 		if (w.Length == 0) return;
 		string rest = line.Trim().Substring(w[0].Length).Trim();
+		if (!HasNumbers(w)) { output.WriteLine("missing or bad number: " + line.Trim()); return; }
 		switch (w[0])
 		{
 			case "frames": Frames(int.Parse(w[1])); break;
