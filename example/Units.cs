@@ -130,7 +130,7 @@ public static partial class Prefabs
 		item.qualityParams = new Item.ItemParams[3];
 		for (int q = 0; q < 3; q++)
 			item.qualityParams[q] = new Item.ItemParams { name = go.name, material = Mat(go.name + q), qualityIco = Tex("quality" + q), damage = damage + 10 * q,
-				defence = defence * q, initiative = 3, critical = 0, dexterity = 0, attackPicture = Tex("Range_1_Point"), sounds = Sounds(go.name, 1) };
+				defence = defence * (q + 1), initiative = 3, critical = 0, dexterity = 0, attackPicture = Tex("Range_1_Point"), sounds = Sounds(go.name, 1) };
 	}
 
 	static Achieve AchievePrefab(string name)

@@ -441,7 +441,7 @@ public class SquadTests
 		Run("click inventoryChangeSkin", "click inventoryChangeSkin", "click inventoryUseItem"); // from its own quality 2 round to 1
 		Assert.Equal(1, HeroItems.current["IronHelm"].skin);
 		Run("clickon Axe", "click inventoryUseItem");
-		Assert.Equal(new[] { 30 * 1.3f, 30 }, new[] { hero.damage, hero.defence });
+		Assert.Equal(new[] { 30 * 1.3f, 45 }, new[] { hero.damage, hero.defence });
 		Run("click InventoryClose");
 		Assert.Null(Unit.ActiveDescrUnit);
 		Assert.Same(Head.LoadHead("RedBeard").transform.Find("mesh").renderer.sharedMaterial, hero.objectRender.transform.Find("Head").renderer.sharedMaterial);
@@ -460,7 +460,7 @@ public class SquadTests
 		Run("click itemTake");
 		Assert.Same(hero, Unit.ActiveDescrUnit); // the inventory with the new item on
 		Run("click InventoryClose");
-		Assert.Equal(15, hero.defence);
+		Assert.Equal(30, hero.defence);
 
 		At(6, 6).life = 1;
 		Turn("press Wait");
