@@ -22,22 +22,24 @@ public class Directory {
         if ( isRecursive ) {
             List<string> removeList = new List<string>();
             foreach ( string file in files.Keys ) {
-                if ( file.Contains( path ) || file + '/' == path ) {
+                if ( file.StartsWith( path, StringComparison.Ordinal ) || file + '/' == path ) {
                     removeList.Add( file );
                 }
             }
             foreach ( string remove in removeList ) {
                 files.Remove( remove );
             }
-        } else if ( files.ContainsKey( path ) ) {
+        } else if ( Exists( path ) ) {
             files.Remove( path );
+            files.Remove( path.TrimEnd( '/', '\\' ) );
         }
     }
 
     public static string[] GetFiles(string path) {
         List<string> result = new List<string>();
+        string folder = path.TrimEnd('/', '\\') + '/';
         foreach (string file in files.Keys) {
-            if (file.Contains(path) && files[file] != null) {
+            if (file.StartsWith(folder, StringComparison.Ordinal) && file.IndexOfAny(new char[] { '/', '\\' }, folder.Length) < 0 && files[file] != null) {
                 result.Add(file);
             }
         }
@@ -51,10 +53,10 @@ public class Directory {
             path += '/';
         }
         foreach (string file in files.Keys) {
-            if (file.Contains(path)) {
-                file.Replace(path, string.Empty);
-                if (file.Contains("/") || file.Contains("\\")) {
-                    result.Add(file);
+            if (file.StartsWith(path, StringComparison.Ordinal) && files[file] == null) {
+                string name = file.Substring(path.Length).TrimEnd('/', '\\');
+                if (name.Length > 0 && !name.Contains("/") && !name.Contains("\\")) {
+                    result.Add(path + name);
                 }
             }
         }
