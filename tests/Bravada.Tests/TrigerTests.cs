@@ -120,6 +120,19 @@ public class TrigerTests
 	}
 
 	[Fact]
+	public void AMovieTrigerOutsideTheActiveAreaStillChangesTheMovieAndFreesTheEngine()
+	{
+		if (Fresh.Elsewhere(this)) return;
+		Start();
+		Triger rain = Scenes.PlaceTriger("VideoRain", 0, 7); // its row's edge: off the active area, so off at its Start
+		Play.Frames(1);
+		Assert.False(rain.gameObject.activeSelf);
+		Walk(2);
+		Assert.Equal("Rain", MovieControll.instance.movie.name);
+		Assert.True(Engine.IsControllIsFree());
+	}
+
+	[Fact]
 	public void TheBatPresentsTheSpiderEggWhenTheSquadReachesItsRow()
 	{
 		if (Fresh.Elsewhere(this)) return;

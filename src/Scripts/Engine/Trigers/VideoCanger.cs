@@ -28,7 +28,7 @@ public class VideoCanger : DynamicTriger
         {
             RemoveFromArrays();
             Engine.GetControll();
-            StartCoroutine(PlayEffectsAfter(fromUnit, waitTime + delayTime));
+            Engine.activeObject.StartCoroutine(PlayEffectsAfter(fromUnit, waitTime + delayTime));
             return base.OnTriger(fromUnit, waitTime);
         }
         return 0f;
