@@ -130,6 +130,7 @@ public class Helper : MonoBehaviour
         activeMessage = messages.Dequeue();
         contFullMessage.text = activeMessage + "\n";
         displayString = string.Empty;
+        StopCoroutine("UpdateDisplayText");
         
         bool isHelperMessage = isByHelper.Dequeue();
         Transform messageObj = objects3D.Dequeue();
@@ -141,11 +142,11 @@ public class Helper : MonoBehaviour
             
             if (isActiveByHelper)
             {
-                StartCoroutine(UpdateDisplayText(0f));
+                StartCoroutine("UpdateDisplayText", 0f);
             }
             else
             {
-                StartCoroutine(UpdateDisplayText(0.7f));
+                StartCoroutine("UpdateDisplayText", 0.7f);
                 SetBatAnimationSpeed(5);
                 animation.CrossFade("AniBatArrive", 0.1f);
                 animation.PlayQueued("AniBatWaiting");
@@ -191,12 +192,12 @@ public class Helper : MonoBehaviour
         {
             if (isActiveByHelper)
             {
-                StartCoroutine(UpdateDisplayText(0.5f));
+                StartCoroutine("UpdateDisplayText", 0.5f);
                 ShowsHelperDepart();
             }
             else
             {
-                StartCoroutine(UpdateDisplayText(0f));
+                StartCoroutine("UpdateDisplayText", 0f);
             }
             isActiveByHelper = false;
             if (messageObj)

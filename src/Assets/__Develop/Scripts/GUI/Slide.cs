@@ -102,14 +102,18 @@ public class Slide : MonoBehaviour {
 
 	public void ShowGUIText(string key) {
 		text = ClientSQL.GetTranslate(key);
+		displayString = string.Empty;
 		UpdateGUIPos();
-		StartCoroutine(UpdateDisplayText(0));
+		StopCoroutine("UpdateDisplayText");
+		StartCoroutine("UpdateDisplayText", 0f);
+		OnGui -= GUIDrawText;
 		OnGui += GUIDrawText;
 	}
 
 	public IEnumerator UpdateDisplayText(float afterTime) {
 		yield return new WaitForSeconds(afterTime);
 
+		StopCoroutine("PlayVoices");
 		if(voiceType == TextVoiceType.Hero || voiceType == TextVoiceType.Helper) {
 			StartCoroutine("PlayVoices");
 		}
@@ -159,7 +163,7 @@ public class Slide : MonoBehaviour {
 		int i = UnityEngine.Random.Range(0,voises.Length);
 		char[] stopChars = new char[]{'?','.',',','!'};
 		while(displayString.Length < text.Length) {
-			if(displayString.Length == 0 || displayString.IndexOfAny(stopChars, displayString.Length - 2) == -1) {
+			if(displayString.Length == 0 || displayString.IndexOfAny(stopChars, displayString.Length >= 2 ? displayString.Length - 2 : 0) == -1) {
 				i%=voises.Length;
 				voise = voises[i++];
 				SoundMaster.PlayEffectAfter(0,voise, pos);
@@ -176,6 +180,7 @@ public class Slide : MonoBehaviour {
 
 	public void SetPicture(Texture newPicture) {
 		picture = newPicture;
+		Destroy(resultPicture);
         resultPicture = new RenderTexture(picture.width, picture.height, 0);
 
         UpdateGUIPos();
