@@ -76,7 +76,7 @@ public class ComicsSlide
     }
     public IEnumerator PlayAction(ComicsAction action, int layer)
     {
-		if (startTime + durationTime < action.startTime)
+		if (durationTime < action.startTime)
 		{
 			Debug.LogWarning("Error! Wrong action start time for " + name);
 		}

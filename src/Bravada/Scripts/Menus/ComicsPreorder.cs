@@ -19,6 +19,7 @@ public class ComicsPreorder : ComicsCredits {
 	static float dPreorderPos = 0;
 	private static string lng_tryBuy = string.Empty;
     public static bool isShowToking = false;
+    private bool isLoadingNext = false;
 
     private static float btmPreorderWidth = 160;
     protected void Awake () {
@@ -154,6 +155,8 @@ public class ComicsPreorder : ComicsCredits {
     }
 
     private IEnumerator ButtonNextLevel () {
+        if (isLoadingNext) yield break;
+        isLoadingNext = true;
         SoundMaster.PlayUISound(Defaults.instance.soundButtonUndo);
         showElements = 0;
 		GUIBigLabel.Show(0, ClientSQL.GetTranslate("Загрузка"));
