@@ -450,6 +450,26 @@ public class SquadTests
 	}
 
 	[Fact]
+	public void AProfileWhoseItemsFileNamesAnItemTheGameLacksLoadsTheRest()
+	{
+		if (Fresh.Elsewhere(this)) return;
+		Start("Level0");
+		Stream save = File.Create("save/" + Global.profile + "/items.dat"); // an item of another version, then a helm
+		Serializer.SerializeString(Global.saveItemVersion.ToString(), save);
+		Serializer.SerializeInt(2, save);
+		foreach (string item in new[] { "GoldenAxe", "IronHelm" }) { Serializer.SerializeString(item, save); Serializer.SerializeInt(2, save); }
+		Serializer.SerializeInt(0, save); // no chests opened, no achievements
+		Serializer.SerializeInt(0, save);
+		Serializer.SerializeString("RedBeard", save);
+		Serializer.SerializeInt(40, save);
+		Serializer.SerializeBool(false, save);
+		HeroItems.ReLoadProgress();
+		Assert.Equal(new[] { "IronHelm" }, HeroItems.current.Keys);
+		Assert.Equal(2, HeroItems.current["IronHelm"].quality);
+		Assert.Equal(40, Engine.money);
+	}
+
+	[Fact]
 	public void ANewItemIsTakenFromItsPopupTheMoneyHatPaysForAKillAndAnAchievementGivesItsPrize()
 	{
 		if (Fresh.Elsewhere(this)) return;

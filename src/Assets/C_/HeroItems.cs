@@ -18,13 +18,13 @@ public static class HeroItems {
 		Item item;
 		if (!current.TryGetValue(name,out item)) {
 			item = Item.LoadItem(name);
-			current.Add (name,item);
+			if (item!=null) current.Add (name,item);
 		}
 		return item;
     }
 	public static bool UpdateItem(string name,int quality) {
 		Item curItem = GetItem(name);
-		if (curItem.quality<quality) {
+		if (curItem!=null && curItem.quality<quality) {
 			curItem.quality=quality;
 			curItem.ShowItem();
 			SaveItems();
@@ -76,7 +76,7 @@ public static HeroItems.Progress LoadProgress(string profile) {
 	p.items=new Dictionary<string, Item>(heroItemsCount+4);
 	for (int i=0; i<heroItemsCount; i++) {
 		Item item=Item.LoadItem(ref deserilizeLenth,toDeserilize);
-		p.items.Add(item.name,item);
+		if (item!=null) p.items.Add(item.name,item);
 		}
 	Debug.Log("Hero items was loaded. Total "+p.items.Count+".");
 	heroItemsCount=Serializer.GetInt(ref deserilizeLenth,toDeserilize);

@@ -199,7 +199,8 @@ public class Item : MonoBehaviour
     {
         string name = Serializer.GetString(ref index, data);
         Item item = LoadItem(name);
-        item.quality = Serializer.GetInt(ref index, data);
+        int quality = Serializer.GetInt(ref index, data);
+        if (item != null) item.quality = quality;
         return item;
     }
     public static Item LoadItem(string name)
@@ -208,6 +209,7 @@ public class Item : MonoBehaviour
         if (!HeroItems.all.TryGetValue(name, out item))
         {
             Debug.LogError("Could not load item names as " + name + "! Total names " + HeroItems.all.Count);
+            return null;
         }
         item.quality = -1;
         item.LoadTranslates();
