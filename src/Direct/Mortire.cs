@@ -85,7 +85,7 @@ public class Mortire : Unit {
 	}
 	
 	void PlayerShoot() {
-		if (!Engine.IsControllIsFree() && !(ArtilleryAttack.instance is ArtilleryAttack))
+		if (!Engine.IsControllIsFree() || !(ArtilleryAttack.instance is ArtilleryAttack))
 			return;
 		activeMortire = this;
 		Consumes.instance.ButtonUseConsume (mortireParams);

@@ -140,6 +140,21 @@ public class SquadTests
 	}
 
 	[Fact]
+	public void TheMortarClickedWhileATurnRunsIsNotTakenToAim()
+	{
+		if (Fresh.Elsewhere(this)) return;
+		Start("Level1_1");
+		Turn("press Forward");
+		Turn("press ForwardRight"); // a dwarf beside the mortar
+		Run("press Wait");
+		Assert.False(Engine.IsControllIsFree());
+		Mouse(8, 8);
+		Assert.DoesNotContain("Box \"Мортира\"", Run("mousedown", "mouseup", "show"));
+		Assert.Null(Mortire.activeMortire);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
 	public void UndoTurnBringsBackTheTurnBeforeWithItsUnitsTriggersEffectsAndConsumables()
 	{
 		if (Fresh.Elsewhere(this)) return;
