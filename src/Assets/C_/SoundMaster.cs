@@ -109,7 +109,7 @@ public static void PauseMusic() {
 			Destroy (tempGO, clip.length+1);
 		} else {
 			aSource.Stop();
-			tempGO.AddComponent<MonoBehaviour>().StartCoroutine(PlayAfter(waitTime,aSource));
+			tempGO.AddComponent<SoundMaster>().StartCoroutine(PlayAfter(waitTime,aSource));
 			Destroy (tempGO, clip.length+waitTime+1);
 			}
 		return aSource;
