@@ -177,6 +177,18 @@ public class SmallBehaviourTests
 	}
 
 	[Fact]
+	public void ACoinWithNoMeshToFlyIsRemovedAtOnce()
+	{
+		if (Fresh.Elsewhere(this)) return;
+		BattleTests.Start(null);
+		GameObject coin = new GameObject("MoneyHatEffect");
+		coin.AddComponent<CoinToScore>();
+		Play.Frames(1);
+		Assert.False(coin);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
 	public void BattleMusicCrossFadesHitSoundsComeLateAndDampedWhenAlikeAndACriticalFlashes()
 	{
 		if (Fresh.Elsewhere(this)) return;

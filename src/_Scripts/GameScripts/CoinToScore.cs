@@ -34,7 +34,7 @@ public class CoinToScore : MonoBehaviour
     //при инициализации
     void Start()
     {
-        startPos = meshTrans.position;
+        if (meshTrans) startPos = meshTrans.position;
         startTime = Time.time;
 		
 		//вычислить экранную позицию в 3д вне камеры
@@ -51,6 +51,7 @@ public class CoinToScore : MonoBehaviour
         else
         {
             Destroy(gameObject);
+            enabled = false;
         }
     }
     

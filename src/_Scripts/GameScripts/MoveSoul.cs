@@ -21,7 +21,7 @@ public class MoveSoul : MonoBehaviour
     //при инициализации
     void Start()
     {
-        startPos = meshTrans.position;
+        if (meshTrans) startPos = meshTrans.position;
         startTime = Time.time;
 
         UpdateTargetPos();
@@ -37,6 +37,7 @@ public class MoveSoul : MonoBehaviour
         else
         {
             Destroy(gameObject);
+            enabled = false;
         }
     }
     public void UpdateTargetPos()
