@@ -56,6 +56,7 @@ public class Collapse : TurnEffect
             StartCoroutine(ShowEffectAfter(waitTime, fallEffect, obj.position));
 
             waitTime += fallTime;
+            lastTime = Mathf.Max(lastTime, waitTime);
             SoundMaster.PlayEffectAfter(waitTime, soundRockDown, obj.position);
             Destroy(obj.gameObject, waitTime);
             tile = Engine.tiles[(int)obj.position.x, (int)obj.position.z];
