@@ -13,7 +13,7 @@ public static class HeroItems {
 	public static Dictionary<string,Item> current = LoadItems(Global.profile);
 	public static SortedList<int,bool> openedShests;
 	public static List<Item> allValues=new List<Item>(all.Values);
-	public  static float versionProgressLoaded=0.0f;
+	public  static float versionProgressLoaded;
 	static Item GetItem(string name) {
 		Item item;
 		if (!current.TryGetValue(name,out item)) {
