@@ -16,10 +16,12 @@ public class CreateObjects : MonoBehaviour {
         tempRect = new Rect(Screen.width * 0.5f + 100, 120, 230, 230);
         if (light) model = new GUI3D.GUI3DObject(light, tempRect, GUI3D.AlignmentTypes.LowerCenter, 10);
 
+        if (light) {
         Rotator rot= model.transform.gameObject.AddComponent<Rotator>();
         rot.axis = rot.transform.TransformDirection(Vector3.up);
         model.transform.Rotate(Vector3.right, -10, Space.World);
         rot.rotSpeed = 60;
+        }
 
         background = new GUI3D.GUI3DPanel(tempRect, 13);
     }//func end
