@@ -584,14 +584,14 @@ public class Consumes : DescrMonoBeh
         List<Unit> targets = SelectBombTargets(position);
         float bombDamage = 75 + LevelUpSettings.GetMaxLife(Hero.activeHero.level) * 0.15f;
         float deltaTime;
-        Dictionary<string, Vector3> killStats = new Dictionary<string, Vector3>(targets.Count);
+        Dictionary<Unit, Vector3> killStats = new Dictionary<Unit, Vector3>(targets.Count);
 
         for (int i = targets.Count -1; i > -1; i--) {
             Unit unit = targets[i];
             if (unit.team == TeamTypes.None) { deltaTime = unit.InputDamage(bombDamage < unit.life ? bombDamage : unit.life -1, DamageTypes.Physic, Time.time + 0.2f, false); }
             else { deltaTime = unit.InputDamage(bombDamage, DamageTypes.Physic, Time.time + 0.2f, false); }
 
-            if (unit.life <= 0) { killStats[unit.name] = new Vector3(deltaTime, unit.level, Engine.activeObject.expGainForEnemy * unit.ExpCoefForUnit); }
+            if (unit.life <= 0) { killStats[unit] = new Vector3(deltaTime, unit.level, Engine.activeObject.expGainForEnemy * unit.ExpCoefForUnit); }
         }
 
         foreach (Unit unit in Engine.playerUnits) {
