@@ -1020,7 +1020,7 @@ public class Consumes : DescrMonoBeh
 
         if (Screen.height < 700) {
             prevScale = 1f / prevScale;
-            GUIUtility.ScaleAroundPivot(new Vector2(prevScale, prevScale), new Vector2(Screen.width, 60));
+            GUIUtility.ScaleAroundPivot(new Vector2(prevScale, prevScale), new Vector2(Screen.width - 24, 60));
         }
     }
     public void ButtonUseConsume(ConsumeParams tempParams) {
