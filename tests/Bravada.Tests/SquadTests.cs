@@ -140,6 +140,21 @@ public class SquadTests
 	}
 
 	[Fact]
+	public void TheMortarClickedWhileATurnRunsIsNotTakenToAim()
+	{
+		if (Fresh.Elsewhere(this)) return;
+		Start("Level1_1");
+		Turn("press Forward");
+		Turn("press ForwardRight"); // a dwarf beside the mortar
+		Run("press Wait");
+		Assert.False(Engine.IsControllIsFree());
+		Mouse(8, 8);
+		Assert.DoesNotContain("Box \"Мортира\"", Run("mousedown", "mouseup", "show"));
+		Assert.Null(Mortire.activeMortire);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
 	public void UndoTurnBringsBackTheTurnBeforeWithItsUnitsTriggersEffectsAndConsumables()
 	{
 		if (Fresh.Elsewhere(this)) return;
@@ -447,6 +462,26 @@ public class SquadTests
 		Assert.Same(Head.LoadHead("RedBeard").transform.Find("mesh").renderer.sharedMaterial, hero.objectRender.transform.Find("Head").renderer.sharedMaterial);
 		Head.current = Head.LoadHead("_Default");
 		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void AProfileWhoseItemsFileNamesAnItemTheGameLacksLoadsTheRest()
+	{
+		if (Fresh.Elsewhere(this)) return;
+		Start("Level0");
+		Stream save = File.Create("save/" + Global.profile + "/items.dat"); // an item of another version, then a helm
+		Serializer.SerializeString(Global.saveItemVersion.ToString(), save);
+		Serializer.SerializeInt(2, save);
+		foreach (string item in new[] { "GoldenAxe", "IronHelm" }) { Serializer.SerializeString(item, save); Serializer.SerializeInt(2, save); }
+		Serializer.SerializeInt(0, save); // no chests opened, no achievements
+		Serializer.SerializeInt(0, save);
+		Serializer.SerializeString("RedBeard", save);
+		Serializer.SerializeInt(40, save);
+		Serializer.SerializeBool(false, save);
+		HeroItems.ReLoadProgress();
+		Assert.Equal(new[] { "IronHelm" }, HeroItems.current.Keys);
+		Assert.Equal(2, HeroItems.current["IronHelm"].quality);
+		Assert.Equal(40, Engine.money);
 	}
 
 	[Fact]
