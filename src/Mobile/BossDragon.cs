@@ -417,7 +417,7 @@ public class BossDragon : BigUnit{
 				Engine.tiles.SetValue(this, activePos.x+m, activePos.z+k);
 		for (int m = 0; m < unitWidth; m ++)
 			for (int k = 0; k < unitHeight; k++)
-				Engine.TrigerActivateOn(this, x+m, z+k, ref delay);
+				Engine.TrigerActivateOn(this, activePos.x+m, activePos.z+k, ref delay);
 		return delay;
 	}
 	

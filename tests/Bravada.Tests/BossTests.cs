@@ -143,6 +143,36 @@ public class BossTests
 	}
 
 	[Fact]
+	public void TheTeleportingDragonSetsOffTheMinesWhereItLandsNotWhereItStood()
+	{
+		if (Fresh.Elsewhere(this)) return;
+		Start("Level2_1");
+		Turn("Forward");
+		Turn("Forward");
+		BossDragon dragon = All<BossDragon>().Single();
+		dragon.maxLife = dragon.life = 100000;
+		for (int n = 0; n < 9; n++)
+		{
+			for (int i = 1; i <= 10; i++) // mines on every cell of the field that holds no trigger nor the squad
+				for (int j = Engine.activeObject.z - 1; j < Engine.activeObject.z + 9; j++)
+					if (Engine.GetTriger(i, j) == null && !Engine.playerUnits.Contains(At(i, j))) Scenes.PlaceTriger("MineConsume", i, j);
+			Play.Frames(1);
+			int x = dragon.x, z = dragon.z;
+			Turn("Wait");
+			if (Math.Abs(dragon.x - x) + Math.Abs(dragon.z - z) <= 2) continue;
+			for (int i = 0; i < dragon.unitWidth; i++)
+				for (int j = 0; j < dragon.unitHeight; j++)
+				{
+					Assert.Null(Engine.GetTriger(dragon.x + i, dragon.z + j));
+					if (At(x + i, z + j) != dragon) Assert.NotNull(Engine.GetTriger(x + i, z + j));
+				}
+			Assert.Empty(PlayerLoop.exceptions);
+			return;
+		}
+		Assert.Fail("no teleport");
+	}
+
+	[Fact]
 	public void ThePhoenixLaysEggsBurnsItsPadsRespawnsWhileAPadIsFreeThenDies()
 	{
 		if (Fresh.Elsewhere(this)) return;
