@@ -783,8 +783,9 @@ public class Unit : Tile {
 			if (ActiveDescrUnit) {
 				if (ActiveDescrUnit != this) {
 					ActiveDescrUnit.ButtonCloseFullDesc(false);
+				} else {
+					ButtonCloseFullDesc(false);
 				}
-				ActiveDescrUnit.ButtonCloseFullDesc(false);
 			}
 			activeUpgradeUnit = this;
 			OnGui += GUIDrawSelectUpgrade;
