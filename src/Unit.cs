@@ -255,7 +255,7 @@ public class Unit : Tile {
 		LoadRangeTexture();
 
 		Ceil ceil = transform.GetComponentInChildren<Ceil>();
-		ceilRenderer = ceil.renderer;
+		ceilRenderer = ceil ? ceil.renderer : null;
 
 		if (Debug.isDebugBuild) {
 			if (ceil == null) {
@@ -1381,7 +1381,7 @@ public class Unit : Tile {
 
 		GUIDamageLabel.ShowDamage(objectRenderer.transform, startTime - Time.time, ((int)dif).ToString() + (isCrit ? "!" : string.Empty), Global.activeObj.gameSkin.GetStyle(inputDamageType == DamageTypes.Physic ? "DamageLabel" : "MagicLabel"));
 
-		StartCoroutine(ShowBlinkAfter(startTime - Time.time, Global.activeObj.blinkOnHit));
+		StartCoroutine(ShowBlinkAfter(startTime - Time.time, isCrit ? Global.activeObj.blinkOnCrit : Global.activeObj.blinkOnHit));
 		if (life > 0) {
 			if (effectHit) {
 				StartCoroutine(ShowEffectAfter(startTime - Time.time, effectHit));
@@ -2444,7 +2444,7 @@ public class Unit : Tile {
 		float stepX = toTarget.x > width * 0.5f + 1 || toTarget.x < -(width * 0.5f + 1) ? Mathf.Sign(toTarget.x) - (toTarget.x == 0 ? 2 * UnityEngine.Random.Range(0, 2) : 0) : 0;
 		float stepZ = toTarget.z > 0 ? 1 : (unitPos.y < Engine.activeObject.z ? 1 : -1);
 		Vector3 direction = new Vector3(stepX, 0, stepZ);
-		if (-toTarget.y > Math.Abs(toTarget.x)) {
+		if (-toTarget.z > Math.Abs(toTarget.x)) {
 			Debug.Log("z>x");
 			if (Engine.tiles[(int)unitPos.x, (int)(unitPos.y + direction.z)] == null) {
 				direction.x = 0;
@@ -2490,7 +2490,7 @@ public class Unit : Tile {
 		}
 		Vector2 unitPos = unit.pos;
 		Vector3 direction = new Vector3(Math.Sign(toBest.x), 0, Math.Sign(toBest.z));
-		if (-toBest.y > Math.Abs(toBest.x)) {
+		if (-toBest.z > Math.Abs(toBest.x)) {
 			Debug.Log("z>x");
 			if (Engine.tiles[(int)unitPos.x, (int)(unitPos.y + direction.z)] == null) {
 				direction.x = 0;

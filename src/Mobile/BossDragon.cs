@@ -256,6 +256,8 @@ public class BossDragon : BigUnit{
 					if(pos.size >= rebornDragon.unitWidth)
 						CreateNewDragonAt(new Vector3(pos.x, 0, pos.z), rebornDragon.name);
 					else {
+						if(ceilsPriority[0,0] == null)
+							UpdatePositionsAndSize();
 						for (int k = 0, kLen = ceilsPriority.GetLength(0); k < kLen; k++)
 							for (int l = 0, lLen = ceilsPriority.GetLength(1); l < lLen; l++)
 								ceilsPriority[k,l].CalcMaxSize();

@@ -933,7 +933,7 @@ public class Engine : MonoBehaviour {
     private bool IsPlayerInFirstLine() {
         Tile item;
         for( int x = 1; x <= width; x++ ){
-            item = tiles[x, Mathf.Min(height + 1, z + PLAYER_CEILS - 1)];
+            item = tiles[x, Mathf.Min(height + 1, z + playerCeils - 1)];
             if( item != null && (item.team & TeamTypes.Player) > 0 && (item as Unit) && (item as Unit).isUnitDesrc )
 				return(true);
 		}
