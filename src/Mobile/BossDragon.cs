@@ -256,6 +256,8 @@ public class BossDragon : BigUnit{
 					if(pos.size >= rebornDragon.unitWidth)
 						CreateNewDragonAt(new Vector3(pos.x, 0, pos.z), rebornDragon.name);
 					else {
+						if(ceilsPriority[0,0] == null)
+							UpdatePositionsAndSize();
 						for (int k = 0, kLen = ceilsPriority.GetLength(0); k < kLen; k++)
 							for (int l = 0, lLen = ceilsPriority.GetLength(1); l < lLen; l++)
 								ceilsPriority[k,l].CalcMaxSize();
@@ -417,7 +419,7 @@ public class BossDragon : BigUnit{
 				Engine.tiles.SetValue(this, activePos.x+m, activePos.z+k);
 		for (int m = 0; m < unitWidth; m ++)
 			for (int k = 0; k < unitHeight; k++)
-				Engine.TrigerActivateOn(this, x+m, z+k, ref delay);
+				Engine.TrigerActivateOn(this, activePos.x+m, activePos.z+k, ref delay);
 		return delay;
 	}
 	
