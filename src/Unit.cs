@@ -1602,7 +1602,7 @@ public class Unit : Tile {
 				StartCoroutine(ShowEffectAfter(waitTime, Global.activeObj.effectLevelUp));
 			}
 			experience -= experienceToLevelUp;
-			if ((level + 1) % 5 == 0 && team == TeamTypes.Player && upgradeTo.Length > 0) {
+			if ((level + 1) % levelToUpgrde == 0 && team == TeamTypes.Player && upgradeTo.Length > 0) {
 				experienceToLevelUp = float.MaxValue;
 				life = maxLife;
 				UpdateLifeColor();
