@@ -1836,7 +1836,7 @@ public class Unit : Tile {
 				attackPoint = new Vector2(tempX, tempZ);
 				for (int tempX1 = Mathf.Max(1, tempX - 1); tempX1 <= Mathf.Min(Engine.activeObject.width, tempX + 1); tempX1++) {
 					for (int tempZ1 = Math.Max(1, tempZ - 1); tempZ1 <= Math.Min(Engine.activeObject.height, tempZ + 1); tempZ1++) {
-						activeObj = Engine.tiles[(int)tempX1, (int)tempZ1];
+						activeObj = Engine.tiles[tempX1, tempZ1];
 						if (fromUnit.CheckTargetCommand(activeObj)) {
 							tempTargets.Add(activeObj as Unit);
 							tempP += (activeObj as Unit).GetMyPriorityForTarget(fromUnit, attackPoint);
@@ -2071,7 +2071,7 @@ public class Unit : Tile {
 			}
 			activeTarget = new List<Unit>();
 			activeTarget.Add(target);
-			fromUnit.AttackEffectPosition = (Vector2)target.pos;
+			fromUnit.AttackEffectPosition = target.pos;
 		}
 		return activeTarget;
 	}
