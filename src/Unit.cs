@@ -341,9 +341,9 @@ public class Unit : Tile {
 	protected override void Start() {
 		// При сохранении мы запоминаем актуальную команду, а при старте чиним все что нужно
 		if (team != capturedFrom && capturedFrom != TeamTypes.None) { // Значит был захвачен
-			TeamTypes temp = team;
+			TeamTypes captureTeam = team;
 			SetCommandTo(capturedFrom);
-			CaptureUpdateAfterLoad(temp);
+			CaptureUpdateAfterLoad(captureTeam);
 		} else {
 			SetCommandTo(team);
 		}
@@ -1301,7 +1301,7 @@ public class Unit : Tile {
 			} else {
 				lastBlinkOnHit = Global.activeObj.blinkOnHit;
 			}
-			Vector2 temp = new Vector2();
+			Vector2 killExp = new Vector2();
 			float endTime = 0;
 			float maxTime;
 			bool isPlayerAttack = team == TeamTypes.Player;
@@ -1315,9 +1315,9 @@ public class Unit : Tile {
 				if (t.life <= 0) {
 					deadCount++;
 					if (team == TeamTypes.Player && t.ExpCoefForUnit != 0) {
-						temp.x = Engine.activeObject.expGainForEnemy * t.ExpCoefForUnit;
-						temp.y = t.level;
-						totalExp[t.transform.position.ToString()] = temp;
+						killExp.x = Engine.activeObject.expGainForEnemy * t.ExpCoefForUnit;
+						killExp.y = t.level;
+						totalExp[t.transform.position.ToString()] = killExp;
 					}
 				}
 				endTime = Mathf.Max(endTime, maxTime);
@@ -1432,8 +1432,8 @@ public class Unit : Tile {
 			SoundMaster.PlayEffectAfter(0, soundsAttack, objectRenderer.transform.position);
 		}
 		OnUpdate += ShowTransform;
-		Vector3 tempStart = transform.InverseTransformPoint(new Vector3(AttackEffectPosition.x, 0, AttackEffectPosition.y) - objectRenderer.transform.localPosition).normalized * 0.3f + objectRenderer.transform.localPosition;
-		renderTrans = new Transference(objectRenderer.transform.localPosition, tempStart, hitTime * 0.5f);
+		Vector3 lungePos = transform.InverseTransformPoint(new Vector3(AttackEffectPosition.x, 0, AttackEffectPosition.y) - objectRenderer.transform.localPosition).normalized * 0.3f + objectRenderer.transform.localPosition;
+		renderTrans = new Transference(objectRenderer.transform.localPosition, lungePos, hitTime * 0.5f);
 		// Пуля
 		if (bullet) {
 			Bullet.CreateBullet(bullet, timePoint.time, GetBulletStartPos(), timePoint.time + hitTime * 0.5f, new Vector3(AttackEffectPosition.x, 0, AttackEffectPosition.y) + Vector3.up * 0.3f);
@@ -1656,9 +1656,9 @@ public class Unit : Tile {
 		team = (TeamTypes)Serializer.GetInt(ref index, data);
 		SetCaptureTeamForLoad((TeamTypes)Serializer.GetInt(ref index, data));
 		SetCaptureTurnsForLoad(Serializer.GetInt(ref index, data));
-		int temp = Serializer.GetInt(ref index, data);
-		if (temp > 0) {
-			SetParalizeTurns(temp);
+		int savedParalizeTurns = Serializer.GetInt(ref index, data);
+		if (savedParalizeTurns > 0) {
+			SetParalizeTurns(savedParalizeTurns);
 		}
 		if (Serializer.GetBool(ref index, data)) {
 			string trigerName = Serializer.GetString(ref index, data);
@@ -1914,7 +1914,7 @@ public class Unit : Tile {
 	static List<Unit> STSlash2(Unit fromUnit) {
 		int tempX = fromUnit.x, tempZ = fromUnit.z;
 		Tile activeObj;
-		List<Unit> AttackUnit = new List<Unit>(2), temp = new List<Unit>();
+		List<Unit> AttackUnit = new List<Unit>(2), dirTargets = new List<Unit>();
 		float priorityDir, curPriorityDir = 0;
 		activeObj = Engine.tiles[(int)circular[0].x + tempX, (int)circular[0].y + tempZ];
 		Unit U1;
@@ -1937,23 +1937,23 @@ public class Unit : Tile {
 		}
 		fromUnit.AttackEffectPosition = circular[1] + fromUnit.pos;
 		for (int i = 2; i < 9; i++) {
-			temp = new List<Unit>(2);
+			dirTargets = new List<Unit>(2);
 			priorityDir = 0;
 			U1 = U2;
 			if (U1 != null) {
-				temp.Add(U1);
+				dirTargets.Add(U1);
 				priorityDir += U1.GetMyPriorityForTarget(fromUnit, fromUnit.pos);
 			}
 			activeObj = Engine.tiles[(int)circular[i].x + tempX, (int)circular[i].y + tempZ];
 			if (fromUnit.CheckTargetCommand(activeObj)) {
 				U2 = activeObj as Unit;
-				temp.Add(U2);
+				dirTargets.Add(U2);
 				priorityDir += U2.GetMyPriorityForTarget(fromUnit, fromUnit.pos);
 			} else {
 				U2 = null;
 			}
 			if (priorityDir > curPriorityDir) {
-				AttackUnit = temp;
+				AttackUnit = dirTargets;
 				curPriorityDir = priorityDir;
 				fromUnit.AttackEffectPosition = circular[i] + fromUnit.pos;
 			}
@@ -1961,11 +1961,11 @@ public class Unit : Tile {
 		return AttackUnit;
 	}
 	static List<Unit> STHealSlash2(Unit fromUnit) {
-		List<Unit> temp = STSlash2(fromUnit);
+		List<Unit> targets = STSlash2(fromUnit);
 		if (fromUnit.lifePart < 1) {
-			temp.Add(fromUnit);
+			targets.Add(fromUnit);
 		}
-		return temp;
+		return targets;
 	}
 	static List<Unit> STSlash3(Unit fromUnit) {
 		int tempX = fromUnit.x, tempZ = fromUnit.z;
@@ -1974,7 +1974,7 @@ public class Unit : Tile {
 		float priorityDir;
 
 		float curPriorityDir = 0;
-		List<Unit> temp = new List<Unit>(3);
+		List<Unit> dirTargets = new List<Unit>(3);
 		activeObj = Engine.tiles[(int)circular[0].x + tempX, (int)circular[0].y + tempZ];
 		Unit U3;
 		if (fromUnit.CheckTargetCommand(activeObj)) {
@@ -2006,28 +2006,28 @@ public class Unit : Tile {
 
 		fromUnit.AttackEffectPosition = circular[1] + fromUnit.pos;
 		for (int i = 3; i < 10; i++) {
-			temp = new List<Unit>();
+			dirTargets = new List<Unit>();
 			priorityDir = 0;
 			U3 = U1;
 			U1 = U2;
 			if (U3 != null) {
-				temp.Add(U3);
+				dirTargets.Add(U3);
 				priorityDir += U3.GetMyPriorityForTarget(fromUnit, fromUnit.pos);
 			}
 			if (U1 != null) {
-				temp.Add(U1);
+				dirTargets.Add(U1);
 				priorityDir += U1.GetMyPriorityForTarget(fromUnit, fromUnit.pos);
 			}
 			activeObj = Engine.tiles[(int)circular[i].x + tempX, (int)circular[i].y + tempZ];
 			if (fromUnit.CheckTargetCommand(activeObj)) {
 				U2 = activeObj as Unit;
-				temp.Add(U2);
+				dirTargets.Add(U2);
 				priorityDir += U2.GetMyPriorityForTarget(fromUnit, fromUnit.pos);
 			} else {
 				U2 = null;
 			}
 			if (priorityDir > curPriorityDir) {
-				AttackUnit = temp;
+				AttackUnit = dirTargets;
 				curPriorityDir = priorityDir;
 				fromUnit.AttackEffectPosition = circular[i - 1] + fromUnit.pos;
 			}
