@@ -429,7 +429,7 @@ public class Engine : MonoBehaviour {
 			Hero.activeHero.ButtonInventory();
         if ( Input.GetButtonDown("UndoTurn") ){
             if( Consumes.GetCountOf(ConsumeTypes.TurnBack) > 0  )
-                Consumes.instance.ButtonUseConsume(Consumes.instance.showParams[2] as Consumes.ConsumeParams);
+                Consumes.instance.ButtonUseConsume(Consumes.instance.showParams[2]);
 		} else if( Input.GetButtonDown("Tactic") ){
 			StartTacticState();
 		} else if( Input.GetButtonDown("FireUnit") ){
@@ -1246,7 +1246,7 @@ public class Engine : MonoBehaviour {
 	public static void TrigerRemoveFromArrays( DynamicTriger triger, int x, int z){
         Triger cTriger   = trigers[x, z];
         if (cTriger is TrigerContainer) {
-            (cTriger as TrigerContainer).trigerList.Remove((Triger)triger);
+            (cTriger as TrigerContainer).trigerList.Remove(triger);
         } else if (triger == cTriger) {
 			trigers[x, z]	= null;
 		} else

@@ -28,7 +28,7 @@ public class Treasure : Unit {
 							Instantiate(nitm, transform.position, nitm.rotation).name = nitm.name; //Добыча
 						}
 					} else {
-						(Instantiate(itm, transform.position, itm.rotation) as Transform).name = itm.name;
+						Instantiate(itm, transform.position, itm.rotation).name = itm.name;
 					}
 				} else {
 					HeroItems.GetRandomItem((int)Global.difficultLevel);
