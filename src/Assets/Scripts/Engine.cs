@@ -429,7 +429,7 @@ public class Engine : MonoBehaviour {
 			Hero.activeHero.ButtonInventory();
         if ( Input.GetButtonDown("UndoTurn") ){
             if( Consumes.GetCountOf(ConsumeTypes.TurnBack) > 0  )
-                Consumes.instance.ButtonUseConsume(Consumes.instance.showParams[2]);
+                Consumes.instance.ButtonUseConsume(Consumes.instance.showParams[(int)ConsumeTypes.TurnBack]);
 		} else if( Input.GetButtonDown("Tactic") ){
 			StartTacticState();
 		} else if( Input.GetButtonDown("FireUnit") ){
