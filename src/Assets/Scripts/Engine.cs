@@ -166,9 +166,9 @@ public class Engine : MonoBehaviour {
 		return( ((int)(-x.initiative + y.initiative)) * 100 + (-x.level + y.level ) );
 	}
 	private static int playerFormationComparer(Unit x, Unit y){
-		float xE = x.defence + x.magicDefence / x.hitRange;
-		float yV = y.defence + y.magicDefence / y.hitRange;
-		return( (int)(xE - yV) );
+		float xDefence = x.defence + x.magicDefence / x.hitRange;
+		float yDefence = y.defence + y.magicDefence / y.hitRange;
+		return( (int)(xDefence - yDefence) );
 	}
 	// Для сортировки юнитов при стрельбе --------------------------- End
 	#endregion
@@ -537,22 +537,22 @@ public class Engine : MonoBehaviour {
 		#region Обработка отображения GUI этого отряда.
 		GUI.depth = 6;
 		if( isTacticState ) {
-            var widthStyle = GUI.skin.GetStyle("BigLabel");
-            Rect area = new Rect(0, 100, Screen.width, widthStyle.CalcHeight(new GUIContent(lng_tacticState), Screen.width));
-			GUI.Label( area, lng_tacticState, widthStyle );
+            var labelStyle = GUI.skin.GetStyle("BigLabel");
+            Rect area = new Rect(0, 100, Screen.width, labelStyle.CalcHeight(new GUIContent(lng_tacticState), Screen.width));
+			GUI.Label( area, lng_tacticState, labelStyle );
 
 			area = new Rect(0, 100, Screen.width, 120);
 			Joystick.SetBox(area);
-			Rect buTrtect = new Rect(Screen.width * 0.5f - 150, area.y + 72, 148, 40);
+			Rect buRect = new Rect(Screen.width * 0.5f - 150, area.y + 72, 148, 40);
 
 			GUI.SetNextControlName("tacticStart");
-			if( GUI.Button(buTrtect, lng_apply, GUI.skin.GetStyle("ButtonGreen")) || Joystick.IsButton(buTrtect, "tacticStart"))
+			if( GUI.Button(buRect, lng_apply, GUI.skin.GetStyle("ButtonGreen")) || Joystick.IsButton(buRect, "tacticStart"))
 				ApplyTacticState();
 
-            buTrtect.x +=  buTrtect.width + 16;
-            buTrtect.width = 124;
+            buRect.x +=  buRect.width + 16;
+            buRect.width = 124;
 			GUI.SetNextControlName("tacticCancel");
-			if( GUI.Button(buTrtect, lng_cancel, GUI.skin.GetStyle("ButtonRed")) || Joystick.IsButton(buTrtect, "tacticCancel"))
+			if( GUI.Button(buRect, lng_cancel, GUI.skin.GetStyle("ButtonRed")) || Joystick.IsButton(buRect, "tacticCancel"))
 				CancelTacticState();
 		} else if( isTacticAvailible ){
 			Joystick.SetBox(new Rect(0, Screen.height - 64, 64, 64));
