@@ -24,8 +24,8 @@ public class Kamikadze : Unit
 				hitRange = 1;
 				effectAttack = null;
 				soundsAttack = new AudioClip[0];
-				int c;
-				Attack(out c, ref destroyOnIdle);
+				int deadCount;
+				Attack(out deadCount, ref destroyOnIdle);
 			}
 
 			StartCoroutine(HideRenderAfter(destroyOn - Time.time));
@@ -72,7 +72,7 @@ public class Kamikadze : Unit
 			}
 			
 			float gainExp = 0;
-			float destr = 0;
+			float destroyOn = 0;
 			float endDamageOnTime = 0;
 			
 			bool isDamaging = team == TeamTypes.Player;
@@ -80,9 +80,9 @@ public class Kamikadze : Unit
 			foreach (Unit u in activeTargets)
 			{
                 isDamaging |= u.team == TeamTypes.Player;
-				destr = u.InputDamage(hitDamage, damageType, startTime, isCrit);
+				destroyOn = u.InputDamage(hitDamage, damageType, startTime, isCrit);
 			
-				destr = Mathf.Max(destr, startTime + hitTime);
+				destroyOn = Mathf.Max(destroyOn, startTime + hitTime);
 			
 				if (effectAttack != null){
 					u.StartCoroutine(u.ShowEffectAfter(startTime - Time.time + 0.5f * hitTime, effectAttack));
@@ -100,7 +100,7 @@ public class Kamikadze : Unit
 						Achievements.AddAchieve("Knockouts", 1);
 					}
 				}
-				endDamageOnTime = Mathf.Max(endDamageOnTime, destr);
+				endDamageOnTime = Mathf.Max(endDamageOnTime, destroyOn);
 			}
 			startTime = endDamageOnTime;
 		}

@@ -6,19 +6,19 @@ public class SetGroupLevel : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		newLevel = Mathf.Max(newLevel, 0);
-		Unit[] lunits= transform.GetComponentsInChildren<Unit>();
-		foreach (Unit u in lunits) {
+		Unit[] units= transform.GetComponentsInChildren<Unit>();
+		foreach (Unit u in units) {
 			if (u.level < newLevel) {
 				u.SetLevel(newLevel);
 			}
 			u.life = u.maxLife;
 			if (u is Hero) {
 				int dif = newLevel / 5;
-				int c = 0;
+				int abilityIndex = 0;
 				while (dif > 0) {
-					(u as Hero).abilities[c].level ++;
-					c ++;
-					c = c % (u as Hero).abilities.Length;
+					(u as Hero).abilities[abilityIndex].level ++;
+					abilityIndex ++;
+					abilityIndex = abilityIndex % (u as Hero).abilities.Length;
 					dif --;
 				}
 			}

@@ -73,10 +73,10 @@ public class Toking : MonoBehaviour {
 	}
 	
 	static float GetDefaultShowTime(string text) {
-		float st = text.Length * 0.07f;
-		if (st < minShowTime)
-			st = minShowTime;
-		return st;
+		float showTime = text.Length * 0.07f;
+		if (showTime < minShowTime)
+			showTime = minShowTime;
+		return showTime;
 	}
 	
 	public static Toking CreateTokingHint(Vector2 fromPos, GUIContent cont, float showTime, GUIStyle setStyle) {
