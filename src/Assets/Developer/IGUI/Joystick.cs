@@ -290,12 +290,12 @@ public class Joystick : MonoBehaviour
 	{
 		countGUIcalls++;
 		if (countGUIcalls%2 == 0)
-			foreach (KeyValuePair<int, string> keybuttonName in focusedControlls)
+			foreach (KeyValuePair<int, string> focusedControll in focusedControlls)
 			{
-				if (keybuttonName.Value != string.Empty)
+				if (focusedControll.Value != string.Empty)
 				{
-					GUI.FocusControl(keybuttonName.Value);
-					focusedControlls[keybuttonName.Key] = string.Empty;
+					GUI.FocusControl(focusedControll.Value);
+					focusedControlls[focusedControll.Key] = string.Empty;
 					return;
 				}
 			}

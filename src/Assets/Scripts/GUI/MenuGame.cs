@@ -177,9 +177,9 @@ public class MenuGame : MonoBehaviour
             Global.difficultLevel = (DifficultTypes)GUI.SelectionGrid(new Rect(menuPos.x + 20, menuPos.y + 20, 300f, 40f), (int)Global.difficultLevel, System.Enum.GetNames(typeof(DifficultTypes)), 3);
 
             pos = new Rect(menuPos.x + 20f, menuPos.y + 80f, 300f, 40f);
-            foreach (Achieve att in Achievements.current.Values) {
-                if (att.type != Achieve.AchieveTypes.info && att.showProgress[0] > 2) {
-                    GUI.Label(pos, att.name + " " + (att.progress + att.accumulation.Count) + " (" + att.showProgress[0] + ',' + att.showProgress[1] + ',' + att.showProgress[2] + ')');
+            foreach (Achieve achieve in Achievements.current.Values) {
+                if (achieve.type != Achieve.AchieveTypes.info && achieve.showProgress[0] > 2) {
+                    GUI.Label(pos, achieve.name + " " + (achieve.progress + achieve.accumulation.Count) + " (" + achieve.showProgress[0] + ',' + achieve.showProgress[1] + ',' + achieve.showProgress[2] + ')');
                     pos.y += 20f;
                 }
             }

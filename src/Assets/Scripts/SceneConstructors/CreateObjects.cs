@@ -12,11 +12,11 @@ public class CreateObjects : MonoBehaviour {
     private Rect tempRect;
 
     void Start () {
-        Transform light = unit.transform.FindChild("mesh");
+        Transform mesh = unit.transform.FindChild("mesh");
         tempRect = new Rect(Screen.width * 0.5f + 100, 120, 230, 230);
-        if (light) model = new GUI3D.GUI3DObject(light, tempRect, GUI3D.AlignmentTypes.LowerCenter, 10);
+        if (mesh) model = new GUI3D.GUI3DObject(mesh, tempRect, GUI3D.AlignmentTypes.LowerCenter, 10);
 
-        if (light) {
+        if (mesh) {
         Rotator rot= model.transform.gameObject.AddComponent<Rotator>();
         rot.axis = rot.transform.TransformDirection(Vector3.up);
         model.transform.Rotate(Vector3.right, -10, Space.World);

@@ -144,14 +144,14 @@ public class MenuLoad : MenuGame
 
         // load buttons
         string buttonName = string.Empty;
-        foreach (string p in sortedSaves.Values)
+        foreach (string saveName in sortedSaves.Values)
         {
             menu.y += buttonMargin;
-            buttonName = saveButtonNames[p];
+            buttonName = saveButtonNames[saveName];
             GUI.SetNextControlName("load" + buttonName);
             if (GUI.Button(menu, buttonName) || Joystick.IsButton(menu, "load" + buttonName))
             {
-                string fileName = saves[p];
+                string fileName = saves[saveName];
                 SoundMaster.PlayUISound(Defaults.instance.soundButtonPress);
                 MenuConfirm.Create(lng_msgLoad + buttonName + '?', lng_load, gameObject, GUI.depth - 1,
                     () => { LoadFrom(fileName); },
