@@ -9,8 +9,7 @@ public class Test : MonoBehaviour {
         GUI.depth = 0;
         Rect r = new Rect(100, 100, 390, 300);
         GUI.DrawTexture(r, back);
-        Rect boxR = r;
-        Joystick.SetBox(boxR);
+        Joystick.SetBox(r);
 
         GUI.skin = Defaults.instance.gameSkin;
         GUIStyle btnGreen = Defaults.instance.gameSkin.GetStyle("ButtonGreen");

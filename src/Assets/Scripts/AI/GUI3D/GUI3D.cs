@@ -130,8 +130,7 @@ public class GUI3D : MonoBehaviour {
     }
 
     public static GUI3DObject Create(Transform exemple, Rect guiPos, AlignmentTypes objAlignment, float objDepth) {
-        GUI3DObject obj = new GUI3DObject(exemple, guiPos, objAlignment, objDepth);
-        return obj;
+        return new GUI3DObject(exemple, guiPos, objAlignment, objDepth);
     }
 
     public static void Remove(GUI3DObject toRemove) {
