@@ -25,9 +25,9 @@ public class MenuMap : MenuGame
     protected override void OnGUI()
     {
         GUI.depth = 0;
-        GUI.skin = global::Global.activeObj.gameSkin;
+        GUI.skin = Global.activeObj.gameSkin;
         menuPos = new Vector2(0f, 0f);
-        GUI.Box(new Rect(menuPos.x, menuPos.y, Screen.width, Screen.height), lng_map + global::Global.profile);
+        GUI.Box(new Rect(menuPos.x, menuPos.y, Screen.width, Screen.height), lng_map + Global.profile);
         GUI.enabled = Hero.activeHero.lifePart > 0;
         if (GUI.Button(new Rect(menuPos.x + 20, menuPos.y + 40, buttonSize.x, buttonSize.y), lng_restore)) CloseMenuMap();
         GUI.enabled = true;
