@@ -165,22 +165,22 @@ public class Helper : MonoBehaviour
                 active3DObj.transform.gameObject.AddComponent<Rotator>().axis = new Vector3(0, 0, -1);
                 active3DObj.transform.Rotate(new Vector3(-15, 0, -15), Space.World);
 
-                Vector3 halfScreen = Camera.main.WorldToScreenPoint(active3DObj.transform.renderer.bounds.center);
+                Vector3 centerOnScreen = Camera.main.WorldToScreenPoint(active3DObj.transform.renderer.bounds.center);
                 Rect rect = new Rect(
-                    halfScreen.x - objectScreenSize * Screen.height,
-                    Screen.height - halfScreen.y - objectScreenSize * Screen.height,
+                    centerOnScreen.x - objectScreenSize * Screen.height,
+                    Screen.height - centerOnScreen.y - objectScreenSize * Screen.height,
                     2 * objectScreenSize * Screen.height,
                     2 * objectScreenSize * Screen.height);
 
                 obj3DBackground = new GUI3D.GUI3DPanel(rect, 7, matObjBack);
                 if (isEnemySpeech)
                 {
-                    Transform temp = Instantiate(effectRedArrows) as Transform;
-                    temp.parent = Camera.main.transform;
-                    temp.position = active3DObj.transform.renderer.bounds.center;
-                    temp.localRotation = effectRedArrows.rotation;
-                    temp.localScale = active3DObj.transform.localScale;
-                    temp.parent = active3DObj.transform;
+                    Transform arrows = Instantiate(effectRedArrows) as Transform;
+                    arrows.parent = Camera.main.transform;
+                    arrows.position = active3DObj.transform.renderer.bounds.center;
+                    arrows.localRotation = effectRedArrows.rotation;
+                    arrows.localScale = active3DObj.transform.localScale;
+                    arrows.parent = active3DObj.transform;
                 } 
             }
             else 
@@ -259,10 +259,10 @@ public class Helper : MonoBehaviour
                         active3DObj.position = rect;
                     }
 
-                    Vector3 halfScreen = Camera.main.WorldToScreenPoint(active3DObj.transform.renderer.bounds.center);
+                    Vector3 centerOnScreen = Camera.main.WorldToScreenPoint(active3DObj.transform.renderer.bounds.center);
                     rect = new Rect(
-                        halfScreen.x - unitSize,
-                        Screen.height - halfScreen.y - unitSize,
+                        centerOnScreen.x - unitSize,
+                        Screen.height - centerOnScreen.y - unitSize,
                         2 * unitSize,
                         2 * unitSize);
                 }
