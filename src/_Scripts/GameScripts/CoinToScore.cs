@@ -29,7 +29,7 @@ public class CoinToScore : MonoBehaviour
     Vector3 inCameraPos;
     Vector3 targetPos;
     float startTime;
-	float temp;
+	float relativeTime;
     
     //при инициализации
     void Start()
@@ -61,12 +61,12 @@ public class CoinToScore : MonoBehaviour
 		//получить указатель на место позииции в мире
         targetPos = Camera.main.transform.TransformPoint(inCameraPos);
         //вычислить относительное время
-        temp = (Time.time - startTime) / showTime;
+        relativeTime = (Time.time - startTime) / showTime;
         //указанный объект перемещается по сферической траектории
-        meshTrans.position = Vector3.Slerp(startPos, targetPos, temp);
+        meshTrans.position = Vector3.Slerp(startPos, targetPos, relativeTime);
         //передвинуть объект ровно вправо (по x)
         meshTrans.position = new Vector3(
-            Mathf.Lerp(startPos.x, targetPos.x, temp),
+            Mathf.Lerp(startPos.x, targetPos.x, relativeTime),
             meshTrans.position.y, 
             meshTrans.position.z
             );

@@ -15,7 +15,7 @@ public class MoveSoul : MonoBehaviour
     Vector3 inCameraPos;
     Vector3 targetPos;
     float startTime;
-    float temp;
+    float relativeTime;
     Vector3 oldPos;
 
     //при инициализации
@@ -57,12 +57,12 @@ public class MoveSoul : MonoBehaviour
 		targetPos = transform.InverseTransformPoint(Camera.main.transform.TransformPoint(inCameraPos));
 
         //вычислить относительное время
-        temp = (Time.time - startTime) / showTime;
+        relativeTime = (Time.time - startTime) / showTime;
 
         //указанный объект перемещается по сферической траектории
-        meshTrans.localPosition = Vector3.Slerp(startPos, targetPos, temp);
+        meshTrans.localPosition = Vector3.Slerp(startPos, targetPos, relativeTime);
         //уменьшить объект
-        meshTrans.localScale = Vector3.Lerp(Vector3.one, Vector3.one * 0.5f, temp);
+        meshTrans.localScale = Vector3.Lerp(Vector3.one, Vector3.one * 0.5f, relativeTime);
         //объект ориентируется на камуеру
         Vector3 vectDir = meshTrans.position - oldPos;
         if (vectDir.sqrMagnitude > 0)
