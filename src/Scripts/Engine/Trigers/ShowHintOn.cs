@@ -78,11 +78,11 @@ public class ShowHintOn : DynamicTriger
         }
         else
         {
-            Toking t = Toking.CreateTokingHint(transform.position + Vector3.up * 0.7f + relativeTarget_, new GUIContent(hintText), ShowHintTime);
+            Toking hint = Toking.CreateTokingHint(transform.position + Vector3.up * 0.7f + relativeTarget_, new GUIContent(hintText), ShowHintTime);
             if (targetForHint && targetForHint.renderer)
             {
-                t.transform.position = targetForHint.renderer.bounds.center + Vector3.up * targetForHint.renderer.bounds.extents.y;
-                t.transform.parent = targetForHint;
+                hint.transform.position = targetForHint.renderer.bounds.center + Vector3.up * targetForHint.renderer.bounds.extents.y;
+                hint.transform.parent = targetForHint;
             }
         }
         Destroy(this.gameObject, playTime + 0.1f);

@@ -45,8 +45,8 @@ public class Triger : DescrMonoBeh
     {
         get
         {
-            Vector3 l = transform.position;
-            return new Vector2(l.x, l.z);
+            Vector3 position = transform.position;
+            return new Vector2(position.x, position.z);
         }
     }
 
