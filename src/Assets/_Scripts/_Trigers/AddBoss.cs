@@ -56,11 +56,10 @@ public class AddBoss : DynamicTriger
 			newPresent.GetChild(i).gameObject.SetActive(false);
 		newUnit.attackNumber = 0;
 
-		Transform activePresent = newPresent;
 		if (showEffect != null)
-			Instantiate(showEffect.gameObject, activePresent.position, showEffect.rotation);
+			Instantiate(showEffect.gameObject, newPresent.position, showEffect.rotation);
 		
-		StartCoroutine(EndPresent(aniPresent.length, activePresent));
+		StartCoroutine(EndPresent(aniPresent.length, newPresent));
     }
     //---------------------------------------------------------------
     private IEnumerator EndPresent(float waitTime, Transform forTrans)
