@@ -4,7 +4,7 @@
 public enum Languages
 {
     /// <summary>
-    /// På russisk
+    /// По-русски
     /// </summary>
     rus,
     /// <summary>
