@@ -15,7 +15,7 @@ public class UVAnimator : MonoBehaviour {
 	private int framesTotal;
 	
 	private Vector2 scaleVector;
-	private Vector2 tempVector;
+	private Vector2 offsetVector;
 	
 	/// <summary>
 	/// Start this instance.
@@ -37,10 +37,10 @@ public class UVAnimator : MonoBehaviour {
 	void Update(){
 		float dTime = (Time.time - this.lastFrameTime) * this.frameRate;
 		if(dTime > 1.0f && this.playTimes != 0){
-			this.tempVector.x = this.scaleVector.x * this.current;
-			this.tempVector.y = 1.0f-this.scaleVector.y*(1.0f + Mathf.Floor(this.tempVector.x));
-			this.tempVector.x = this.tempVector.x % 1;
-			material.mainTextureOffset = this.tempVector;
+			this.offsetVector.x = this.scaleVector.x * this.current;
+			this.offsetVector.y = 1.0f-this.scaleVector.y*(1.0f + Mathf.Floor(this.offsetVector.x));
+			this.offsetVector.x = this.offsetVector.x % 1;
+			material.mainTextureOffset = this.offsetVector;
 			this.lastFrameTime = Time.time - (dTime - Mathf.Floor(dTime))*this.frameTime;
 			this.current += Mathf.FloorToInt(dTime);
 			if(this.current >= this.framesTotal){
