@@ -23,13 +23,13 @@ public static class StringUtils {
 	public static bool CheckASCIIPath (this string path)
 	{
 		bool result = false;
-        byte[] b = System.Text.Encoding.UTF8.GetBytes(path);
-        string s = System.Text.Encoding.ASCII.GetString(b);
-		result = path == s;
+        byte[] bytes = System.Text.Encoding.UTF8.GetBytes(path);
+        string asciiPath = System.Text.Encoding.ASCII.GetString(bytes);
+		result = path == asciiPath;
 		if (result)
-        	UnityEngine.MonoBehaviour.print("Path: "+path+" is UTF8->ASCII approved: "+s);
+        	UnityEngine.MonoBehaviour.print("Path: "+path+" is UTF8->ASCII approved: "+asciiPath);
 		else
-        	UnityEngine.MonoBehaviour.print("!!Path: "+path+" is not UTF8->ASCII approved!! "+s);
+        	UnityEngine.MonoBehaviour.print("!!Path: "+path+" is not UTF8->ASCII approved!! "+asciiPath);
 		return result;
 	}
 }
