@@ -67,24 +67,22 @@ public class SetScreenResolution : MonoBehaviour {
 	
 	private static Resolution GetMinResolution ()
 	{
-		Resolution minResolution = new Resolution
+		return new Resolution
 		{
 			width = minWidth,
 			height = minHeight,
 			refreshRate = Screen.currentResolution.refreshRate
 		};
-		return minResolution;
 	}
 	
 	public static Resolution GetCurrentResolution ()
 	{
-		Resolution res = new Resolution
+		return new Resolution
 		{
 			width = Screen.width,
 			height = Screen.height,
 			refreshRate = Screen.currentResolution.refreshRate
 		};
-		return res;
 	}
 
 	public static List<Resolution> GetSupportedResesList ()
