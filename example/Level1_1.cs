@@ -5,7 +5,6 @@
 // and the portraits of the difficulty menu that the chapter start shows.
 using System;
 using UnityEngine;
-using Object = UnityEngine.Object;
 
 public static partial class Scenes
 {
