@@ -939,11 +939,11 @@ public class Consumes : DescrMonoBeh
 
         float prevScale = 0f;
         if (Screen.height < 700) {
-            prevScale = (float)Screen.height / 740f;
+            prevScale = Screen.height / 740f;
             GUIUtility.ScaleAroundPivot(new Vector2(prevScale, prevScale), new Vector2(Screen.width - 24, 60));
         }
 
-        Rect rect = new Rect((float)(UnityEngine.Screen.width - 64), 54, 64f, 64f);
+        Rect rect = new Rect(UnityEngine.Screen.width - 64, 54, 64f, 64f);
 
         if (Engine.IsControllIsFree()) {
             for (int i = 1; i < this.showParams.Length; i++) {
@@ -1082,7 +1082,7 @@ public class Consumes : DescrMonoBeh
             }
         }
 
-        Vector2 nguiCursorPos = (Vector2)Joystick.MyCursorPos();
+        Vector2 nguiCursorPos = Joystick.MyCursorPos();
         nguiCursorPos.y = UnityEngine.Screen.height - nguiCursorPos.y;
 
         if (!quickPanelPos.Contains(nguiCursorPos)) {

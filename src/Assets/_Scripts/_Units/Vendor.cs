@@ -266,8 +266,8 @@ public class Vendor : Unit
 		OnGui -= new VoidFunction(GUIDrawUseButton);
 		backLight = new GUI3DPanel(MenuInfo.getPos, guiDepth * 0.8F, Global.activeObj.select3DBack);
 
-        Rect shopPos = new Rect((float)System.Convert.ToDecimal(Screen.width - 830) * 0.5F,
-            (float)System.Convert.ToDecimal(Screen.height - 600) * 0.5F,
+        Rect shopPos = new Rect((Screen.width - 830) * 0.5F,
+            (Screen.height - 600) * 0.5F,
             830, 630);
 
         back = new GUI3DPanel(Defaults.instance.GUI3DWindow, shopPos, guiDepth);
