@@ -31,16 +31,13 @@ public class TimeLine {
 		get {return 0.0001f;}
 		}
 	public static void AddPoint(float time, TimeLineFuction funcToEx) {
-		TimePoint newTime = new TimePoint(time,funcToEx);
-		AddPoint(newTime);
+		AddPoint(new TimePoint(time,funcToEx));
 		}
 	public static void AddPoint(float time, TimeLineFuction funcToEx, int index) {
-		TimePoint newTime = new TimePoint(time,funcToEx,index);
-		AddPoint(newTime);
+		AddPoint(new TimePoint(time,funcToEx,index));
 		}
 	public static void AddPoint(float time, TimeLineFuction funcToEx, object setObjTo) {
-		TimePoint newTime = new TimePoint(time,funcToEx,setObjTo);
-		AddPoint(newTime);
+		AddPoint(new TimePoint(time,funcToEx,setObjTo));
 		}
 	public static void AddPoint(TimePoint newPoint) {
 		LinkedListNode<TimePoint> pointer = timePoints.First;
@@ -58,8 +55,7 @@ public class TimeLine {
 		timePoints.AddLast(time);
 		}
 	public static void AddFirstPoint(TimeLineFuction funcToEx) {
-		TimePoint newTime = new TimePoint(0,funcToEx);
-		timePoints.AddFirst(newTime);
+		timePoints.AddFirst(new TimePoint(0,funcToEx));
 		}
 
 	private static TimePoint activePoint;

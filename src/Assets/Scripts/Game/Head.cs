@@ -19,8 +19,7 @@ public class Head : MonoBehaviour {
     public static Head LoadHead(ref int index, byte[] data)
     {
         string name = Serializer.GetString(ref index, data);
-        Head res = LoadHead(name);
-        return res;
+        return LoadHead(name);
     }
 
     public static Head LoadHead(string name)

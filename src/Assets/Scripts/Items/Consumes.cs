@@ -178,8 +178,7 @@ public class Consumes : DescrMonoBeh
 
                 Achievements.AddAchieve("Manager", newUnit.name, 1);
 
-                Consumes.Consume tempConsume = Consumes.list[ConsumeTypes.Soul];
-                if ((tempConsume.count -= 1) > 0) {
+                if ((Consumes.list[ConsumeTypes.Soul].count -= 1) > 0) {
                     Consumes.list[ConsumeTypes.Soul].callDown = Engine.activeSouls[0].regenForwardPos - Engine.forwardTurnNumber;
                 }
                 Consumes.activeConsumeParams.UpdateBack();
@@ -923,8 +922,7 @@ public class Consumes : DescrMonoBeh
     public void UpdateCountent() {
 		for (int j = 1; j < this.showParams.Length; j++) {
             ConsumeParams tempParam = this.showParams[j];
-            int count = Consumes.list[tempParam.type].count;
-            tempParam.content.text = count.ToString();
+            tempParam.content.text = Consumes.list[tempParam.type].count.ToString();
 		}
     }
 

@@ -90,8 +90,7 @@ public class Collapse : TurnEffect
             {   //наносим урон
                 Unit unit = tile as Unit;
                 StartCoroutine(ShowEffectAfter(waitTime - fallTime, effectRockBurst, obj.position));
-                float damage = rockDamage;
-                unit.InputDamage(damage, DamageTypes.Physic, (startTime + waitTime), false);
+                unit.InputDamage(rockDamage, DamageTypes.Physic, (startTime + waitTime), false);
             }
         }
         startTime = startTime + Mathf.Max(lastTime, timeToShake);
