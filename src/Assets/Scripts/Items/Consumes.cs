@@ -594,7 +594,7 @@ public class Consumes : DescrMonoBeh
         }
 
         foreach (Unit unit in Engine.playerUnits) {
-            foreach (Vector3 d in killStats.Values) { unit.AddExp(d.z, (int)d.y, d.x - Time.time -0.1f); }
+            foreach (Vector3 kill in killStats.Values) { unit.AddExp(kill.z, (int)kill.y, kill.x - Time.time -0.1f); }
         }
         if (Consumes.activeConsumeParams.useEffect != null) {
             UnityEngine.Object.Instantiate(Consumes.activeConsumeParams.useEffect, position, Consumes.activeConsumeParams.useEffect.rotation);
@@ -767,14 +767,14 @@ public class Consumes : DescrMonoBeh
             if (kv.Value.callDown > 0) { kv.Value.callDown--; } else { kv.Value.callDown = 0; }
         }
 
-        Consume tempCounsume = Consumes.list[ConsumeTypes.Soul];
-        tempCounsume.count = Engine.activeSouls.Count;
-        instance.showParams[1].content.text = tempCounsume.count.ToString();
-        if (tempCounsume.count > 0) {
-            tempCounsume.callDown = Engine.activeSouls[0].regenForwardPos - Engine.forwardTurnNumber;
+        Consume soul = Consumes.list[ConsumeTypes.Soul];
+        soul.count = Engine.activeSouls.Count;
+        instance.showParams[1].content.text = soul.count.ToString();
+        if (soul.count > 0) {
+            soul.callDown = Engine.activeSouls[0].regenForwardPos - Engine.forwardTurnNumber;
         }
 
-        if (tempCounsume.callDown < 0) { tempCounsume.callDown = 0; }
+        if (soul.callDown < 0) { soul.callDown = 0; }
         instance.UpdateBacks();
     }
 
@@ -921,8 +921,8 @@ public class Consumes : DescrMonoBeh
     }
     public void UpdateCountent() {
 		for (int j = 1; j < this.showParams.Length; j++) {
-            ConsumeParams tempParam = this.showParams[j];
-            tempParam.content.text = Consumes.list[tempParam.type].count.ToString();
+            ConsumeParams param = this.showParams[j];
+            param.content.text = Consumes.list[param.type].count.ToString();
 		}
     }
 
@@ -1021,9 +1021,9 @@ public class Consumes : DescrMonoBeh
             GUIUtility.ScaleAroundPivot(new Vector2(prevScale, prevScale), new Vector2(Screen.width - 24, 60));
         }
     }
-    public void ButtonUseConsume(ConsumeParams tempParams) {
-        this.ShowConsume(tempParams);
-        Consumes.list[tempParams.type].useConsume.Invoke();
+    public void ButtonUseConsume(ConsumeParams param) {
+        this.ShowConsume(param);
+        Consumes.list[param.type].useConsume.Invoke();
     }
     void HideBacksAll() { foreach (ConsumeParams param in showParams) { param.isShowBack = false; } }
     void ShowConsume(ConsumeParams toShow) {
