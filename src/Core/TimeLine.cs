@@ -50,9 +50,9 @@ public class TimeLine {
 		}
 	public static void AddLastPoint(TimeLineFuction funcToEx) {
 		LinkedListNode<TimePoint> pointer = timePoints.Last;
-		TimePoint time;
-		if (pointer == null) { time=new TimePoint(Time.time, funcToEx);} else {time=new TimePoint(pointer.Value.time+deltaTime, funcToEx);}
-		timePoints.AddLast(time);
+		TimePoint newPoint;
+		if (pointer == null) { newPoint=new TimePoint(Time.time, funcToEx);} else {newPoint=new TimePoint(pointer.Value.time+deltaTime, funcToEx);}
+		timePoints.AddLast(newPoint);
 		}
 	public static void AddFirstPoint(TimeLineFuction funcToEx) {
 		timePoints.AddFirst(new TimePoint(0,funcToEx));

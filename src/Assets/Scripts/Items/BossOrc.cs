@@ -47,27 +47,27 @@ public class BossOrc : BigUnit
     private void UpdateBossItems()
     {
         mortires.Clear();
-        Tile t;
+        Tile tile;
         for (int i = 2; i > -2; --i)
         {
-            t = Engine.tiles[(int)pos.x + i, (int)pos.y - 2];
-            if (t != null && t is MortireBoss)
-                mortires.Add(t as MortireBoss);
+            tile = Engine.tiles[(int)pos.x + i, (int)pos.y - 2];
+            if (tile != null && tile is MortireBoss)
+                mortires.Add(tile as MortireBoss);
             else 
                 Debug.Log("That is not a mortire at " + ((int)pos.x + i) + "," + ((int)pos.y-2));
         }
 
         Debug.Log("Total boss mortires " + mortires.Count);
 
-        t = Engine.tiles[(int)pos.x - 1, (int)pos.y];
-        if (t && t is Unit)
-            hornOfWar = t as Unit;
+        tile = Engine.tiles[(int)pos.x - 1, (int)pos.y];
+        if (tile && tile is Unit)
+            hornOfWar = tile as Unit;
         else
             Debug.Log("Нет горна войны у босса");
 
-        t = Engine.tiles[(int)pos.x + unitWidth, (int)pos.y];
-        if (t && t is Unit)
-            barrelOfFood = t as Unit;
+        tile = Engine.tiles[(int)pos.x + unitWidth, (int)pos.y];
+        if (tile && tile is Unit)
+            barrelOfFood = tile as Unit;
         else
             Debug.Log("Нет бочки еды у босса");
     }

@@ -92,23 +92,23 @@ public class ArtilleryAttack : TurnEffect
         Tile tile = null;
         float lastTime = startTime;
         float waitTime = 0;
-		foreach(Transform obj in shadows)
+		foreach(Transform shadow in shadows)
 		{
             waitTime = Random.Range(0, deltaFallTime);
-            StartCoroutine(ShowEffectAfter(waitTime, bombEffect, obj.position));
-            SoundMaster.PlayEffectAfter( waitTime, soundBombEffect, obj.position);
-            float dist = 3 / (Vector3.Distance(Camera.main.transform.position, obj.position) - 5);
+            StartCoroutine(ShowEffectAfter(waitTime, bombEffect, shadow.position));
+            SoundMaster.PlayEffectAfter( waitTime, soundBombEffect, shadow.position);
+            float dist = 3 / (Vector3.Distance(Camera.main.transform.position, shadow.position) - 5);
             StartCoroutine(CameraController.activeCamera.DoCameraShake(waitTime + 0.5f, dist, (int)(dist / 0.05f), dist * 0.1f));
             waitTime += fallTime;
-			Destroy(obj.gameObject, waitTime);
+			Destroy(shadow.gameObject, waitTime);
 
             //урон
-			tile = Engine.tiles[(int)obj.position.x, (int)obj.position.z];
+			tile = Engine.tiles[(int)shadow.position.x, (int)shadow.position.z];
 				if (tile is Unit) lastTime = Mathf.Max(lastTime, (tile as Unit).InputDamage(damageCenter, DamageTypes.Physic, (startTime + waitTime), false));
 
 			foreach(Vector2 deltaPos in attackArea)
 			{
-				tile = Engine.tiles[(int)(obj.position.x + deltaPos.x), (int)(obj.position.z + deltaPos.y)];
+				tile = Engine.tiles[(int)(shadow.position.x + deltaPos.x), (int)(shadow.position.z + deltaPos.y)];
 					if (tile is Unit) lastTime = Mathf.Max(lastTime, (tile as Unit).InputDamage(damageSplash, DamageTypes.Magic, (startTime + waitTime), false));
 			}
 		}
@@ -117,7 +117,7 @@ public class ArtilleryAttack : TurnEffect
 		
 //		запуск
         attackPhase++;
-		Transform pos;
+		Transform newShadow;
         int minZ = Engine.activeObject.z - 4;
         if (attackPhase % attackEvery == 0)
         {   //запуск ракет
@@ -128,10 +128,10 @@ public class ArtilleryAttack : TurnEffect
                 if (mortire.z > minZ + attackRange) break;
 
                 Vector2 target = mortire.GetTarget();
-                pos = Instantiate(bulletShadow, new Vector3(Mathf.Round(target.x), -0.005f, Mathf.Round(target.y)), bulletShadow.rotation) as Transform;
-                pos.renderer.enabled = false;
-                StartCoroutine(EnabledRenderAfter(soundShotEffectDelay + fallTime, pos.renderer));
-                shadows.Add(pos);
+                newShadow = Instantiate(bulletShadow, new Vector3(Mathf.Round(target.x), -0.005f, Mathf.Round(target.y)), bulletShadow.rotation) as Transform;
+                newShadow.renderer.enabled = false;
+                StartCoroutine(EnabledRenderAfter(soundShotEffectDelay + fallTime, newShadow.renderer));
+                shadows.Add(newShadow);
                
                 StartCoroutine(ShowShotAfter(Random.value * deltaFallTime, mortire.transform));
                 lastTime = Time.time + soundShotEffectDelay + fallTime;

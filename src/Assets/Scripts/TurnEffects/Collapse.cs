@@ -50,16 +50,16 @@ public class Collapse : TurnEffect
         Tile tile = null;
         float lastTime = 0;
         float waitTime = 0;
-        foreach(Transform obj in shadows)
+        foreach(Transform shadow in shadows)
         {
             waitTime = Random.Range(0 , deltaFallTime);
-            StartCoroutine(ShowEffectAfter(waitTime, fallEffect, obj.position));
+            StartCoroutine(ShowEffectAfter(waitTime, fallEffect, shadow.position));
 
             waitTime += fallTime;
             lastTime = Mathf.Max(lastTime, waitTime);
-            SoundMaster.PlayEffectAfter(waitTime, soundRockDown, obj.position);
-            Destroy(obj.gameObject, waitTime);
-            tile = Engine.tiles[(int)obj.position.x, (int)obj.position.z];
+            SoundMaster.PlayEffectAfter(waitTime, soundRockDown, shadow.position);
+            Destroy(shadow.gameObject, waitTime);
+            tile = Engine.tiles[(int)shadow.position.x, (int)shadow.position.z];
             if (tile == null)
             {
                 //рандоно создаем камни на поле
@@ -69,12 +69,12 @@ public class Collapse : TurnEffect
                     //рандом живой камень
                     if (liveRockChance > Random.Range(0, 100) && liveRockAfter < rockCount)
                     {
-                        rock = Instantiate(liveRockObj, obj.position, liveRockObj.rotation) as Transform;
+                        rock = Instantiate(liveRockObj, shadow.position, liveRockObj.rotation) as Transform;
                         rock.name = liveRockObj.name;
                     }
                     else
                     {
-                        rock = Instantiate(rockObj, obj.position, rockObj.rotation) as Transform;
+                        rock = Instantiate(rockObj, shadow.position, rockObj.rotation) as Transform;
                         rock.name = rockObj.name;
                     }
                     for (int i = rock.childCount - 1; i >  - 1; i--) rock.GetChild(i).gameObject.SetActive(false);
@@ -83,13 +83,13 @@ public class Collapse : TurnEffect
                 }
                 else
                 {   //взрывается без урона
-                    StartCoroutine(ShowEffectAfter(waitTime - fallTime, effectRockBurst, obj.position));
+                    StartCoroutine(ShowEffectAfter(waitTime - fallTime, effectRockBurst, shadow.position));
                 }
             }
             else if (tile is Unit)
             {   //наносим урон
                 Unit unit = tile as Unit;
-                StartCoroutine(ShowEffectAfter(waitTime - fallTime, effectRockBurst, obj.position));
+                StartCoroutine(ShowEffectAfter(waitTime - fallTime, effectRockBurst, shadow.position));
                 unit.InputDamage(rockDamage, DamageTypes.Physic, (startTime + waitTime), false);
             }
         }
