@@ -106,11 +106,11 @@ public class BossDragon : BigUnit{
 	public override void Attack(out int deadCount, ref float startTime){
 		float oldTime = startTime;
 		if(currentForm.name == "heal"){
-			int count = Random.Range(0, bossAttacks.Length);
-			if(count > 0)
-				BossAttackByNumber(out deadCount, ref startTime, count);
+			int attackNumber = Random.Range(0, bossAttacks.Length);
+			if(attackNumber > 0)
+				BossAttackByNumber(out deadCount, ref startTime, attackNumber);
 			else deadCount = 0;
-			if(count == 0 || activeTargets.Count <= 0){
+			if(attackNumber == 0 || activeTargets.Count <= 0){
 				ApplyAttackWalues(currentForm.formAttacks[0]);
 				AttackHeal(out deadCount, ref startTime);
 			}

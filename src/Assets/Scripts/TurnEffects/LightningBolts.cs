@@ -36,8 +36,8 @@ public class LightningPos
 
     public void SetFire()
     {
-        Renderer renderMat = targetTree.GetComponentInChildren<Renderer>();
-        if (renderMat) renderMat.material = treeMaterial;
+        Renderer treeRenderer = targetTree.GetComponentInChildren<Renderer>();
+        if (treeRenderer) treeRenderer.material = treeMaterial;
 
         Transform rotator = targetTree.FindChild("rotator");
         if (rotator)

@@ -126,10 +126,10 @@ public class BossFenix : BigUnit
                     return value;
             }
 
-            Transform missObj = Instantiate(eggEtalon, pos, eggEtalon.rotation) as Transform;
-            missObj.name = eggEtalon.name;
-            Unit missUnit = missObj.GetComponent<Unit>();
-            missUnit.team = TeamTypes.Boss;
+            Transform egg = Instantiate(eggEtalon, pos, eggEtalon.rotation) as Transform;
+            egg.name = eggEtalon.name;
+            Unit eggUnit = egg.GetComponent<Unit>();
+            eggUnit.team = TeamTypes.Boss;
         }
 
         return value;
@@ -248,18 +248,18 @@ public class BossFenix : BigUnit
         position = respawnPoses[0];
 
         List<Vector3> positions = new List<Vector3>(respawnPoses.Length);
-        bool failed;
+        bool isFree;
         foreach (var p in respawnPoses)
         {
-            failed = true;
+            isFree = true;
             for (int i = 0; i < unitWidth; i++)
                 for (int j = 0; j < unitHeight; j++)
                     if (Engine.tiles[(int)p.x + i, (int)p.z + j] != null)
                     {
-                        failed = false;
+                        isFree = false;
                         break;
                     }
-            if (failed == true)
+            if (isFree == true)
                 positions.Add(p);
         }
 
