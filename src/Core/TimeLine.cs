@@ -31,16 +31,13 @@ public class TimeLine {
 		get {return 0.0001f;}
 		}
 	public static void AddPoint(float time, TimeLineFuction funcToEx) {
-		TimePoint newTime = new TimePoint(time,funcToEx);
-		AddPoint(newTime);
+		AddPoint(new TimePoint(time,funcToEx));
 		}
 	public static void AddPoint(float time, TimeLineFuction funcToEx, int index) {
-		TimePoint newTime = new TimePoint(time,funcToEx,index);
-		AddPoint(newTime);
+		AddPoint(new TimePoint(time,funcToEx,index));
 		}
 	public static void AddPoint(float time, TimeLineFuction funcToEx, object setObjTo) {
-		TimePoint newTime = new TimePoint(time,funcToEx,setObjTo);
-		AddPoint(newTime);
+		AddPoint(new TimePoint(time,funcToEx,setObjTo));
 		}
 	public static void AddPoint(TimePoint newPoint) {
 		LinkedListNode<TimePoint> pointer = timePoints.First;
@@ -53,13 +50,12 @@ public class TimeLine {
 		}
 	public static void AddLastPoint(TimeLineFuction funcToEx) {
 		LinkedListNode<TimePoint> pointer = timePoints.Last;
-		TimePoint time;
-		if (pointer == null) { time=new TimePoint(Time.time, funcToEx);} else {time=new TimePoint(pointer.Value.time+deltaTime, funcToEx);}
-		timePoints.AddLast(time);
+		TimePoint newPoint;
+		if (pointer == null) { newPoint=new TimePoint(Time.time, funcToEx);} else {newPoint=new TimePoint(pointer.Value.time+deltaTime, funcToEx);}
+		timePoints.AddLast(newPoint);
 		}
 	public static void AddFirstPoint(TimeLineFuction funcToEx) {
-		TimePoint newTime = new TimePoint(0,funcToEx);
-		timePoints.AddFirst(newTime);
+		timePoints.AddFirst(new TimePoint(0,funcToEx));
 		}
 
 	private static TimePoint activePoint;
