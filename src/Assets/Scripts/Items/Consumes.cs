@@ -112,7 +112,7 @@ public class Consumes : DescrMonoBeh
 
         Engine.GetControll();
         Consumes.isUseState = true;
-        Consumes.instance.ShowConsume(Consumes.instance.showParams[1]);
+        Consumes.instance.ShowConsume(Consumes.instance.showParams[(int)ConsumeTypes.Soul]);
         Consumes.activeConsumeParams.content.text = (Consumes.list[ConsumeTypes.Soul].count - 1).ToString();
         Global.SetCursor(Global.activeObj.curSelectCeil);
         Unit.OnUseConsume = new System.Action<Unit>(Consumes.UseStop);
@@ -769,7 +769,7 @@ public class Consumes : DescrMonoBeh
 
         Consume soul = Consumes.list[ConsumeTypes.Soul];
         soul.count = Engine.activeSouls.Count;
-        instance.showParams[1].content.text = soul.count.ToString();
+        instance.showParams[(int)ConsumeTypes.Soul].content.text = soul.count.ToString();
         if (soul.count > 0) {
             soul.callDown = Engine.activeSouls[0].regenForwardPos - Engine.forwardTurnNumber;
         }
@@ -965,7 +965,7 @@ public class Consumes : DescrMonoBeh
         }
         else if (Consumes.isUseState) {
             if (Consumes.activeConsumeParams.type == ConsumeTypes.SuperChest) {
-                ConsumeParams param = this.showParams[1];
+                ConsumeParams param = this.showParams[(int)ConsumeTypes.Soul];
                 GUI.DrawTexture(rect, param.icoHiden);
                 param.isShowBack = false;
                 rect.y += rect.height;

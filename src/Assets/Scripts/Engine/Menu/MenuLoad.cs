@@ -124,7 +124,7 @@ public class MenuLoad : MenuGame
                 GUI.enabled = Consumes.GetCountOf(ConsumeTypes.TurnBack) > 0;
                 GUI.SetNextControlName("load" + lng_undoTurn);
                 if (GUI.Button(menu, lng_undoTurn + '(' + (Engine.forwardTurnNumber - 1) + ')', GUI.skin.GetStyle("ButtonGreen")) || Joystick.IsButton(menu, "load" + lng_undoTurn))
-                    Consumes.instance.ButtonUseConsume(Consumes.instance.showParams[2]);
+                    Consumes.instance.ButtonUseConsume(Consumes.instance.showParams[(int)ConsumeTypes.TurnBack]);
                 GUI.enabled = true;
             }
         }
