@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>Battle, part 2 (the squad, consumables, items, vendor, treasure, mortar, save and undo, the menus in a level)
+/// <summary>The squad in battle (consumables, items, vendor, treasure, mortar, save and undo, the menus in a level)
 /// as the start runs it, behind the expiry check, with a seeded Random and no consumables, items or money carried in.</summary>
 public class SquadTests
 {
